@@ -1,0 +1,7 @@
+namespace SponsorPay
+{
+    /// <summary>
+    /// Reports whether any offers exist; false is a valid reply and not an error.
+    /// </summary>
+    public delegate void BrandEngageRequestResponseReceivedHandler(bool offersAvailable);
+}

@@ -1,0 +1,7 @@
+namespace SponsorPay
+{
+    /// <summary>
+    /// Receives the outcome text once a brand-engage session ends.
+    /// </summary>
+    public delegate void BrandEngageResultHandler(string message);
+}

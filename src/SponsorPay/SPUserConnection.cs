@@ -1,0 +1,12 @@
+namespace SponsorPay
+{
+    /// <summary>
+    /// Member names are lower case, likely so that their string form matches the expected values
+    /// directly.
+    /// </summary>
+    public enum SPUserConnection
+    {
+        wifi,
+        three_g
+    }
+}

@@ -1,0 +1,15 @@
+namespace SponsorPay
+{
+    /// <summary>
+    /// Member names are lower case, likely so that their string form matches the expected values
+    /// directly.
+    /// </summary>
+    public enum SPUserMaritalStatus
+    {
+        single,
+        relationship,
+        married,
+        divorced,
+        engaged
+    }
+}
