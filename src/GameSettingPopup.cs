@@ -1,5 +1,4 @@
 using Facebook.MiniJSON;
-using FarmCubes.PPLibrary.Facebook;
 
 /// <summary>
 /// Settings popup with the social login button and the sound and music mute toggles.

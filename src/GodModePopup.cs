@@ -1,8 +1,4 @@
 using System;
-using FarmCubes.FarmCubes.Controller;
-using FarmCubes.FarmCubes.Model;
-using FarmCubes.FarmCubes.Service;
-using FarmCubes.FarmCubes.View;
 
 /// <summary>
 /// Tester menu; each button changes player state directly.

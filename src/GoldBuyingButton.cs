@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CYROTO;
 
 public class GoldBuyingButton : SwfScreen {
 	private static Dictionary<string, int> us;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using CYROTO;
 
 /// <summary>
 /// Out-of-hearts popup: refills hearts for gold, grants one heart per rewarded video, or asks
@@ -281,7 +280,7 @@ public class OutOfHeartsPopup : SwfPopup
                 break;
             case "buttonAskFriend":
 
-                if(CYROTO.CYROTO.IsLoggedInWithValidSession)
+                if(CYROTO.IsLoggedInWithValidSession)
                 {
                     requestHeartsViaFB();
                 }

@@ -1,6 +1,5 @@
 using pumpkin.display;
 using pumpkin.events;
-using CYROTO;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

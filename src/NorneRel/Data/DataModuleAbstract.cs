@@ -3,19 +3,6 @@ using System;
 namespace NorneRel.Data
 {
 	/// <summary>
-	/// Play maker - add proper enums/matching values for no sync/ save / load / inversive
-	/// </summary>
-	public enum SyncMode {
-		/// <summary>
-		/// BOTH is the bitwise union of OFFLINE and ONLINE, and LoadFromFile acts only on BOTH.
-		/// </summary>
-		IGNORED = 0,
-		OFFLINE = 1,
-		ONLINE = 2,
-		BOTH = 3
-	};
-
-	/// <summary>
 	/// Data module abstract.
 	///
 	/// class inherits from this class

@@ -19,7 +19,8 @@ namespace NorneRel.Social
     public enum RankingType
     {
       Dense, // Same result is treated as same rank. eg 1, 1, 2, 3
-      Standard // Same result is still ranked differently. eg. 1, 1, 3, 4
+      Standard, // Same result is still ranked differently. eg. 1, 1, 3, 4
+      SOCIAL = Dense
     }
 
     public Leaderboard()

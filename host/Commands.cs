@@ -1,0 +1,64 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+namespace FarmCubesHost
+{
+    /// <summary>
+    /// The host's stdin commands. Input commands take effect on the frame they run.
+    /// </summary>
+    public static class Commands
+    {
+        /// <summary>Runs one command line; false once it was quit.</summary>
+        public static bool Run(string line)
+        {
+            string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return true;
+            switch (words[0])
+            {
+                case "frames":
+                    HeadlessPlayer.RunFrames(int.Parse(words[1]));
+                    break;
+                case "wait":
+                    HeadlessPlayer.RunSeconds(Number(words[1]));
+                    break;
+                case "down":
+                    HeadlessPlayer.MouseDown(Number(words[1]), Number(words[2]));
+                    HeadlessPlayer.RunFrame();
+                    break;
+                case "up":
+                    HeadlessPlayer.MouseUp(Number(words[1]), Number(words[2]));
+                    HeadlessPlayer.RunFrame();
+                    break;
+                case "tap":
+                    Run("down " + words[1] + " " + words[2]);
+                    Run("up " + words[1] + " " + words[2]);
+                    break;
+                case "key":
+                    var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
+                    HeadlessPlayer.KeyDown(key);
+                    HeadlessPlayer.RunFrame();
+                    HeadlessPlayer.KeyUp(key);
+                    HeadlessPlayer.RunFrame();
+                    break;
+                case "pause":
+                    HeadlessPlayer.Pause(true);
+                    break;
+                case "resume":
+                    HeadlessPlayer.Pause(false);
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    Console.WriteLine("Unknown command: " + line);
+                    break;
+            }
+            return true;
+        }
+
+        static float Number(string word)
+        {
+            return float.Parse(word, CultureInfo.InvariantCulture);
+        }
+    }
+}

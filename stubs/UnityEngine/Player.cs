@@ -1,0 +1,233 @@
+// Stand-in for Unity's static player services (UnityEngine): Time with fixed 1/60 s frames, Input
+// fed by the host, Screen, Application (editor paths, additive scene loading through the host's
+// builders), Debug writing to the host's log, PlayerPrefs kept in a file, Resources, SystemInfo.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public const float FrameTime = 1f / 60f;
+
+        public static int frameCount { get; private set; }
+        public static float time { get { return frameCount * FrameTime; } }
+        public static float deltaTime { get { return FrameTime; } }
+        public static float smoothDeltaTime { get { return FrameTime; } }
+        public static float timeScale { get { return 1f; } }
+
+        internal static void Advance() { frameCount++; }
+        internal static void Restart() { frameCount = 0; }
+    }
+
+    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    /// <summary>The mouse and keys as the host fed them; edges last one frame. No touches: the player is an editor.</summary>
+    public static class Input
+    {
+        static bool held, pressedThisFrame, releasedThisFrame;
+        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
+
+        public static Vector3 mousePosition { get; internal set; }
+        public static Touch[] touches { get { return new Touch[0]; } }
+
+        public static bool GetMouseButton(int button) { return button == 0 && held; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && pressedThisFrame; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && releasedThisFrame; }
+        public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
+
+        internal static void BeginFrame()
+        {
+            pressedThisFrame = releasedThisFrame = false;
+            keysDown.Clear();
+            keysUp.Clear();
+        }
+
+        internal static void Press(bool down)
+        {
+            if (down == held) return;
+            held = down;
+            if (down) pressedThisFrame = true; else releasedThisFrame = true;
+        }
+
+        internal static void Key(KeyCode key, bool down)
+        {
+            if (down && keysHeld.Add(key)) keysDown.Add(key);
+            if (!down && keysHeld.Remove(key)) keysUp.Add(key);
+        }
+
+        internal static void Clear()
+        {
+            BeginFrame();
+            held = false;
+            keysHeld.Clear();
+            mousePosition = Vector3.zero;
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get { return 768; } }
+        public static int height { get { return 1024; } }
+        public static int sleepTimeout { get; set; }
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    /// <summary>The player runs as Unity's editor does: app files are read from StreamingAssets.</summary>
+    public static class Application
+    {
+        public static bool isEditor { get { return true; } }
+        public static bool isPlaying { get { return true; } }
+        public static bool isWebPlayer { get { return false; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxEditor; } }
+        public static string dataPath { get { return HeadlessPlayer.DataPath; } }
+        public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
+        public static string persistentDataPath { get { return Path.GetFullPath(dataPath + "/../PersistentData"); } }
+
+        public static NetworkReachability internetReachability { get { return HeadlessPlayer.InternetReachability; } }
+        public static int targetFrameRate { get; set; }
+
+        public static bool HasProLicense() { return false; }
+
+        public static void OpenURL(string url)
+        {
+            HeadlessPlayer.OpenedUrls.Add(url);
+            Debug.Log("OpenURL: " + url);
+        }
+
+        public static void Quit() { HeadlessPlayer.QuitRequested = true; }
+
+        public static void LoadLevelAdditive(string name) { HeadlessPlayer.LoadScene(name); }
+
+        public static AsyncOperation LoadLevelAdditiveAsync(string name)
+        {
+            HeadlessPlayer.LoadScene(name);
+            return new AsyncOperation { isDone = true };
+        }
+    }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild { get { return !HeadlessPlayer.Release; } }
+
+        public static void Log(object message) { Write("", message); }
+        public static void LogWarning(object message) { Write("Warning: ", message); }
+        public static void LogError(object message) { Write("Error: ", message); }
+        public static void LogException(Exception exception) { Write("Exception: ", exception); }
+
+        /// <summary>Pauses the editor; the headless player has nothing to pause.</summary>
+        public static void Break() { }
+
+        static void Write(string prefix, object message)
+        {
+            lock (HeadlessPlayer.Log) HeadlessPlayer.Log.WriteLine(prefix + (message ?? "Null"));
+        }
+    }
+
+    /// <summary>Kept in PlayerPrefs.json in the persistent data folder, written through on each change.</summary>
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, object> values;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (values == null)
+                    values = File.Exists(FilePath)
+                        ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath))
+                        : new Dictionary<string, object>();
+                return values;
+            }
+        }
+
+        internal static void Reload() { values = null; }
+
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static int GetInt(string key, int defaultValue = 0) { object v; return Values.TryGetValue(key, out v) && (v is long || v is int) ? Convert.ToInt32(v) : defaultValue; }
+        public static float GetFloat(string key, float defaultValue = 0f) { object v; return Values.TryGetValue(key, out v) && v is double ? Convert.ToSingle(v) : defaultValue; }
+        public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
+        public static void SetInt(string key, int value) { Set(key, value); }
+        public static void SetFloat(string key, float value) { Set(key, (double)value); }
+        public static void SetString(string key, string value) { Set(key, value); }
+
+        public static void DeleteKey(string key)
+        {
+            Values.Remove(key);
+            Save();
+        }
+
+        public static void DeleteAll()
+        {
+            Values.Clear();
+            Save();
+        }
+
+        static void Set(string key, object value)
+        {
+            Values[key] = value;
+            Save();
+        }
+
+        public static void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));
+        }
+    }
+
+    public static class Resources
+    {
+        /// <summary>What the host registered under that path, or null.</summary>
+        public static Object Load(string path) { return HeadlessPlayer.LoadResource(path); }
+
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
+
+        public static Object[] FindObjectsOfTypeAll(Type type) { return Object.FindObjectsOfType(type); }
+    }
+
+    public static class SystemInfo
+    {
+        /// <summary>Stable for this machine and user, as a device's id is.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+                return string.Concat(hash.Select(b => b.ToString("x2")));
+            }
+        }
+
+        public static string deviceModel { get { return "Headless Player"; } }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+}
