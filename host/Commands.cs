@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using pumpkin.events;
 using UnityEngine;
 
 namespace FarmCubesHost
@@ -40,6 +41,18 @@ namespace FarmCubesHost
                     HeadlessPlayer.RunFrame();
                     HeadlessPlayer.KeyUp(key);
                     HeadlessPlayer.RunFrame();
+                    break;
+                case "click":
+                case "press":
+                case "release":
+                    string path = line.Trim().Substring(words[0].Length).Trim();
+                    string type = words[0] == "click" ? MouseEvent.CLICK : words[0] == "press" ? MouseEvent.MOUSE_DOWN : MouseEvent.MOUSE_UP;
+                    string refused = SwfInput.Send(path, type);
+                    if (refused != null) Console.WriteLine(words[0] + " " + path + ": " + refused);
+                    HeadlessPlayer.RunFrame();
+                    break;
+                case "screen":
+                    Console.Write(SwfInput.Screen());
                     break;
                 case "pause":
                     HeadlessPlayer.Pause(true);

@@ -1,3 +1,4 @@
+using pumpkin.display;
 using UnityEngine;
 
 namespace FarmCubesHost
@@ -11,6 +12,8 @@ namespace FarmCubesHost
     {
         public static void BuildStartup()
         {
+            MovieClipPlayer.registerGlobalLinkage(typeof(SWFButton));
+            MovieClipPlayer.registerGlobalLinkage(typeof(SWFScrollArea));
             var camera = new GameObject("Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
             var uiCamera = new GameObject("UICamera") { tag = "UICamera" };
@@ -20,6 +23,12 @@ namespace FarmCubesHost
             var sceneManager = main.AddComponent<M3SceneManager>();
             sceneManager.MiniLoaderPerfab = MiniLoader();
             main.AddComponent<ExtraMiniLoaderHelper>().MiniLoaderPerfab = MiniLoader();
+            main.AddComponent<Main>().GoogleAnalytics = new GameObject("GoogleAnalytics").AddComponent<GoogleAnalyticsV3>();
+            main.AddComponent<FyberAdsManager>();
+            var sound = new GameObject("FarmSoundManager").AddComponent<FarmSoundManager>();
+            sound.BGMusic = new FarmSound { Name = "BGMusic", clips = new[] { new AudioClip() } };
+
+            GameSceneBuilder.Register();
         }
 
         static Transform MiniLoader()

@@ -272,7 +272,7 @@ public class BombAnything : PUB
 
 		backSpawnPosition.z = Z_FOR_BACK_SWAP_ROPE;
 
-		gameScene.SpawnFarmFx(gameScene.FrontFartingEffect, spawnPosition, Quaternion.identity);
+		gameScene.SpawnFarmFx(gameScene.FrontFartingEffect, spawnPosition, Quaternion.identity, false);
 	}
 
 	void startRemovingProcess(FarmGameScene gameScene, GameTile<Transform> pickedGameTile)
@@ -290,7 +290,7 @@ public class BombAnything : PUB
 			tileCube is Blocker == false &&
 		    blocker == null)
 		{
-			gameScene.CombineCube(tile, (AnimalCube)tileCube, false, false);
+			gameScene.CombineCube(tile, (AnimalCube)tileCube, false, false, 0.5f, true);
 			tileCube.IsHidden = true;
 		}
 		//remove combinable blocker when it is combinable

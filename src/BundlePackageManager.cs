@@ -196,11 +196,8 @@ public class BundlePackageManager {
             if (statusData.EndTime!=-1) {
                 DateTime date = new DateTime (statusData.EndTime, DateTimeKind.Utc);
 
-                BundleEventData bundleData = GetExistBundleFromType (statusData.BundleType);
-
-                // Measures hours since EndTime against the duration, so this flags an entry only
-                // one full duration after it ended.
-                if (currentTime.Subtract (date).TotalHours>=bundleData.DurationInHour) {
+                // Flags an entry once its EndTime has passed.
+                if (currentTime>=date) {
                     statusData.IsEventFinish = true;
                 }
 

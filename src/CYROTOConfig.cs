@@ -100,7 +100,9 @@ public class CYROTOConfig : ScriptableObject
                 if (_inst  == null)
                 {
                     _inst = ScriptableObject.CreateInstance<CYROTOConfig>();
+                    GenerateDefaults();
                 }
+                ResolveAnomalies();
 
                 // Limits the thread pool to one worker and one I/O thread for the whole process,
                 // not only for picture saves.

@@ -46,9 +46,9 @@ public class DailyQuestSystem
     {
         dailyQuests = localStorage.LoadUserData<QuestList>("dailyQuests", true);
 
-        // A new day means the current date is later and its day of month differs. For example, a
+        // A new day means the current date is later and its calendar date differs. For example, a
         // set made on the 14th at 23:50 counts as old on the 15th at 00:10.
-        bool isDateDifferent = farmTasksInfo.GetDate().Subtract(dailyQuests.DateCreated).Ticks > 0 && !(dailyQuests.DateCreated.Day == farmTasksInfo.GetDate().Day);
+        bool isDateDifferent = farmTasksInfo.GetDate().Subtract(dailyQuests.DateCreated).Ticks > 0 && !(dailyQuests.DateCreated.Date == farmTasksInfo.GetDate().Date);
         // Any list that does not hold exactly three quests is also replaced. This covers freshly
         // loaded defaults and a short draw.
         if (dailyQuests.Count != DAILY_QUEST_COUNT || isDateDifferent)

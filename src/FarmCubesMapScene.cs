@@ -272,7 +272,7 @@ public class FarmCubesMapScene : M3BaseScene
 					levelNodeClone.transform.parent = levelNodeObject.transform;
                     levelNodeClone.transform.localPosition += new Vector3(levelNodeItem.x * 0.01f, -levelNodeItem.y * 0.01f + YOFFSETCORRECTION, -0.1f);
 
-                    levelNodeMovieClip.removeChildAt(i);
+                    levelNodeMovieClip.removeChildAt(i--);
                     levelNodeItem = null;
                     
                     var levelNodeNew = levelNodeClone.GetComponent<LevelNodeNew>();

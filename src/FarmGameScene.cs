@@ -870,6 +870,7 @@ public class FarmGameScene : GameScene
         totalMovesAdded = 0;
         moveUsedBeforeMoveCompensation = 0;
         upgradedCubeInfo.Clear();
+        animalsBeingEatenByWolf.Clear();
         moveCountWhenWolfLastUpdated = gameStats.MoveUsed;
         FarmSoundManager.Instance.startMusic();
         if (StandAlone)

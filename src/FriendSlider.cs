@@ -40,6 +40,7 @@ public class FriendSlider
 	/// </summary>
 	public void DidBecomeActive()
 	{
+		friendSlider.visible = true;
 		if (CYROTO.IsLoggedInWithValidSession) {
 			friendSlider.gotoAndStop("isConnected");
 			scrollArea = friendSlider.getChildByName("scrollAreaFriends01") as SWFScrollArea;
@@ -130,8 +131,8 @@ public class FriendSlider
 		int numberOfRandomFriends = 0;
 		
 		// Worked example: 4 scored items give 15 - 4 = 11 invite slots; no scored items give 15;
-		// 15 or more scored items also give 15.
-		numberOfRandomFriends = friendScoreItems != null && friendScoreItems.Count != 0 && friendScoreItems.Count < 15 ? 15 - friendScoreItems.Count : 15;
+		// 15 or more scored items give none.
+		numberOfRandomFriends = friendScoreItems != null && friendScoreItems.Count != 0 ? System.Math.Max(0, 15 - friendScoreItems.Count) : 15;
 		
 		if (numberOfRandomFriends > 0) {
 			randomFriends = new List<FriendScoreItemData>();

@@ -98,8 +98,8 @@ public class GoalReminderPopup : SwfPopup
 			}
 		}
 		
-		// Every obstacle index goes to the one first slot; each call replaces the frame, so the
-		// last index decides what is shown.
+		// Every required obstacle goes to the one first slot; each call replaces the frame, so the
+		// last required obstacle decides what is shown.
 		if (levelData.breakObstaclesObjectives != null && levelData.breakObstaclesObjectives.Length != 0 && youKnow != 0) {
 
 			int whatObstacle = 0;
@@ -110,8 +110,8 @@ public class GoalReminderPopup : SwfPopup
 		
 			for (int i = 0; i < levelData.breakObstaclesObjectives.Length; i++) {		
 				whatObstacle = levelData.breakObstaclesObjectives[i];
-				// Each obstacle value is an index into BKLabels and must stay within 0 to 12.
-				binChild.gotoAndStop(binChild.getFrameLabel(BKLabels[whatObstacle]));
+				if (whatObstacle != 0)
+					binChild.gotoAndStop(binChild.getFrameLabel(BKLabels[i]));
 			}
 		
 			sumOfTarget++;

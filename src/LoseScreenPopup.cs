@@ -148,7 +148,7 @@ public class LoseScreenPopup : SwfPopup{
 		
 	// The blocker check runs after the loop above, so the loop reads Length before this null check
 	// can apply.
-	if (levelData.breakObstaclesObjectives != null && levelData.breakObstaclesObjectives.Length != 0 && blockerTotalNum !=0)
+	if (levelData.breakObstaclesObjectives != null && levelData.breakObstaclesObjectives.Length != 0 && blockerTotalNum !=0 && findFailureObjective("BreakObjective") > 0)
 	{
 		int breakObstaclesNumber = 0;
 
@@ -160,10 +160,11 @@ public class LoseScreenPopup : SwfPopup{
 		pumpkin.display.MovieClip slot = (movieClip.getChildByName("objectiveSlot" + objectiveSlotNumber)) as pumpkin.display.MovieClip;
 
 		// Each pass jumps the same slot to another frame, so the slot ends up showing the last
-		// blocker value. Each value must be below 13 to index blockerNames.
+		// required blocker.
 		for (int i = 0; i < levelData.breakObstaclesObjectives.Length; i++) {
 			breakObstaclesNumber = levelData.breakObstaclesObjectives [i];
-			slot.gotoAndStop(slot.getFrameLabel(blockerNames[breakObstaclesNumber]));
+			if (breakObstaclesNumber != 0)
+				slot.gotoAndStop(slot.getFrameLabel(blockerNames[i]));
 		}
 		
 		    objectiveSlotNumber++; //Increment slot number for next objectives
@@ -199,9 +200,7 @@ public class LoseScreenPopup : SwfPopup{
 				foundAnimalObjective++;
 		} 
 		
-		// Sets the slot number from the animal count alone rather than adding to it, so slots used
-		// before the animals are not counted here.
-		objectiveSlotNumber = foundAnimalObjective + 1; //Increment slot number for next objectives
+		objectiveSlotNumber += foundAnimalObjective; //Increment slot number for next objectives
 						
 	}
 	
@@ -216,7 +215,7 @@ public class LoseScreenPopup : SwfPopup{
 
 	// The frame label depends on this sum, e.g. one corn and two animal failures select
 	// "objectiveWithSlots3".
-	totalObjectiveNumber = findFailureObjective("Blocker") + findFailureObjective("Collect") + findFailureObjective ("Corn") + findFailureObjective ("Wheat") + checkFailureAnimalObjective() + findFailureObjective ("Egg");
+	totalObjectiveNumber = findFailureObjective("BreakObjective") + findFailureObjective("Collect") + findFailureObjective ("Corn") + findFailureObjective ("Wheat") + checkFailureAnimalObjective() + findFailureObjective ("Egg");
 	
 	// A failed score objective takes the score layout in place of the slot layouts.
 	if (hasScoreObjective) 

@@ -158,7 +158,7 @@ public class Main : MonoBehaviour
 
         // Wait until data is ready
 		var dataCenter = NorneRel.Services.GetService<NorneRel.Data.IDataCenter>();
-		while(dataCenter.HasInitialized) yield return null;
+		while(!dataCenter.HasInitialized) yield return null;
         Debug.Log("DataCenter Inited");
 
 		// Force inspection of any pending soft currency transactions.

@@ -284,7 +284,7 @@ public class MessageCenterPopup : SwfPopup
             //It's the same that if we selected all and accepted in the close all option
             CYROTO.RequestCenter.AcceptSendRequest(selectedMessages,status =>
             { 
-			UserItemHandler.GetInstance().Controller.AddHeart(1);
+			if(status) giveItemsToUser(selectedMessages);
             });
             // A Send row is removed at once, without waiting for the server reply.
             removeAtIndexAndRefreshMessages(index);

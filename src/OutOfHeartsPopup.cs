@@ -230,7 +230,7 @@ public class OutOfHeartsPopup : SwfPopup
         PopupType popupType = PopupType.GetPopupTypeByString( BundlePackageManager.GetExistBundleFromType( BundleEventData.BundleType.StarterPack ).PopupName );
         PopupManager.SpawnPopup( popupType, null, null );
         
-		FarmCubeAnalytics.getInstance().StarterPackEvents(FarmCubeAnalytics.StaterPackActionType.Instantiate, BundlePackageManager.GetTimeDifferentFromStartTime(BundleEventData.BundleType.StarterPack));
+		FarmCubeAnalytics.getInstance().StarterPackEvents(FarmCubeAnalytics.StaterPackActionType.Instantiate, BundlePackageManager.GetTimeDifferentFromStartTime(BundleEventData.BundleType.StarterPack), UserItemHandler.GetInstance().Controller.Hearts);
     }
     
     protected override void handleClick(string buttonName)

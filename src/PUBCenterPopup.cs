@@ -108,7 +108,7 @@ public class PUBCenterPopup : SwfPopup
 
                 button.Enable();
                 
-                // Added on every updateUI call, including each return to foreground.
+                button.removeEventListener(MouseEvent.CLICK, handleUpgradeButton);
                 button.addEventListener(MouseEvent.CLICK, handleUpgradeButton);
 
                 (GetMovieClip("pubSlot0"+(i+1)).getChildByName("pubDisplayX") as MovieClip).gotoAndStop(pub.GetFrameLabel());
@@ -125,6 +125,7 @@ public class PUBCenterPopup : SwfPopup
                 SWFButton buttonUnlockButton = GetButton("pubSlot0" + (i+1) + ".buttonUnlock01");
                 buttonUnlockButton.userData = i;
 
+                buttonUnlockButton.removeEventListener(MouseEvent.CLICK, handleUnlockButton);
                 buttonUnlockButton.addEventListener(MouseEvent.CLICK, handleUnlockButton);
 
                 (GetMovieClip("pubSlot0"+(i+1)).getChildByName("pubDisplayX") as MovieClip).gotoAndStop(pub.GetFrameLabel());

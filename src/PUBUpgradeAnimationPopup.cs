@@ -18,7 +18,6 @@ public class PUBUpgradeAnimationPopup : SwfPopup
         pub = (PUB)param;
         setupMovieClip();
         selectUpgradeMovieClipToDisplay(pub);
-        // Both clips get the same pub's current frame label.
         selectUpgradeMovieClipToDisplay(pub, false);
         // The popup closes at the end of InitPopup, once both clips are set.
         closeSelf();
@@ -34,7 +33,7 @@ public class PUBUpgradeAnimationPopup : SwfPopup
     {
         if( beforeUpgrading )
         {
-            beforeUpgradingMovieClip.gotoAndStop(pub.GetFrameLabel());
+            beforeUpgradingMovieClip.gotoAndStop(pub.GetFrameLabel(pub.Level - 1));
         }
         else
         {

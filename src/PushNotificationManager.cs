@@ -1,5 +1,6 @@
 using UnityEngine;
 using JsonFx.Json;
+using NorneRel;
 
 /// <summary>
 /// This will register and relay the RegistrationID for remote push notification services.

@@ -36,18 +36,16 @@ public class UserIndicator : MonoBehaviour
         if (type == IndicatorType.User)
         {
             userSocialId = socialId;
-            // The callback may run before indicatorName is set below, and would then treat a user
-            // marker as a friend.
+            indicatorName = "User";
             CYROTO.SocialHelper.GetProfilePictureBySocialId(userSocialId, loadTextureCallback);
             disableDefaultPicture(IndicatorType.User);
-            indicatorName = "User";
         }
         else
         {
             friendId = socialId;
+            indicatorName = "Friend";
             CYROTO.SocialHelper.GetProfilePictureBySocialId(friendId, loadTextureCallback);
             disableDefaultPicture(IndicatorType.Friend);
-            indicatorName = "Friend";
         }
 	}
 

@@ -23,8 +23,8 @@ namespace NorneRel
         {
             base.HandleSequence(info);
             List<Action<string, string>> onRequestCallbackList = (List<Action<string, string>>)info.Args[0];
-            RequestNotification requestStartedCallback = onRequestCallbackList[0].Invoke;
-            RequestNotification requestStopCallback = onRequestCallbackList[1].Invoke;
+            RequestNotification requestStartedCallback = (url, method) => onRequestCallbackList[0](url, method.ToString());
+            RequestNotification requestStopCallback = (url, method) => onRequestCallbackList[1](url, method.ToString());
 
             List<Action> onLoginCallbackList = (List<Action>)info.Args[1];
             Action onLoginComplete = onLoginCallbackList[0];

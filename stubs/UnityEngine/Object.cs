@@ -122,6 +122,7 @@ namespace UnityEngine
                 if (GetComponent(required.m_Type0) == null) AddComponent(required.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
+            ObjectCloner.FillSerializedDefaults(c, 0);
             components.Add(c);
             if (c is MonoBehaviour mb) HeadlessPlayer.Register(mb);
             HeadlessPlayer.RefreshActivation(this);
@@ -275,6 +276,27 @@ namespace UnityEngine
                 if (!IsSerialized(f)) continue;
                 object value;
                 if (TryCopyValue(f.GetValue(from), f.FieldType, map, out value)) f.SetValue(to, value);
+            }
+        }
+
+        /// <summary>As Unity's serializer leaves a new script: serialized strings, arrays, lists and
+        /// [Serializable] objects that are still null are made empty.</summary>
+        internal static void FillSerializedDefaults(object target, int depth)
+        {
+            if (depth > 7 || target.GetType().Namespace == "UnityEngine") return;
+            foreach (var f in AllFields(target.GetType()).Where(IsSerialized))
+            {
+                if (f.GetValue(target) != null) continue;
+                Type t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+                else if (!typeof(Object).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    object value = Activator.CreateInstance(t);
+                    FillSerializedDefaults(value, depth + 1);
+                    f.SetValue(target, value);
+                }
             }
         }
 

@@ -203,8 +203,40 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>What the host registered under that path, or null.</summary>
-        public static Object Load(string path) { return HeadlessPlayer.LoadResource(path); }
+        /// <summary>What the host registered under that path; else an asset saved as
+        /// Assets/Resources/path.json, whose "__type" names its ScriptableObject class and whose
+        /// other members are its fields; else null.</summary>
+        public static Object Load(string path)
+        {
+            Object registered = HeadlessPlayer.LoadResource(path);
+            string file = Path.Combine(Application.dataPath, "Resources", path + ".json");
+            if (registered != null || !File.Exists(file)) return registered;
+            var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
+            Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)json["__type"])).First(t => t != null);
+            json.Remove("__type");
+            ScriptableObject asset = ScriptableObject.CreateInstance(type);
+            JsonConvert.PopulateObject(json.ToString(), asset, new JsonSerializerSettings { ContractResolver = new FieldsResolver() });
+            asset.name = Path.GetFileName(path);
+            return asset;
+        }
+
+        /// <summary>An asset file holds the fields Unity serializes: public ones and [SerializeField] ones.</summary>
+        class FieldsResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
+        {
+            protected override List<Newtonsoft.Json.Serialization.JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
+            {
+                var fields = new List<Newtonsoft.Json.Serialization.JsonProperty>();
+                for (Type t = type; t != null && t != typeof(ScriptableObject); t = t.BaseType)
+                    foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                        if (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
+                        {
+                            var property = CreateProperty(f, memberSerialization);
+                            property.Readable = property.Writable = true;
+                            fields.Add(property);
+                        }
+                return fields;
+            }
+        }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 

@@ -1,5 +1,7 @@
 // Stand-in for Unity's rendering, audio and immediate-mode GUI types. Nothing is drawn or played:
 // these keep the state the scripts set and read back (texts, colours, materials, volumes).
+using System.Linq;
+
 namespace UnityEngine
 {
     public enum FilterMode { Point, Bilinear, Trilinear }
@@ -35,6 +37,54 @@ namespace UnityEngine
 
         public TextureFormat format { get { return TextureFormat.RGBA32; } }
         public int mipmapCount { get { return 1; } }
+
+        /// <summary>A PNG of the texture's size; its pixels are blank, as nothing is drawn here.</summary>
+        public byte[] EncodeToPNG()
+        {
+            var png = new System.IO.MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+            var header = new System.IO.MemoryStream();
+            header.Write(BigEndian(width), 0, 4);
+            header.Write(BigEndian(height), 0, 4);
+            header.Write(new byte[] { 8, 6, 0, 0, 0 }, 0, 5);
+            Chunk(png, "IHDR", header.ToArray());
+            var pixels = new System.IO.MemoryStream();
+            using (var zlib = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Fastest, true))
+                for (int row = 0; row < height; row++) zlib.Write(new byte[1 + 4 * width], 0, 1 + 4 * width);
+            Chunk(png, "IDAT", pixels.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        /// <summary>Takes the size of a PNG; false for data that is not one.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
+            width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+            height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+            return true;
+        }
+
+        static byte[] BigEndian(int value) { return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }; }
+
+        static void Chunk(System.IO.Stream png, string type, byte[] data)
+        {
+            byte[] typeAndData = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            png.Write(BigEndian(data.Length), 0, 4);
+            png.Write(typeAndData, 0, typeAndData.Length);
+            png.Write(BigEndian((int)Crc32(typeAndData)), 0, 4);
+        }
+
+        static uint Crc32(byte[] bytes)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in bytes)
+            {
+                crc ^= b;
+                for (int bit = 0; bit < 8; bit++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+            }
+            return ~crc;
+        }
     }
 
     public class Material : Object

@@ -15,7 +15,7 @@ namespace NorneRel.Data
 				DateTimeSerializer = DateTimeWriter
 			};
 			
-			public static readonly JsonReaderSettings readerSettings = new JsonReaderSettings();
+			public static readonly JsonReaderSettings readerSettings = new JsonReaderSettings() { TypeHintName = "__type" };
 			
 			static void DateTimeWriter(JsonWriter writer, DateTime data) {
 				// Uses the current culture's format, which the reader must parse the same way.

@@ -22,7 +22,7 @@ namespace NorneRel.Purchase
                 batchData[0].verificationBody = batchData[0].verificationBody.Replace("-1", backendHandler.GetUserItemID());
                 backendHandler.MakeBackendRequest(string.Format(batchData[0].url, batchData[0].args), (result) =>
                 {
-                    if (result.Success || result.StatusCode == 400)
+                    if (result.Success || result.StatusCode == System.Net.HttpStatusCode.BadRequest)
                     {
                         if (VerificationComplete != null)
                         {

@@ -11,6 +11,7 @@ namespace NorneRel.Social.Facebook
     {
       SocialInvitationID = invitationId;
       SocialName = name;
+      ProfilePictureUrl = picUrl;
       // ProfilePic stays null until the URL download finishes, or for good on error.
       socialNetwork.GetPictureFromUrl(picUrl, (textureData) => ProfilePic = textureData);
     }
@@ -20,5 +21,7 @@ namespace NorneRel.Social.Facebook
     public Texture2D ProfilePic { get; private set; }
 
     public string SocialInvitationID { get; private set; }
+
+    public string ProfilePictureUrl { get; private set; }
   }
 }

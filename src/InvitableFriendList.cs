@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The people the player can invite.
+/// </summary>
+public class InvitableFriendList : List<InvitableFriendData>
+{
+}

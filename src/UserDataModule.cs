@@ -1,0 +1,37 @@
+using NorneRel.Data;
+
+/// <summary>
+/// Data center module for one of the game's player data classes (progress, items, beans, bean
+/// rewards). It is kept locally and on the server, under the name of the data class.
+/// </summary>
+public class UserDataModule<T> : DataModuleAbstract<T> where T : IUserData, new()
+{
+	/// <summary>
+	/// Loads at once (the base constructor does); Data is the default data when nothing is stored.
+	/// </summary>
+	public UserDataModule(IDataCenter dataCenter) : base(dataCenter, new UserDataModel<T>(), null, SyncMode.BOTH)
+	{
+		if (this.Data == null)
+		{
+			this.GenerateDefaultData();
+		}
+	}
+
+	public override string GetID()
+	{
+		return typeof(T).Name;
+	}
+
+	/// <summary>
+	/// Loads again; Data is the default data when nothing is stored.
+	/// </summary>
+	public void Reload()
+	{
+		this.Load();
+
+		if (this.Data == null)
+		{
+			this.GenerateDefaultData();
+		}
+	}
+}
