@@ -15,13 +15,17 @@ namespace FarmCubes.Tests
         [InlineData(true, "secret")]
         public void A_user_file_saved_is_loaded_back(bool threaded, string cipherKey)
         {
-            string root = Engine.Fresh();
+            Engine.Fresh();
             FileManager.SaveUserFile("Shared/progress", Data, threaded, cipherKey);
-            string path = Path.Combine(root, "Documents", "LorriRix", "Shared", "progress");
-            for (int frame = 0; frame < 600 && !File.Exists(path); frame++) HeadlessPlayer.RunFrame();
-            HeadlessPlayer.RunFrames(30);
-
             string stored = FileManager.LoadUserFile("Shared/progress");
+            // A threaded save is written by the thread pool; its text ends with a line break once whole.
+            for (int frame = 0; threaded && frame < 300 && !stored.EndsWith(System.Environment.NewLine); frame++)
+            {
+                HeadlessPlayer.RunFrame();
+                System.Threading.Thread.Sleep(5);
+                stored = FileManager.LoadUserFile("Shared/progress");
+            }
+
             if (cipherKey.Length == 0)
             {
                 Assert.Equal(threaded ? Data + System.Environment.NewLine : Data, stored);
