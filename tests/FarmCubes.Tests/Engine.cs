@@ -5,7 +5,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace FarmCubes.Tests
+namespace FarmCubesTests
 {
     /// <summary>
     /// Starts the engine afresh for a test: no objects, time 0, and a project folder of its own in
@@ -15,7 +15,30 @@ namespace FarmCubes.Tests
     {
         public static StringWriter Log { get; private set; }
 
-        public static string Fresh()
+        /// <summary>A new player's first start, as the host does it: the start-up scene runs until the first scene is up.</summary>
+        public static string StartNewGame()
+        {
+            string root = Fresh();
+            StartGame();
+            return root;
+        }
+
+        public static void StartGame()
+        {
+            FarmCubesHost.Scenes.BuildStartup();
+            HeadlessPlayer.RunSeconds(3);
+        }
+
+        /// <summary>Quits as the player does and starts the game again on the same files.</summary>
+        public static void Restart()
+        {
+            HeadlessPlayer.Quit();
+            Log = new StringWriter();
+            HeadlessPlayer.Log = Log;
+            StartGame();
+        }
+
+        public static string Fresh(bool withAppFiles = true)
         {
             HeadlessPlayer.Reset();
             HeadlessPlayer.Release = false;
@@ -23,7 +46,7 @@ namespace FarmCubes.Tests
             string assets = Path.Combine(root, "Project", "Assets");
             Directory.CreateDirectory(assets);
             string repositoryAssets = RepositoryAssets();
-            foreach (string folder in new[] { "StreamingAssets", "Resources" })
+            foreach (string folder in withAppFiles ? new[] { "StreamingAssets", "Resources" } : new[] { "Resources" })
                 if (Directory.Exists(Path.Combine(repositoryAssets, folder)))
                     Directory.CreateSymbolicLink(Path.Combine(assets, folder), Path.Combine(repositoryAssets, folder));
             HeadlessPlayer.DataPath = assets;
@@ -32,7 +55,7 @@ namespace FarmCubes.Tests
             return root;
         }
 
-        static string RepositoryAssets()
+        public static string RepositoryAssets()
         {
             for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
                 if (File.Exists(Path.Combine(dir.FullName, "FarmCubes.slnx"))) return Path.Combine(dir.FullName, "Assets");

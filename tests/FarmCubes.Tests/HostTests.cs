@@ -4,7 +4,7 @@ using FarmCubesHost;
 using UnityEngine;
 using Xunit;
 
-namespace FarmCubes.Tests
+namespace FarmCubesTests
 {
     public class HostTests
     {

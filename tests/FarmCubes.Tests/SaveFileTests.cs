@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-namespace FarmCubes.Tests
+namespace FarmCubesTests
 {
     public class SaveFileTests
     {

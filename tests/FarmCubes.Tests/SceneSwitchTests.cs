@@ -2,7 +2,7 @@ using FarmCubesHost;
 using UnityEngine;
 using Xunit;
 
-namespace FarmCubes.Tests
+namespace FarmCubesTests
 {
     public class SceneSwitchTests
     {
