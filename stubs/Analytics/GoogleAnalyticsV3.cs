@@ -1,5 +1,5 @@
 // Stand-in for the Google Analytics v3 plug-in for Unity: the GoogleAnalyticsV3 component and its
-// two hit calls. Nothing is sent; every hit is recorded in LoggedEvents / LoggedScreens.
+// event hits. Nothing is sent; every hit is recorded in LoggedEvents.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,15 +15,9 @@ public class GoogleAnalyticsV3 : MonoBehaviour
 
     public static readonly List<EventHit> LoggedEvents = new List<EventHit>();
 
-    public static readonly List<string> LoggedScreens = new List<string>();
-
     public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
     {
         LoggedEvents.Add(new EventHit { Category = eventCategory, Action = eventAction, Label = eventLabel, Value = value });
     }
 
-    public void LogScreen(string title)
-    {
-        LoggedScreens.Add(title);
-    }
 }

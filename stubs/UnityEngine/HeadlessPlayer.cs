@@ -17,7 +17,6 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
-        static readonly Dictionary<string, Func<Object>> resources = new Dictionary<string, Func<Object>>();
         static readonly List<KeyValuePair<float, Action>> timers = new List<KeyValuePair<float, Action>>();
         static readonly Dictionary<string, MethodInfo> messageCache = new Dictionary<string, MethodInfo>();
         static readonly Queue<Action> inputQueue = new Queue<Action>();
@@ -63,7 +62,6 @@ namespace UnityEngine
         }
 
         public static void RegisterScene(string name, Action build) { sceneBuilders[name] = build; }
-        public static void RegisterResource(string path, Func<Object> load) { resources[path] = load; }
 
         /// <summary>A prefab the host builds in code: an asset outside the scene, so it gets no
         /// messages and is not found; Instantiate brings copies of it to life.</summary>
@@ -105,7 +103,6 @@ namespace UnityEngine
             inputQueue.Clear();
             Coroutines.Clear();
             sceneBuilders.Clear();
-            resources.Clear();
             OpenedUrls.Clear();
             QuitRequested = false;
             Time.Restart();
@@ -276,12 +273,6 @@ namespace UnityEngine
             if (!sceneBuilders.TryGetValue(name, out build))
                 throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
             build();
-        }
-
-        internal static Object LoadResource(string path)
-        {
-            Func<Object> load;
-            return resources.TryGetValue(path, out load) ? load() : null;
         }
 
         internal static void SendMessage(MonoBehaviour mb, string methodName, object value)

@@ -170,17 +170,9 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static int GetInt(string key, int defaultValue = 0) { object v; return Values.TryGetValue(key, out v) && (v is long || v is int) ? Convert.ToInt32(v) : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { object v; return Values.TryGetValue(key, out v) && v is double ? Convert.ToSingle(v) : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, (double)value); }
         public static void SetString(string key, string value) { Set(key, value); }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
 
         public static void DeleteAll()
         {
@@ -203,14 +195,12 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>What the host registered under that path; else an asset saved as
-        /// Assets/Resources/path.json, whose "__type" names its ScriptableObject class and whose
-        /// other members are its fields; else null.</summary>
+        /// <summary>An asset saved as Assets/Resources/path.json, whose "__type" names its
+        /// ScriptableObject class and whose other members are its fields; else null.</summary>
         public static Object Load(string path)
         {
-            Object registered = HeadlessPlayer.LoadResource(path);
             string file = Path.Combine(Application.dataPath, "Resources", path + ".json");
-            if (registered != null || !File.Exists(file)) return registered;
+            if (!File.Exists(file)) return null;
             var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
             Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)json["__type"])).First(t => t != null);
             json.Remove("__type");
