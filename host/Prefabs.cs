@@ -8,13 +8,8 @@ namespace FarmCubesHost
     /// </summary>
     public static class Prefabs
     {
-        /// <summary>
-        /// A popup prefab as PopupManager finds it: named as the PopupType string, with an
-        /// InteractiveUIMovieClipBehaviour showing the symbol ("swf/File.swf:Symbol") and then the
-        /// popup's SwfPopup class (the clip is added first, so it exists when the popup wakes).
-        /// </summary>
         /// <summary>Every popup the game spawns, by its PopupType name, as a scene's PopupManager lists them.</summary>
-        public static GameObject[] Popups()
+        static GameObject[] Popups()
         {
             var popups = new[]
             {
@@ -45,27 +40,25 @@ namespace FarmCubesHost
         /// <summary>
         /// A scene's PopupManager: it shows the popups through the UI camera, with all the game's popups.
         /// </summary>
-        public static PopupManager PopupManager(Transform parent)
+        public static void PopupManager(Transform parent)
         {
             var manager = new GameObject("PopupManager").AddComponent<PopupManager>();
             manager.transform.parent = parent;
             manager.UICamera = GameObject.FindGameObjectWithTag("UICamera").GetComponent<Camera>();
             manager.popupPrefabs = Popups();
-            return manager;
         }
 
+        /// <summary>
+        /// A popup prefab as PopupManager finds it: named as the PopupType string, with an
+        /// InteractiveUIMovieClipBehaviour showing the symbol of that name in swf/NAME.swf and then
+        /// the popup's SwfPopup class (the clip is added first, so it exists when the popup wakes).
+        /// </summary>
         static GameObject Popup(string popupTypeName, Type popupClass)
-        {
-            return Popup(popupTypeName, popupClass, "swf/" + popupTypeName + ".swf:" + popupTypeName);
-        }
-
-        public static GameObject Popup(string popupTypeName, Type popupClass, string swfSymbol)
         {
             GameObject prefab = HeadlessPlayer.NewPrefab(popupTypeName);
             var clip = prefab.AddComponent<InteractiveUIMovieClipBehaviour>();
-            int colon = swfSymbol.LastIndexOf(':');
-            clip.swf = swfSymbol.Substring(0, colon);
-            clip.symbolName = swfSymbol.Substring(colon + 1);
+            clip.swf = "swf/" + popupTypeName + ".swf";
+            clip.symbolName = popupTypeName;
             prefab.AddComponent(popupClass);
             return prefab;
         }

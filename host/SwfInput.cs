@@ -23,7 +23,7 @@ namespace FarmCubesHost
     public static class SwfInput
     {
         /// <summary>The live clip behaviours, topmost first.</summary>
-        public static List<MovieClipBehaviour> Behaviours()
+        static List<MovieClipBehaviour> Behaviours()
         {
             return UnityEngine.Object.FindObjectsOfType(typeof(MovieClipBehaviour)).Cast<MovieClipBehaviour>()
                 .Select((b, order) => new { b, order })

@@ -12,29 +12,9 @@ public class AnalyticsBridge_Debug_Editor : IAnalyticsBridge
 		Debug.Log("Analytics: startSession");
 	}
 
-	public void setData(Dictionary<string, string> data)
-	{
-		Debug.Log("Analytics: setData" + format(data));
-	}
-
-	public void logEvent(string eventName, bool isTimed)
-	{
-		Debug.Log("Analytics: " + eventName + (isTimed ? " (timed)" : ""));
-	}
-
 	public void logEventWithParameters(string eventName, Dictionary<string, string> parameters, bool isTimed, bool isDynamic = false)
 	{
 		Debug.Log("Analytics: " + eventName + (isTimed ? " (timed)" : "") + format(parameters));
-	}
-
-	public void endTimedEvent(string eventName)
-	{
-		Debug.Log("Analytics: end " + eventName);
-	}
-
-	public void endTimedEvent(string eventName, Dictionary<string, string> parameters)
-	{
-		Debug.Log("Analytics: end " + eventName + format(parameters));
 	}
 
 	public void endSession()

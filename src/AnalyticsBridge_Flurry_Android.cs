@@ -18,24 +18,9 @@ public class AnalyticsBridge_Flurry_Android : IAnalyticsBridge
 		apiKey = data["APIKey"];
 	}
 
-	public void logEvent(string eventName, bool isTimed)
-	{
-		FlurryAndroid.logEvent(eventName, null, isTimed);
-	}
-
 	public void logEventWithParameters(string eventName, Dictionary<string, string> parameters, bool isTimed, bool isDynamic = false)
 	{
 		FlurryAndroid.logEvent(eventName, parameters, isTimed);
-	}
-
-	public void endTimedEvent(string eventName)
-	{
-		FlurryAndroid.endTimedEvent(eventName);
-	}
-
-	public void endTimedEvent(string eventName, Dictionary<string, string> parameters)
-	{
-		FlurryAndroid.endTimedEvent(eventName, parameters);
 	}
 
 	public void endSession()

@@ -21,28 +21,9 @@ public class AnalyticsBridge_Google : IAnalyticsBridge
 	{
 	}
 
-	public void setData(Dictionary<string, string> data)
-	{
-	}
-
-	public void logEvent(string eventName, bool isTimed)
-	{
-		googleAnalytics.LogEvent(EVENT_CATEGORY, eventName, string.Empty, 0);
-	}
-
 	public void logEventWithParameters(string eventName, Dictionary<string, string> parameters, bool isTimed, bool isDynamic = false)
 	{
 		googleAnalytics.LogEvent(EVENT_CATEGORY, eventName, label(parameters), 0);
-	}
-
-	public void endTimedEvent(string eventName)
-	{
-		googleAnalytics.LogEvent(EVENT_CATEGORY, eventName + "_End", string.Empty, 0);
-	}
-
-	public void endTimedEvent(string eventName, Dictionary<string, string> parameters)
-	{
-		googleAnalytics.LogEvent(EVENT_CATEGORY, eventName + "_End", label(parameters), 0);
 	}
 
 	public void endSession()

@@ -21,7 +21,7 @@ public class BriefingScreenPopup : SwfPopup
     /// The goal slots of a level in panel order (blockers in one slot, grass, corn, wheat, then
     /// each animal and each egg goal), as the slots' frame labels.
     /// </summary>
-    public static List<string> ObjectiveLabels(FCLevelData levelData)
+    private static List<string> ObjectiveLabels(FCLevelData levelData)
     {
         List<string> labels = new List<string>();
         if (levelData.breakObstaclesObjectives != null)

@@ -77,7 +77,7 @@ public class BuyGoldPopup : SwfPopup
         {
             buy(PRODUCT_IDS[int.Parse(buttonName.Substring("buttonGoldPack0".Length)) - 1]);
         }
-        else if (buttonName == "buttonBackAll01" || buttonName == "buttonClose")
+        else if (buttonName == "buttonBackAll01")
         {
             close();
         }

@@ -49,17 +49,10 @@ public static class CYROTO
             Services.StartSequence("DataCenterInit", dataReady =>
             {
                 dataAccountId = Services.GetService<IAccountManager>().AccountId;
-                if (onComplete != null)
-                {
-                    onComplete(accountReady && dataReady);
-                }
+                onComplete(accountReady && dataReady);
             });
         },
-        new List<Action<string, string>>
-        {
-            (url, method) => Debug.Log("CYROTO | request started: " + method + " " + url),
-            (url, method) => Debug.Log("CYROTO | request answered: " + method + " " + url)
-        },
+        new List<Action<string, string>> { (url, method) => { }, (url, method) => { } },
         new List<Action> { HandleLoginComplete, HandleLoginFailed, HandleLogoutComplete },
         new string[0]);
     }
@@ -69,11 +62,7 @@ public static class CYROTO
     /// </summary>
     public static bool IsLoggedIn
     {
-        get
-        {
-            IAccountManager accountManager = Services.GetService<IAccountManager>();
-            return accountManager != null && accountManager.LogStatus == LoginType.OnlineSocial;
-        }
+        get { return Services.GetService<IAccountManager>().LogStatus == LoginType.OnlineSocial; }
     }
 
     public static bool IsLoggedInWithValidSession
@@ -145,10 +134,7 @@ public static class CYROTO
         dataAccountId = Services.GetService<IAccountManager>().AccountId;
         Services.StartSequence("DataCenterInit", success =>
         {
-            if (FarmCubes.getInstance().SoftCurrencyController != null)
-            {
-                FarmCubes.getInstance().ReloadModules();
-            }
+            FarmCubes.getInstance().ReloadModules();
             if (onReloaded != null)
             {
                 onReloaded();

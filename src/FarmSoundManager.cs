@@ -9,13 +9,13 @@ public class FarmSoundManager : MonoBehaviour
 {
     private const string BG_MUTED_KEY = "IsBGMuted";
     private const string SFX_MUTED_KEY = "IsSFXMuted";
-
-    public FarmSound[] Sounds;
-    public FarmSound BGMusic;
     /// <summary>
     /// Music volume while damped, e.g. during a farm frenzy.
     /// </summary>
-    public float DampedMusicVolume = 0.3f;
+    private const float DAMPED_MUSIC_VOLUME = 0.3f;
+
+    public FarmSound[] Sounds;
+    public FarmSound BGMusic;
 
     private static FarmSoundManager instance;
 
@@ -99,9 +99,9 @@ public class FarmSoundManager : MonoBehaviour
         if (musicDamped && music != null)
         {
             AudioSource source = music.GetComponent<AudioSource>();
-            if (source != null && source.volume > DampedMusicVolume)
+            if (source != null && source.volume > DAMPED_MUSIC_VOLUME)
             {
-                source.volume = DampedMusicVolume;
+                source.volume = DAMPED_MUSIC_VOLUME;
             }
         }
     }

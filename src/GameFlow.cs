@@ -55,24 +55,14 @@ public class GameFlow
         SetUpdateDelegate(updateDelegate, Convert.ToInt32(id));
     }
 
-    public void SetTransitionDelegate(State.TransitionDelegate transitionDelegate, int id)
-    {
-        states[id].Transition = transitionDelegate;
-    }
-
     public void SetTransitionDelegate(State.TransitionDelegate transitionDelegate, Enum id)
     {
-        SetTransitionDelegate(transitionDelegate, Convert.ToInt32(id));
-    }
-
-    public void SetExitTransitionDelegate(State.TransitionDelegate transitionDelegate, int id)
-    {
-        states[id].ExitTransition = transitionDelegate;
+        GetState(id).Transition = transitionDelegate;
     }
 
     public void SetExitTransitionDelegate(State.TransitionDelegate transitionDelegate, Enum id)
     {
-        SetExitTransitionDelegate(transitionDelegate, Convert.ToInt32(id));
+        GetState(id).ExitTransition = transitionDelegate;
     }
 
     /// <summary>

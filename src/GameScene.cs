@@ -227,33 +227,18 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
 
     protected virtual void OnGUI()
     {
-        if (gameStats == null || levelData == null)
-        {
-            return;
-        }
-
         GUI.Label(new Rect(20f, 20f, 200f, 50f), new GUIContent("Score: " + gameStats.Score + "\nMoves: " + gameStats.MoveUsed + "/" + levelData.movesAvailable), statsTextStyle);
     }
 
     /// <summary>
-    /// Pools every cube and obstacle prefab.
+    /// Pools the prefabs the board spawns.
     /// </summary>
-    protected virtual void initializeObjectPool()
-    {
-        foreach (Transform prefab in cubePrefabs.Concat(obstaclePrefabs))
-        {
-            objectPool.CreatePool(prefab, false);
-        }
-    }
+    protected abstract void initializeObjectPool();
 
     /// <summary>
-    /// Centres the camera on the board.
+    /// Sets the camera up for the level, at the end of Start.
     /// </summary>
-    protected virtual void setupCamera()
-    {
-        Vector3 position = MainCamera.transform.position;
-        MainCamera.transform.position = new Vector3((BoardWidth - 1) / 2f, -(BoardHeight - 1) / 2f, position.z);
-    }
+    protected abstract void setupCamera();
 
     /// <summary>
     /// Starts again from a new board of the same level; the level file is not read again.
@@ -338,10 +323,10 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         loadLevelData();
     }
 
-    protected virtual void loadLevelData()
-    {
-        levelData = GameBoardData.LoadFromJsonFile<GameScene.BoardFile>(LevelName).levelData;
-    }
+    /// <summary>
+    /// Reads the board file named LevelName into levelData.
+    /// </summary>
+    protected abstract void loadLevelData();
 
     /// <summary>
     /// Reads the layout rows of the board file; the tile rows give the board's size.
@@ -376,10 +361,7 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         return grid;
     }
 
-    public virtual void writeLevelData(JsonWriter writer, GameScene gameScene)
-    {
-        writer.Write(levelData);
-    }
+    public abstract void writeLevelData(JsonWriter writer, GameScene gameScene);
 
     /// <summary>
     /// Editor tool: copies what the board file says about a level into the level's data.
@@ -501,16 +483,7 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
     /// </summary>
     private int randomCubeIndex(int[,] types, int x, int y)
     {
-        List<int> allowed = new List<int>();
-        for (int i = 0; i < cubePrefabs.Length; i++)
-        {
-            int type = prefabType(cubePrefabs[i]);
-            if (spawnWeight(i) > 0 && !makesLine(types, x, y, type))
-            {
-                allowed.Add(i);
-            }
-        }
-
+        List<int> allowed = spawnableIndices().Where(i => !makesLine(types, x, y, prefabType(cubePrefabs[i]))).ToList();
         return allowed.Count > 0 ? weightedPick(allowed) : randomSpawnIndex();
     }
 
@@ -534,16 +507,13 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
 
     private int randomSpawnIndex()
     {
-        List<int> all = new List<int>();
-        for (int i = 0; i < cubePrefabs.Length; i++)
-        {
-            if (spawnWeight(i) > 0)
-            {
-                all.Add(i);
-            }
-        }
+        return weightedPick(spawnableIndices().ToList());
+    }
 
-        return weightedPick(all);
+    /// <summary>The cube prefabs new animals may be.</summary>
+    private IEnumerable<int> spawnableIndices()
+    {
+        return Enumerable.Range(0, cubePrefabs.Length).Where(i => spawnWeight(i) > 0);
     }
 
     private int weightedPick(List<int> indices)
@@ -811,10 +781,7 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
     /// <summary>
     /// Whether the player may swap toward tile (x, y).
     /// </summary>
-    protected virtual bool shouldSwipe(int x, int y)
-    {
-        return true;
-    }
+    protected abstract bool shouldSwipe(int x, int y);
 
     /// <summary>
     /// Exchanges the occupants of two tiles; both slide to their new tile.
@@ -837,20 +804,11 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
 
     protected abstract void OnCubeDeselected(Cube cube);
 
-    protected virtual void CubeSwapComplete(Cube cube, bool isHorizontal)
-    {
-        cube.PlayAnimation(isHorizontal ? Cube.STATE.SNAPBACK_H : Cube.STATE.SNAPBACK_V);
-    }
+    protected abstract void CubeSwapComplete(Cube cube, bool isHorizontal);
 
-    protected virtual void CubeFallComplete(Cube cube, bool isHorizontal)
-    {
-        cube.PlayAnimation(Cube.STATE.DROP);
-    }
+    protected abstract void CubeFallComplete(Cube cube, bool isHorizontal);
 
-    protected virtual void CubeSpawnComplete(Cube cube, bool isHorizontal)
-    {
-        cube.PlayAnimation(Cube.STATE.DROP);
-    }
+    protected abstract void CubeSpawnComplete(Cube cube, bool isHorizontal);
 
     /// <summary>
     /// True while the player may pick and swap: the board is waiting for input and nothing moves.
@@ -879,29 +837,9 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
     }
 
     /// <summary>
-    /// Combines every matched animal (a covered one frees itself instead) and scores it.
+    /// Combines what combinationManager found, then clears it and the swapped pair.
     /// </summary>
-    protected virtual void updateCubeCombinations()
-    {
-        foreach (Combination<Transform> combination in combinationManager.Combinations)
-        {
-            foreach (GameTile<Transform> gameTile in combination.AllTiles())
-            {
-                Cube cube = GetCubeFromGameTile(gameTile);
-                if (tryBreakCombinableCage(gameTile) || cube == null || cube.IsCombining)
-                {
-                    continue;
-                }
-
-                cube.Combine(0f);
-                gameStats.TrackScore(cube.Score);
-            }
-        }
-
-        combinationManager.Clear();
-        lastSwappedCubes[0] = null;
-        lastSwappedCubes[1] = null;
-    }
+    protected abstract void updateCubeCombinations();
 
     /// <summary>
     /// Waits for the combines and moves to end, then refills the holes, resolves new lines, or
@@ -1079,10 +1017,7 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
     /// <summary>
     /// The board-coordinate y at which new cubes for column x appear before falling in.
     /// </summary>
-    protected virtual float getDropHeightForRow(int x)
-    {
-        return -1f;
-    }
+    protected abstract float getDropHeightForRow(int x);
 
     /// <summary>
     /// Removes the cubes whose combine or break has ended, with the effect at each if given.
@@ -1223,25 +1158,31 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         return count > 0;
     }
 
-    protected virtual void playHintForTile(GameTile<Transform> gameTile)
-    {
-        GetCubeFromGameTile(gameTile).Hint();
-    }
+    protected abstract void playHintForTile(GameTile<Transform> gameTile);
 
     /// <summary>
     /// Every swap of two neighbouring animals that makes a line, one move per line it makes.
     /// </summary>
     public int FindAllPossibleMoves(IGameBoard.OnNewMoveFoundDelegate NewFound)
     {
+        bool[,] movable;
+        return findMoves(boardKeys(out movable), movable, NewFound);
+    }
+
+    /// <summary>
+    /// Every tile's match key, and whether its animal may be moved.
+    /// </summary>
+    private int[,] boardKeys(out bool[,] movable)
+    {
         int[,] keys = new int[BoardWidth, BoardHeight];
-        bool[,] movable = new bool[BoardWidth, BoardHeight];
+        movable = new bool[BoardWidth, BoardHeight];
         foreach (GameTile<Transform> gameTile in gameBoard.AllTilesByRow())
         {
             keys[gameTile.X, gameTile.Y] = getMatchKey(gameTile);
             movable[gameTile.X, gameTile.Y] = isSwappable(gameTile);
         }
 
-        return findMoves(keys, movable, NewFound);
+        return keys;
     }
 
     private int findMoves(int[,] keys, bool[,] movable, IGameBoard.OnNewMoveFoundDelegate newFound)
@@ -1312,10 +1253,7 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         return count;
     }
 
-    protected virtual bool shouldShuffleBoard()
-    {
-        return noMoreMoves;
-    }
+    protected abstract bool shouldShuffleBoard();
 
     /// <summary>
     /// Redeals the movable animals so that no line stands and a move exists.
@@ -1324,13 +1262,8 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
     {
         List<GameTile<Transform>> tiles = gameBoard.AllTilesByRow().Where(isSwappable).ToList();
         List<Transform> objects = tiles.Select(t => GetTileFromObject(t.UserData).GetObject(1)).ToList();
-        int[,] keys = new int[BoardWidth, BoardHeight];
-        bool[,] movable = new bool[BoardWidth, BoardHeight];
-        foreach (GameTile<Transform> gameTile in gameBoard.AllTilesByRow())
-        {
-            keys[gameTile.X, gameTile.Y] = getMatchKey(gameTile);
-            movable[gameTile.X, gameTile.Y] = isSwappable(gameTile);
-        }
+        bool[,] movable;
+        int[,] keys = boardKeys(out movable);
 
         List<Transform> order = objects;
         for (int attempt = 0; attempt < MAX_SHUFFLE_TRIES; attempt++)
@@ -1361,15 +1294,9 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         noMoreMoves = !hasValidMoves();
     }
 
-    protected virtual void moveCubeForShuffle(Cube cube, int targetX, int targetY)
-    {
-        ((TweenedCube)cube).Move(targetX, targetY, null, false);
-    }
+    protected abstract void moveCubeForShuffle(Cube cube, int targetX, int targetY);
 
-    protected virtual bool isCubesShuffling()
-    {
-        return false;
-    }
+    protected abstract bool isCubesShuffling();
 
     #endregion
 
@@ -1474,31 +1401,12 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
     /// An effect at a position given in board coordinates (y = +row); with a delay it is spawned
     /// later and null is returned.
     /// </summary>
-    protected virtual Transform spawnFx(int prefabIndex, Vector3 spawnPos, float delay = 0f)
-    {
-        return spawnFx(prefabIndex, spawnPos, Quaternion.identity, true, delay);
-    }
+    protected abstract Transform spawnFx(int prefabIndex, Vector3 spawnPos, float delay = 0f);
 
     /// <summary>
     /// An effect at a position; flipY turns a board-coordinate y into the drawn one.
     /// </summary>
-    protected virtual Transform spawnFx(int prefabIndex, Vector3 spawnPos, Quaternion rotation, bool flipY, float delay = 0f)
-    {
-        if (flipY)
-        {
-            spawnPos.y = -spawnPos.y;
-        }
-
-        if (delay > 0f)
-        {
-            delaySpawn(fxPrefabs[prefabIndex], spawnPos, rotation, delay);
-            return null;
-        }
-
-        Transform fx = (Transform)UnityEngine.Object.Instantiate(fxPrefabs[prefabIndex], spawnPos, rotation);
-        fx.parent = transform;
-        return fx;
-    }
+    protected abstract Transform spawnFx(int prefabIndex, Vector3 spawnPos, Quaternion rotation, bool flipY, float delay = 0f);
 
     protected void delaySpawn(Transform prefab, Vector3 position, Quaternion rotation, float delay)
     {
@@ -1519,11 +1427,7 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         }
     }
 
-    protected virtual void onExecuteDelayedSpawnEvent(int id, GameScene.SpawnDelayData data)
-    {
-        Transform fx = (Transform)UnityEngine.Object.Instantiate(data.prefab, data.position, data.rotation);
-        fx.parent = transform;
-    }
+    protected abstract void onExecuteDelayedSpawnEvent(int id, GameScene.SpawnDelayData data);
 
     #endregion
 
@@ -1534,10 +1438,7 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         return gameStats.MoveUsed >= levelData.movesAvailable;
     }
 
-    public virtual int MovesUsed()
-    {
-        return gameStats.MoveUsed;
-    }
+    public abstract int MovesUsed();
 
     public int CalculateScore()
     {
@@ -1599,26 +1500,20 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
 
     protected bool collectCubesObjectivesCleared()
     {
-        int[] objectives = levelData.collectCubesObjectives;
-        if (objectives == null)
-        {
-            return true;
-        }
-
-        for (int i = 0; i < objectives.Length; i++)
-        {
-            if ((i < cubePrefabs.Length ? gameStats.GetStat(i) : 0) < objectives[i])
-            {
-                return false;
-            }
-        }
-
-        return true;
+        return statsReached(levelData.collectCubesObjectives, cubePrefabs.Length, 0);
     }
 
     protected bool breakObstaclesObjectivesCleared()
     {
-        int[] objectives = levelData.breakObstaclesObjectives;
+        return statsReached(levelData.breakObstaclesObjectives, obstaclePrefabs.Length, cubePrefabs.Length);
+    }
+
+    /// <summary>
+    /// Whether each objective i (of the first count) is met by statistic firstStat + i; an
+    /// objective beyond them is met only if it asks for nothing.
+    /// </summary>
+    private bool statsReached(int[] objectives, int count, int firstStat)
+    {
         if (objectives == null)
         {
             return true;
@@ -1626,7 +1521,7 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
 
         for (int i = 0; i < objectives.Length; i++)
         {
-            if ((i < obstaclePrefabs.Length ? gameStats.GetStat(cubePrefabs.Length + i) : 0) < objectives[i])
+            if ((i < count ? gameStats.GetStat(firstStat + i) : 0) < objectives[i])
             {
                 return false;
             }
@@ -1658,27 +1553,26 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
             Objectives.Add(new GameScene.ObjectiveData { iCollected = gameStats.Score, iRequired = levelData.scoreObjective, sName = "Score" });
         }
 
-        int[] cubes = levelData.collectCubesObjectives ?? new int[0];
-        for (int i = 0; i < cubes.Length && i < cubePrefabs.Length; i++)
-        {
-            if (cubes[i] > 0)
-            {
-                Objectives.Add(new GameScene.ObjectiveData { iCollected = gameStats.GetStat(i), iRequired = cubes[i], sName = cubePrefabs[i].name + " collected" });
-            }
-        }
-
-        int[] obstacles = levelData.breakObstaclesObjectives ?? new int[0];
-        for (int i = 0; i < obstacles.Length && i < obstaclePrefabs.Length; i++)
-        {
-            if (obstacles[i] > 0)
-            {
-                Objectives.Add(new GameScene.ObjectiveData { iCollected = gameStats.GetStat(cubePrefabs.Length + i), iRequired = obstacles[i], sName = obstaclePrefabs[i].name + " broken" });
-            }
-        }
+        addPrefabObjectives(Objectives, levelData.collectCubesObjectives, cubePrefabs, 0, " collected");
+        addPrefabObjectives(Objectives, levelData.breakObstaclesObjectives, obstaclePrefabs, cubePrefabs.Length, " broken");
 
         if (levelData.collectObjectiveTile > 0)
         {
             Objectives.Add(new GameScene.ObjectiveData { iCollected = totalObjectiveTiles() - remainingObjectiveTiles(), iRequired = totalObjectiveTiles(), sName = "Grass collected" });
+        }
+    }
+
+    /// <summary>
+    /// An entry per prefab that has a non-zero objective, counted by statistic firstStat + its index.
+    /// </summary>
+    private void addPrefabObjectives(List<GameScene.ObjectiveData> objectives, int[] required, Transform[] prefabs, int firstStat, string suffix)
+    {
+        for (int i = 0; required != null && i < required.Length && i < prefabs.Length; i++)
+        {
+            if (required[i] > 0)
+            {
+                objectives.Add(new GameScene.ObjectiveData { iCollected = gameStats.GetStat(firstStat + i), iRequired = required[i], sName = prefabs[i].name + suffix });
+            }
         }
     }
 
@@ -1850,14 +1744,6 @@ public abstract class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         public int iRequired;
 
         public string sName;
-    }
-
-    /// <summary>
-    /// A board file as this class reads it; subclasses read more of it.
-    /// </summary>
-    private class BoardFile
-    {
-        public GameScene.BasicLevelData levelData;
     }
 
     #endregion

@@ -1,6 +1,5 @@
 using JsonFx.Json;
 using NorneRel;
-using UnityEngine;
 
 /// <summary>
 /// Reports what the player spent gold on to the game server (BackendURL.GoldSpent). Offline there
@@ -31,13 +30,7 @@ public class GoldSyncController
             return;
         }
 
-        backendHandler.MakeBackendRequest(BackendURL.GoldSpent, result =>
-        {
-            if (!result.Success)
-            {
-                Debug.LogWarning("GoldSyncController | gold spending '" + type + "' not reported: " + result.Body);
-            }
-        }, new GoldSpentBody { type = type, items = items }, IWWW2_HttpMethod.POST);
+        backendHandler.MakeBackendRequest(BackendURL.GoldSpent, null, new GoldSpentBody { type = type, items = items }, IWWW2_HttpMethod.POST);
     }
 
     private class GoldSpentBody : IJsonSerializable

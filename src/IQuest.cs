@@ -5,8 +5,6 @@ public interface IQuest
 {
 	bool IsClaimable { get; }
 	int Tier { get; }
-	FarmEventGoal[] Goals { get; }
-	float Progress { get; }
 	int Reward { get; }
 	string Id { get; }
 	string Name { get; }
@@ -14,9 +12,6 @@ public interface IQuest
 	bool HasBeenClaimed { get; }
 	int TargetEventsCount { get; }
 	int CompletedEventsCount { get; }
-	int QuestUnlockedAtLevel { get; }
-
-	void HandleEvent(FarmEvent farmEvent, int[] args);
 
 	void Claim();
 

@@ -15,7 +15,5 @@ public interface IVideoAdsManager
 {
 	bool IsRewardVideoAvailable { get; }
 
-	void CheckVideoReward(CheckVideoCompleteDelegate callback);
-
 	void PlayRewardVideo(string zone = null, RewardVideoCompleteDelegate completeDelegate = null);
 }

@@ -7,10 +7,6 @@ using UnityEngine;
 public class M3LevelButton : MonoBehaviour
 {
     public GameObject[] Stars;
-    /// <summary>
-    /// Shown while the level is locked (optional).
-    /// </summary>
-    public GameObject LockIcon;
 
     private BoxCollider collisionBox;
     private bool isEnabled;
@@ -34,10 +30,6 @@ public class M3LevelButton : MonoBehaviour
     {
         isEnabled = enable;
         isDown = false;
-        if (LockIcon != null)
-        {
-            LockIcon.SetActive(!enable);
-        }
     }
 
     /// <summary>

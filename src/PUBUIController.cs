@@ -15,8 +15,8 @@ public class PUBUIController : SwfScreen
     /// </summary>
     public event Action RestartPUBUI;
 
-    public float FirstAnimationSeconds = 1f;
-    public float AbilityAnimationSeconds = 1f;
+    private const float FIRST_ANIMATION_SECONDS = 1f;
+    private const float ABILITY_ANIMATION_SECONDS = 1f;
 
     private FarmGameScene scene;
     private GamePUB gamePUB;
@@ -105,9 +105,9 @@ public class PUBUIController : SwfScreen
         {
             animator.SetTrigger("Activate");
         }
-        yield return new WaitForSeconds(FirstAnimationSeconds);
+        yield return new WaitForSeconds(FIRST_ANIMATION_SECONDS);
         Messenger.Invoke("PUBFirstAnimComplete");
-        yield return new WaitForSeconds(AbilityAnimationSeconds);
+        yield return new WaitForSeconds(ABILITY_ANIMATION_SECONDS);
         Messenger.Invoke("PUBAbilityComplete");
     }
 }

@@ -22,12 +22,6 @@ public class RequestCenter
     /// </summary>
     public void GetMessage(Action<List<Request>> onComplete)
     {
-        if (!network.IsLogin)
-        {
-            onComplete(new List<Request>());
-            return;
-        }
-
         FB.API("v2.0/me/apprequests", Facebook.HttpMethod.GET, result =>
         {
             onComplete(string.IsNullOrEmpty(result.Error) ? ParseRequests(result.Text) : new List<Request>());
@@ -50,13 +44,13 @@ public class RequestCenter
         {
             network.AskItemCompleted -= completed;
             network.AskItemFailed -= failed;
-            Report(onComplete, true);
+            onComplete(true);
         };
         failed = itemId =>
         {
             network.AskItemCompleted -= completed;
             network.AskItemFailed -= failed;
-            Report(onComplete, false);
+            onComplete(false);
         };
         network.AskItemCompleted += completed;
         network.AskItemFailed += failed;
@@ -68,12 +62,6 @@ public class RequestCenter
     /// </summary>
     public void AcceptAskRequest(List<Request> requests, Action<bool> onComplete)
     {
-        if (requests.Count == 0)
-        {
-            Report(onComplete, true);
-            return;
-        }
-
         Request.ItemType itemType = requests[0].itemType;
         List<string> askers = new List<string>();
         foreach (Request request in requests)
@@ -96,7 +84,7 @@ public class RequestCenter
         {
             network.SendItemCompleted -= completed;
             network.SendItemFailed -= failed;
-            Report(onComplete, false);
+            onComplete(false);
         };
         network.SendItemCompleted += completed;
         network.SendItemFailed += failed;
@@ -115,12 +103,6 @@ public class RequestCenter
     {
         int left = requests.Count;
         bool allDeleted = true;
-        if (left == 0)
-        {
-            Report(onComplete, true);
-            return;
-        }
-
         foreach (Request request in requests)
         {
             FB.API(request.requestId, Facebook.HttpMethod.DELETE, result =>
@@ -128,7 +110,7 @@ public class RequestCenter
                 allDeleted &= string.IsNullOrEmpty(result.Error);
                 if (--left == 0)
                 {
-                    Report(onComplete, allDeleted);
+                    onComplete(allDeleted);
                 }
             });
         }
@@ -177,13 +159,5 @@ public class RequestCenter
     private static string GetItemId(Request.ItemType itemType)
     {
         return CYROTOConfig.inst.GetItemIdByKey(itemType.ToString());
-    }
-
-    private static void Report(Action<bool> onComplete, bool success)
-    {
-        if (onComplete != null)
-        {
-            onComplete(success);
-        }
     }
 }

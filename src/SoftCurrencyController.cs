@@ -37,7 +37,7 @@ public class SoftCurrencyController : ISoftCurrencyController
 
 	public void Reload()
 	{
-		softCurrency.Reload();
+		softCurrency.Load();
 		raiseChanged();
 	}
 

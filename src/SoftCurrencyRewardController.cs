@@ -33,7 +33,7 @@ public class SoftCurrencyRewardController
 
 	public void Reload()
 	{
-		rewards.Reload();
+		rewards.Load();
 	}
 
 	/// <summary>

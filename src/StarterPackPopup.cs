@@ -43,7 +43,6 @@ public class StarterPackPopup : SwfPopup
                 buy();
                 break;
             case "buttonClose":
-            case "buttonBackAll01":
                 close();
                 break;
         }

@@ -11,27 +11,10 @@ public class UserDataModule<T> : DataModuleAbstract<T> where T : IUserData, new(
 	/// </summary>
 	public UserDataModule(IDataCenter dataCenter) : base(dataCenter, new UserDataModel<T>(), null, SyncMode.BOTH)
 	{
-		if (this.Data == null)
-		{
-			this.GenerateDefaultData();
-		}
 	}
 
 	public override string GetID()
 	{
 		return typeof(T).Name;
-	}
-
-	/// <summary>
-	/// Loads again; Data is the default data when nothing is stored.
-	/// </summary>
-	public void Reload()
-	{
-		this.Load();
-
-		if (this.Data == null)
-		{
-			this.GenerateDefaultData();
-		}
 	}
 }

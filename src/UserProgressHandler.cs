@@ -34,10 +34,7 @@ public class UserProgressHandler
 		this.adventureData = adventureData;
 		Controller = new UserProgressController(Services.GetService<IDataCenter>(), levelDataPack);
 
-		if (M3SceneManager.HasInstance())
-		{
-			M3SceneManager.GetInstance().SetGetLastUnlockedWorldIdCallback(getLastUnlockedWorldId);
-		}
+		M3SceneManager.GetInstance().SetGetLastUnlockedWorldIdCallback(getLastUnlockedWorldId);
 	}
 
 	private int getLastUnlockedWorldId()

@@ -44,10 +44,10 @@ namespace NorneRel
             {
                 EndSequence(true);
             };
-            accountManager.Init(gameID, gameToken, gameVersion, UnityEngine.Application.isWebPlayer);
             accountManager.LoginComplete += onLoginComplete;
             accountManager.LoginFailed += onLoginFailed;
             accountManager.LogoutComplete += onLogoutComplete;
+            accountManager.Init(gameID, gameToken, gameVersion, UnityEngine.Application.isWebPlayer);
         }
     }
 }

@@ -60,7 +60,7 @@ namespace NorneRel
         {
             try
             {
-                FileManager.SaveUserFile(GetPath(fileName), data, CYROTOConfig.inst.ThreadedSaveUserFileOperation, string.Empty, null, CYROTOConfig.inst.OptimizedCryptographicServices);
+                FileManager.SaveUserFile(GetPath(fileName), data, CYROTOConfig.inst.ThreadedSaveUserFileOperation);
                 return true;
             }
             catch (Exception e)

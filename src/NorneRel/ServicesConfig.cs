@@ -40,13 +40,9 @@ namespace NorneRel
             }
         }
 
-        /// <summary>
-        /// The address of that server, or null when none is listed.
-        /// </summary>
         public string GetURL(ServicesConfigData.Server server)
         {
-            ServicesConfigData.Endpoint endpoint = Endpoints.Find(e => e.server == server);
-            return endpoint == null ? null : endpoint.address;
+            return Endpoints.Find(e => e.server == server).address;
         }
     }
 }

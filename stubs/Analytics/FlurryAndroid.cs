@@ -1,5 +1,5 @@
 // Stand-in for Prime31's Flurry Analytics plug-in for Android (FlurryAndroid). Nothing is sent:
-// the session's API key, every logged event and every timed event ended are recorded.
+// the session's API key and every logged event are recorded.
 using System.Collections.Generic;
 
 public static class FlurryAndroid
@@ -16,21 +16,14 @@ public static class FlurryAndroid
 
     public static readonly List<LoggedEvent> LoggedEvents = new List<LoggedEvent>();
 
-    public static readonly List<LoggedEvent> EndedTimedEvents = new List<LoggedEvent>();
-
     public static void onStartSession(string apiKey)
     {
         SessionApiKey = apiKey;
     }
 
-    public static void logEvent(string eventName, Dictionary<string, string> parameters, bool isTimed = false)
+    public static void logEvent(string eventName, Dictionary<string, string> parameters, bool isTimed)
     {
         LoggedEvents.Add(new LoggedEvent { Name = eventName, Parameters = parameters == null ? null : new Dictionary<string, string>(parameters), IsTimed = isTimed });
-    }
-
-    public static void endTimedEvent(string eventName, Dictionary<string, string> parameters = null)
-    {
-        EndedTimedEvents.Add(new LoggedEvent { Name = eventName, Parameters = parameters == null ? null : new Dictionary<string, string>(parameters), IsTimed = true });
     }
 
     public static void onEndSession()

@@ -10,8 +10,6 @@ namespace Facebook
 {
     public delegate void InitDelegate();
 
-    public delegate void HideUnityDelegate(bool isUnityShown);
-
     public delegate void FacebookDelegate(FBResult result);
 
     public enum HttpMethod { GET, DELETE }
@@ -42,7 +40,7 @@ public static class FB
 
     public static bool IsLoggedIn { get { return false; } }
 
-    public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
+    public static void Init(InitDelegate onInitComplete)
     {
         if (onInitComplete != null) onInitComplete();
     }

@@ -54,13 +54,7 @@ namespace JsonFx.Json
             return output.ToString();
         }
 
-        /// <summary>Writes a JSON string (or null); a DateTimeSerializer calls this in place of the date.</summary>
-        public void Write(string value)
-        {
-            json.WriteValue(value);
-            json.Flush();
-        }
-
+        /// <summary>Writes the value; a DateTimeSerializer calls this with the text to write in place of the date.</summary>
         public void Write(object value)
         {
             WriteValue(value, 0);

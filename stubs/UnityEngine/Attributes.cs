@@ -33,8 +33,5 @@ namespace UnityEngine
     }
 }
 
-namespace UnityEngine.SceneManagement
-{
-    /// <summary>Imported by the scene manager, which loads scenes through Application instead.</summary>
-    public static class SceneManager { }
-}
+// Imported by the scene manager, which loads scenes through Application instead.
+namespace UnityEngine.SceneManagement { }

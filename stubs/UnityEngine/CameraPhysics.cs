@@ -34,14 +34,10 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public float distance { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public class Collider : Component
     {
-        public bool enabled = true;
-
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -49,7 +45,7 @@ namespace UnityEngine
             hitInfo = new RaycastHit();
             float distance;
             if (!bounds.IntersectRay(ray, out distance) || distance > maxDistance) return false;
-            hitInfo = new RaycastHit { collider = this, distance = distance, point = ray.GetPoint(distance) };
+            hitInfo = new RaycastHit { collider = this, distance = distance };
             return true;
         }
     }
@@ -73,7 +69,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        /// <summary>The nearest enabled collider of an active object that the ray meets.</summary>
+        /// <summary>The nearest collider of an active object that the ray meets.</summary>
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
@@ -81,7 +77,7 @@ namespace UnityEngine
             foreach (Collider collider in Object.FindObjectsOfType(typeof(Collider)))
             {
                 RaycastHit hit;
-                if (collider.enabled && collider.Raycast(ray, out hit, maxDistance) && (!any || hit.distance < hitInfo.distance))
+                if (collider.Raycast(ray, out hit, maxDistance) && (!any || hit.distance < hitInfo.distance))
                 {
                     hitInfo = hit;
                     any = true;

@@ -31,9 +31,6 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit; the host ends its loop.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>Offline unless the host points the game at a server it can reach.</summary>
-        public static NetworkReachability InternetReachability = NetworkReachability.NotReachable;
-
         /// <summary>URLs handed to Application.OpenURL, which opens nothing here.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
 
@@ -65,12 +62,7 @@ namespace UnityEngine
 
         /// <summary>A prefab the host builds in code: an asset outside the scene, so it gets no
         /// messages and is not found; Instantiate brings copies of it to life.</summary>
-        public static GameObject NewPrefab(string name, Transform parent = null)
-        {
-            var go = new GameObject(name, parent == null);
-            if (parent != null) go.transform.AttachTo(parent);
-            return go;
-        }
+        public static GameObject NewPrefab(string name) { return new GameObject(name, true); }
 
         public static void MoveMouse(float x, float y) { inputQueue.Enqueue(() => Input.mousePosition = new Vector3(x, y, 0)); }
         public static void MouseDown(float x, float y) { MoveMouse(x, y); inputQueue.Enqueue(() => Input.Press(true)); }
@@ -78,11 +70,13 @@ namespace UnityEngine
         public static void KeyDown(KeyCode key) { inputQueue.Enqueue(() => Input.Key(key, true)); }
         public static void KeyUp(KeyCode key) { inputQueue.Enqueue(() => Input.Key(key, false)); }
 
-        /// <summary>The application goes to the background (true) or comes back (false).</summary>
+        /// <summary>The application goes to the background (true) or comes back (false): focus is
+        /// lost before the pause, and regained after the resume.</summary>
         public static void Pause(bool paused)
         {
-            Broadcast("OnApplicationFocus", !paused);
+            if (paused) Broadcast("OnApplicationFocus", false);
             Broadcast("OnApplicationPause", paused);
+            if (!paused) Broadcast("OnApplicationFocus", true);
         }
 
         /// <summary>Ends the application as the player does: OnApplicationQuit, then everything is destroyed.</summary>
@@ -275,11 +269,6 @@ namespace UnityEngine
             build();
         }
 
-        internal static void SendMessage(MonoBehaviour mb, string methodName, object value)
-        {
-            Invoke(mb, methodName, value);
-        }
-
         /// <summary>The most derived method of that name, private and inherited ones included.</summary>
         internal static MethodInfo FindMessage(Type type, string name, int parameterCount)
         {
@@ -293,7 +282,7 @@ namespace UnityEngine
         }
 
         /// <summary>Sends a message; an exception is logged and the loop goes on, as in Unity.</summary>
-        static void Invoke(MonoBehaviour mb, string name, object argument)
+        internal static void Invoke(MonoBehaviour mb, string name, object argument)
         {
             MethodInfo method = FindMessage(mb.GetType(), name, 1) is MethodInfo withArgument && argument != null
                 ? withArgument : FindMessage(mb.GetType(), name, 0);

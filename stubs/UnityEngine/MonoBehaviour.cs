@@ -26,7 +26,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { Coroutines.Stop(c => c.owner == this && c.methodName == methodName); }
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(c => c == routine); }
         public void StopAllCoroutines() { Coroutines.Stop(c => c.owner == this); }
     }
 
@@ -49,7 +48,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
         internal override bool keepWaiting { get { return !isDone; } }
     }
 
@@ -62,8 +60,6 @@ namespace UnityEngine
         internal object waitingFor;
         internal int waitFrame;
         internal float resumeTime;
-
-        internal override bool keepWaiting { get { return !done; } }
     }
 
     /// <summary>The coroutine scheduler the player loop drives.</summary>
@@ -73,7 +69,6 @@ namespace UnityEngine
         static bool inEndOfFrame;
 
         internal static void Clear() { running.Clear(); }
-        internal static bool Any(Func<Coroutine, bool> predicate) { return running.Any(predicate); }
 
         public static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
         {

@@ -10,7 +10,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+    public enum HideFlags { None = 0 }
 
     public class Object
     {
@@ -42,18 +42,15 @@ namespace UnityEngine
         /// <summary>Scenes are only loaded additively, so nothing is unloaded that this could keep.</summary>
         public static void DontDestroyOnLoad(Object target) { }
 
-        public static Object Instantiate(Object original) { return ObjectCloner.Clone(original); }
+        public static Object Instantiate(Object original) { return ObjectCloner.Clone(original, null); }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            Object clone = ObjectCloner.Clone(original);
-            Transform t = clone is GameObject go ? go.transform : clone is Component c ? c.transform : null;
-            if (t != null)
+            return ObjectCloner.Clone(original, t =>
             {
                 t.position = position;
                 t.rotation = rotation;
-            }
-            return clone;
+            });
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -89,8 +86,6 @@ namespace UnityEngine
         internal bool isAsset;
 
         public string tag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, false) { }
 
@@ -159,7 +154,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value = null)
         {
-            foreach (var mb in GetComponents<MonoBehaviour>()) HeadlessPlayer.SendMessage(mb, methodName, value);
+            foreach (var mb in GetComponents<MonoBehaviour>()) HeadlessPlayer.Invoke(mb, methodName, value);
         }
 
         public static GameObject Find(string name)
@@ -183,14 +178,10 @@ namespace UnityEngine
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName, object value = null) { owner.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -211,10 +202,11 @@ namespace UnityEngine
 
     /// <summary>Copies a GameObject tree as Unity's Instantiate does: every component, the serialized
     /// fields of the game's scripts (public or [SerializeField]), with references into the copied tree
-    /// pointed at the copies. Awake and OnEnable run on the copies before it returns.</summary>
+    /// pointed at the copies. place, if given, sets where the copy stands; then Awake and OnEnable run
+    /// on the copies before it returns.</summary>
     static class ObjectCloner
     {
-        public static Object Clone(Object original)
+        public static Object Clone(Object original, Action<Transform> place)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so)
@@ -231,6 +223,7 @@ namespace UnityEngine
             root.name = source.name + "(Clone)";
             foreach (var pair in map.ToList())
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
+            place?.Invoke(root.transform);
             HeadlessPlayer.RefreshActivation(root);
             return map[original];
         }

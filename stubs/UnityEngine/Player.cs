@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public const float FrameTime = 1f / 60f;
+        const float FrameTime = 1f / 60f;
 
         public static int frameCount { get; private set; }
         public static float time { get { return frameCount * FrameTime; } }
@@ -25,9 +25,9 @@ namespace UnityEngine
         internal static void Restart() { frameCount = 0; }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { Escape = 27 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Ended = 3 }
 
     public struct Touch
     {
@@ -47,7 +47,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return button == 0 && held; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && pressedThisFrame; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && releasedThisFrame; }
-        public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
@@ -92,9 +91,9 @@ namespace UnityEngine
         public const int NeverSleep = -1;
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxEditor = 16 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable }
 
     /// <summary>The player runs as Unity's editor does: app files are read from StreamingAssets.</summary>
     public static class Application
@@ -107,7 +106,8 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
         public static string persistentDataPath { get { return Path.GetFullPath(dataPath + "/../PersistentData"); } }
 
-        public static NetworkReachability internetReachability { get { return HeadlessPlayer.InternetReachability; } }
+        /// <summary>Offline: there is no server to reach.</summary>
+        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
         public static int targetFrameRate { get; set; }
 
         public static bool HasProLicense() { return false; }

@@ -4,11 +4,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum EventType { MouseDown = 0, MouseUp = 1, Layout = 8, Repaint = 7 }
+    public enum FilterMode { Point }
+    public enum TextureWrapMode { Repeat }
+    public enum TextureFormat { RGBA32 = 4 }
+    public enum TextAnchor { UpperLeft }
+    public enum EventType { Repaint = 7 }
 
     public class Shader : Object
     {
@@ -165,7 +165,6 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; }
 
         public static bool Button(Rect position, string text) { return false; }
-        public static void Label(Rect position, string text) { }
         public static void Label(Rect position, GUIContent content, GUIStyle style) { }
         public static string TextField(Rect position, string text) { return text; }
         public static string TextField(Rect position, string text, int maxLength) { return text; }

@@ -18,8 +18,6 @@ namespace pumpkin.events
 
         public string type { get; private set; }
         public bool bubbles { get; private set; }
-        /// <summary>The object the event was first dispatched on.</summary>
-        public object target { get; internal set; }
         /// <summary>The object whose listeners are being called.</summary>
         public object currentTarget { get; internal set; }
     }
@@ -86,7 +84,6 @@ namespace pumpkin.events
         /// meanwhile take effect from the next dispatch.</summary>
         public virtual bool dispatchEvent(CEvent e)
         {
-            if (e.target == null) e.target = this;
             e.currentTarget = this;
             List<EventDelegate> list;
             if (listeners.TryGetValue(e.type, out list))

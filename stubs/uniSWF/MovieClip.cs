@@ -9,17 +9,12 @@ using UnityEngine;
 
 namespace pumpkin.display
 {
-    /// <summary>The SWF file and symbol a clip was made from.</summary>
+    /// <summary>The SWF file a clip was made from.</summary>
     public class SwfURI
     {
         public string swf;
-        public string linkage;
 
-        public SwfURI(string swf, string linkage)
-        {
-            this.swf = swf;
-            this.linkage = linkage;
-        }
+        public SwfURI(string swf) { this.swf = swf; }
     }
 
     public class MovieClip : Sprite

@@ -1,20 +1,12 @@
 // Stand-in for the two Sprite classes src names: Unity's sprite (Sprite.Create, SpriteRenderer.sprite)
 // and uniSWF's (new Sprite(), graphics). One global Sprite serves both: a global type wins over the
 // ones brought in by `using UnityEngine;` and `using pumpkin.display;`, so files that import both
-// still compile. It is a uniSWF sprite that can also carry a texture region.
+// still compile. It is a uniSWF sprite; a renderer's sprite has nothing to draw here.
 using UnityEngine;
 
 public class Sprite : pumpkin.display.Sprite
 {
-    public Texture2D texture { get; private set; }
-    public Rect rect { get; private set; }
-    public Vector2 pivot { get; private set; }
-    public float pixelsPerUnit { get; private set; }
-
-    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-    {
-        return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
-    }
+    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return new Sprite(); }
 }
 
 namespace UnityEngine

@@ -122,7 +122,7 @@ namespace pumpkin.swf
         static void fill(MovieClip clip, SwfFile file, Node def)
         {
             if (def.info == null) def.info = infoOf(file, def);
-            clip.setSymbol(def.info, new SwfURI(file.swf, def.info.className));
+            clip.setSymbol(def.info, new SwfURI(file.swf));
             clip.localBounds = def.bounds;
             foreach (Node child in def.children) clip.addChild(create(file, child));
         }

@@ -41,7 +41,7 @@ namespace NorneRel.Data
     /// <summary>
     /// Keeps each module in the account's local files, and, once a backend is given and a pull has
     /// set the revision, in the data center's key-value store, which it pulls from and pushes to
-    /// the server. Without a backend every module stays in its local file and server syncs fail.
+    /// the server. Without a backend every module stays in its local file.
     /// </summary>
     public class SyncController : ISyncController
     {
@@ -58,9 +58,12 @@ namespace NorneRel.Data
             this.backendHandler = backendHandler;
         }
 
+        /// <summary>
+        /// A pull through the backend has set the revision.
+        /// </summary>
         private bool IsOnline
         {
-            get { return backendHandler != null && dataCenter != null && dataCenter.GetRevision() != -1; }
+            get { return dataCenter.GetRevision() != -1; }
         }
 
         /// <summary>
@@ -156,7 +159,7 @@ namespace NorneRel.Data
         }
 
         /// <summary>
-        /// One exchange with the server's data resource; with no backend it fails at once.
+        /// One exchange with the server's data resource.
         /// </summary>
         private class SyncRequest : ISyncRequest
         {
@@ -186,12 +189,6 @@ namespace NorneRel.Data
 
             public void Sync()
             {
-                if (backendHandler == null)
-                {
-                    OnComplete(this);
-                    return;
-                }
-
                 backendHandler.MakeBackendRequest(url, result =>
                 {
                     Successful = result.Success;

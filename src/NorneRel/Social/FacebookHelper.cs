@@ -64,10 +64,7 @@ namespace NorneRel.Social
                 {
                     RefreshFriends();
                 }
-                if (onInitialised != null)
-                {
-                    onInitialised();
-                }
+                onInitialised();
             };
             Network.InitComplete += initComplete;
             Network.Init();
@@ -75,21 +72,18 @@ namespace NorneRel.Social
 
         public void Login(Action<bool, string> onComplete, string[] extraPermissions)
         {
-            if (extraPermissions != null)
+            foreach (string permission in extraPermissions)
             {
-                foreach (string permission in extraPermissions)
+                if (addedPermissions.Add(permission))
                 {
-                    if (addedPermissions.Add(permission))
-                    {
-                        Network.AddPermission(permission);
-                    }
+                    Network.AddPermission(permission);
                 }
             }
 
             // FacebookSocialNetwork.Login does nothing while logged in.
             if (Network.IsLogin)
             {
-                Report(onComplete, true, string.Empty);
+                onComplete(true, string.Empty);
                 return;
             }
 
@@ -100,13 +94,13 @@ namespace NorneRel.Social
                 Network.LoginCompleted -= completed;
                 Network.LoginFailed -= failed;
                 RefreshFriends();
-                Report(onComplete, true, string.Empty);
+                onComplete(true, string.Empty);
             };
             failed = () =>
             {
                 Network.LoginCompleted -= completed;
                 Network.LoginFailed -= failed;
-                Report(onComplete, false, "Facebook login failed");
+                onComplete(false, "Facebook login failed");
             };
             Network.LoginCompleted += completed;
             Network.LoginFailed += failed;
@@ -122,13 +116,7 @@ namespace NorneRel.Social
 
         public void GetProfilePictureBySocialId(string socialId, Action<Texture> onLoaded)
         {
-            Network.GetAccountProfilePicture(socialId, texture =>
-            {
-                if (onLoaded != null)
-                {
-                    onLoaded(texture);
-                }
-            });
+            Network.GetAccountProfilePicture(socialId, texture => onLoaded(texture));
         }
 
         public void Invite(string message, string[] ids, Action<bool, string, string[]> onComplete, string title)
@@ -139,19 +127,13 @@ namespace NorneRel.Social
             {
                 Network.InviteCompleted -= completed;
                 Network.InviteFailed -= failed;
-                if (onComplete != null)
-                {
-                    onComplete(true, result.RequestId, result.FriendIds);
-                }
+                onComplete(true, result.RequestId, result.FriendIds);
             };
             failed = () =>
             {
                 Network.InviteCompleted -= completed;
                 Network.InviteFailed -= failed;
-                if (onComplete != null)
-                {
-                    onComplete(false, null, null);
-                }
+                onComplete(false, null, null);
             };
             Network.InviteCompleted += completed;
             Network.InviteFailed += failed;
@@ -233,14 +215,6 @@ namespace NorneRel.Social
                 list.Add(new InvitableFriendData(friend.SocialInvitationID, friend.SocialName, friend.ProfilePictureUrl));
             }
             invitableFriends = list;
-        }
-
-        private static void Report(Action<bool, string> onComplete, bool success, string message)
-        {
-            if (onComplete != null)
-            {
-                onComplete(success, message);
-            }
         }
     }
 }
