@@ -29,6 +29,7 @@ namespace FarmCubesHost
             sound.BGMusic = new FarmSound { Name = "BGMusic", clips = new[] { new AudioClip() } };
 
             GameSceneBuilder.Register();
+            MapSceneBuilder.Register();
         }
 
         static Transform MiniLoader()

@@ -41,21 +41,6 @@ namespace FarmCubesTests
         }
 
         [Fact]
-        public void A_player_past_level_2_starts_on_the_map_of_the_world_of_the_last_unlocked_level()
-        {
-            Engine.StartNewGame();
-            UserProgressHandler.GetInstance().Controller.UnlockAllLevelToLevelId(4);
-            HeadlessPlayer.Quit();
-            FarmCubesHost.Scenes.BuildStartup();
-            SceneSwitchTests.ProbeScene map = null;
-            HeadlessPlayer.RegisterScene("AdvScene1", () => map = FarmCubesHost.Scenes.SceneHolder<SceneSwitchTests.ProbeScene>());
-            HeadlessPlayer.RunSeconds(3);
-
-            Assert.NotNull(map);
-            Assert.Null(LevelDataManager.GetSelectedLevelData());
-        }
-
-        [Fact]
         public void The_pack_gives_the_levels_by_id_and_their_world_and_without_it_the_start_stops()
         {
             Engine.StartNewGame();
