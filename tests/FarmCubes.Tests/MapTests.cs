@@ -14,7 +14,7 @@ namespace FarmCubesTests
     public class MapTests
     {
         /// <summary>A returning player: what the first run left, then the game started again on those files.</summary>
-        static FarmCubesMapScene ReturnToTheMap(System.Action<UserProgressController> progress)
+        internal static FarmCubesMapScene ReturnToTheMap(System.Action<UserProgressController> progress)
         {
             Engine.StartNewGame();
             progress(UserProgressHandler.GetInstance().Controller);
@@ -26,19 +26,19 @@ namespace FarmCubesTests
             return GameObject.Find("SceneHolder").GetComponent<FarmCubesMapScene>();
         }
 
-        static string Top()
+        internal static string Top()
         {
             string screen = SwfInput.Screen();
             return screen.Substring(0, screen.IndexOf('\n'));
         }
 
-        static void Run(params string[] commands)
+        internal static void Run(params string[] commands)
         {
             foreach (string command in commands) Commands.Run(command);
         }
 
         /// <summary>The level's god-mode "Win" button, which the headless OnGUI cannot press.</summary>
-        static void WinTheLevel(int stars)
+        internal static void WinTheLevel(int stars)
         {
             for (int frame = 0; frame < 600 && PopupManager.PopupsArePresent; frame++) HeadlessPlayer.RunFrame();
             typeof(FarmGameScene).GetMethod("forceWinGame", BindingFlags.Instance | BindingFlags.NonPublic)
