@@ -54,6 +54,9 @@ namespace FarmCubesHost
                 case "screen":
                     Console.Write(SwfInput.Screen());
                     break;
+                case "gui":
+                    Gui(line.Trim().Substring(3).Trim());
+                    break;
                 case "pause":
                     HeadlessPlayer.Pause(true);
                     break;
@@ -67,6 +70,23 @@ namespace FarmCubesHost
                     break;
             }
             return true;
+        }
+
+        /// <summary>
+        /// `gui LABEL` makes the GUI.Button of that label answer true at the next OnGUI; `gui text VALUE`
+        /// types VALUE into the GUI.TextField drawn then. When nothing takes it, says what was drawn.
+        /// </summary>
+        static void Gui(string label)
+        {
+            label = label.Trim('"');
+            bool typing = label.StartsWith("text ");
+            if (typing) HeadlessPlayer.GuiTyped = label.Substring(5).Trim().Trim('"');
+            else HeadlessPlayer.GuiPress = label;
+            HeadlessPlayer.RunFrame();
+            if (HeadlessPlayer.GuiPress != null || HeadlessPlayer.GuiTyped != null)
+                Console.WriteLine("gui " + label + ": " + (typing ? "no text field drawn" : "no such button drawn")
+                    + "; buttons drawn: " + (HeadlessPlayer.GuiButtons.Count == 0 ? "none" : string.Join(", ", HeadlessPlayer.GuiButtons)));
+            HeadlessPlayer.GuiPress = HeadlessPlayer.GuiTyped = null;
         }
 
         static float Number(string word)

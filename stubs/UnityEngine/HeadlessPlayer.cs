@@ -34,6 +34,13 @@ namespace UnityEngine
         /// <summary>URLs handed to Application.OpenURL, which opens nothing here.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
 
+        /// <summary>The host's `gui`: the label of the GUI.Button that answers true at the next OnGUI,
+        /// and the text the next GUI.TextField drawn takes; each is cleared once taken.</summary>
+        public static string GuiPress, GuiTyped;
+
+        /// <summary>The labels of the GUI.Buttons drawn at the last OnGUI.</summary>
+        public static readonly List<string> GuiButtons = new List<string>();
+
         /// <summary>Raised once a frame after the coroutines, for the tween stand-in.</summary>
         public static event Action TweenUpdate;
 
@@ -98,6 +105,7 @@ namespace UnityEngine
             Coroutines.Clear();
             sceneBuilders.Clear();
             OpenedUrls.Clear();
+            GuiPress = GuiTyped = null;
             QuitRequested = false;
             Time.Restart();
             Input.Clear();
@@ -128,6 +136,7 @@ namespace UnityEngine
             RunTimers();
             Send("LateUpdate");
             ClipUpdate?.Invoke();
+            GuiButtons.Clear();
             Send("OnGUI");
             Coroutines.Resume(true);
             foreach (var obj in pendingDestroy.ToList()) DestroyNow(obj);

@@ -159,15 +159,33 @@ namespace UnityEngine
         public TextAnchor alignment { get; set; }
     }
 
-    /// <summary>Immediate-mode GUI with nothing to draw: no button is ever pressed, fields keep their text.</summary>
+    /// <summary>
+    /// Immediate-mode GUI with nothing to draw. A button answers true once, when its label is the one
+    /// the host presses (HeadlessPlayer.GuiPress); the drawn labels are noted. A text field keeps its
+    /// text, unless the host typed one (HeadlessPlayer.GuiTyped), which the next field drawn takes.
+    /// </summary>
     public static class GUI
     {
         public static Matrix4x4 matrix { get; set; }
 
-        public static bool Button(Rect position, string text) { return false; }
+        public static bool Button(Rect position, string text)
+        {
+            HeadlessPlayer.GuiButtons.Add(text);
+            if (text != HeadlessPlayer.GuiPress) return false;
+            HeadlessPlayer.GuiPress = null;
+            return true;
+        }
+
         public static void Label(Rect position, GUIContent content, GUIStyle style) { }
-        public static string TextField(Rect position, string text) { return text; }
-        public static string TextField(Rect position, string text, int maxLength) { return text; }
+        public static string TextField(Rect position, string text) { return TextField(position, text, int.MaxValue); }
+
+        public static string TextField(Rect position, string text, int maxLength)
+        {
+            string typed = HeadlessPlayer.GuiTyped;
+            if (typed == null) return text;
+            HeadlessPlayer.GuiTyped = null;
+            return typed.Length > maxLength ? typed.Substring(0, maxLength) : typed;
+        }
     }
 
     public class Event
