@@ -17,7 +17,7 @@ namespace FarmCubesHost
     {
         const string BoardSwf = "swf/GameBoard.swf";
 
-        static readonly string[] Animals = { "ChickenCube", "CowCube", "GoatCube", "PigCube", "SheepCube", "TurkeyCube" };
+        internal static readonly string[] Animals = { "ChickenCube", "CowCube", "GoatCube", "PigCube", "SheepCube", "TurkeyCube" };
 
         /// <summary>The obstacles in the order of the board files' indices (and of the popups' obstacle labels).</summary>
         static readonly string[] Obstacles =

@@ -13,6 +13,7 @@ namespace FarmCubesHost
         public static int Main(string[] args)
         {
             HeadlessPlayer.Release = args.Contains("--release");
+            Scenes.DebugAnalytics = args.Contains("--debug-analytics");
             Scenes.BuildStartup();
             string line;
             while (!HeadlessPlayer.QuitRequested && (line = Console.ReadLine()) != null)

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using pumpkin.display;
 using UnityEngine;
 
@@ -10,6 +12,9 @@ namespace FarmCubesHost
     /// </summary>
     public static class Scenes
     {
+        /// <summary>The host's --debug-analytics: the start-up scene's Main has EnableDebugAnalytics set.</summary>
+        public static bool DebugAnalytics;
+
         public static void BuildStartup()
         {
             MovieClipPlayer.registerGlobalLinkage(typeof(SWFButton));
@@ -23,13 +28,39 @@ namespace FarmCubesHost
             var sceneManager = main.AddComponent<M3SceneManager>();
             sceneManager.MiniLoaderPerfab = MiniLoader();
             main.AddComponent<ExtraMiniLoaderHelper>().MiniLoaderPerfab = MiniLoader();
-            main.AddComponent<Main>().GoogleAnalytics = new GameObject("GoogleAnalytics").AddComponent<GoogleAnalyticsV3>();
+            Main game = main.AddComponent<Main>();
+            game.GoogleAnalytics = new GameObject("GoogleAnalytics").AddComponent<GoogleAnalyticsV3>();
+            game.EnableDebugAnalytics = DebugAnalytics;
             main.AddComponent<FyberAdsManager>();
-            var sound = new GameObject("FarmSoundManager").AddComponent<FarmSoundManager>();
+            var soundObject = new GameObject("FarmSoundManager");
+            soundObject.SetActive(false);
+            var sound = soundObject.AddComponent<FarmSoundManager>();
             sound.BGMusic = new FarmSound { Name = "BGMusic", clips = new[] { new AudioClip() } };
+            sound.Sounds = SoundNames().Select(name => new FarmSound { Name = name, clips = new[] { new AudioClip { name = name } } }).ToArray();
+            soundObject.SetActive(true);
 
             GameSceneBuilder.Register();
             MapSceneBuilder.Register();
+        }
+
+        /// <summary>
+        /// The sound table: the names the code plays, the chain steps 2 to 9, each PUB's activation,
+        /// and the animals' sounds that GameSceneBuilder gives the cubes. Each clip is blank, named as its sound.
+        /// </summary>
+        static IEnumerable<string> SoundNames()
+        {
+            var names = new List<string>
+            {
+                "BlastCross", "BlastHorizontal", "BlastSuperFive", "BlastVertical", "BonusIn", "BonusOut", "CompensationSpawn",
+                "Corn", "CubeDeselect", "CubeStage4explosion", "CubeSwitch", "FCSidePanelIn", "FCSidePanelOut", "FarmFrenzy",
+                "HintAnimation", "LoseMusic", "NextButton", "PopupBriefingScreen", "PopupSound", "Puff", "Rock", "Shuffle",
+                "UpgradePUB", "Wheat1", "Wheat2"
+            };
+            names.AddRange(Enumerable.Range(2, 8).Select(step => "ChainStep0" + step));
+            names.AddRange(new[] { "BillyTheKid", "UfoMoo", "ChickNorris", "Porkarella", "CaptSplash" }.Select(pub => pub + "Activate"));
+            names.AddRange(GameSceneBuilder.Animals.Select(cube => cube.Replace("Cube", "")).SelectMany(animal => new[] { animal + "Select", animal + "Combine" }));
+            names.AddRange(Enumerable.Range(1, 4).Select(step => "Escalate0" + step));
+            return names;
         }
 
         static Transform MiniLoader()
