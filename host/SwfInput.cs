@@ -87,7 +87,7 @@ namespace FarmCubesHost
         ///   NAME KIND [@LABEL] [playing] [disabled] ["TEXT"]
         /// KIND is text, clip, sprite, or the class a linkage made (SWFButton, SWFScrollArea, ...);
         /// @LABEL is the frame label the clip stands on; disabled marks a mouse-disabled object;
-        /// an unnamed object shows as "-".
+        /// an unnamed object shows as "-". Then the board's tiles or the map's nodes (BoardScreen).
         /// </summary>
         public static string Screen()
         {
@@ -107,7 +107,7 @@ namespace FarmCubesHost
                         for (int c = 0; c < container.numChildren; c++) Print(container.getChildAt(c), 1, text);
                 }
             }
-            return text.ToString();
+            return text.Append(BoardScreen.Print()).ToString();
         }
 
         static void Print(DisplayObject d, int depth, StringBuilder text)
