@@ -42,6 +42,7 @@ namespace FarmCubesTests
         {
             HeadlessPlayer.Reset();
             HeadlessPlayer.Release = false;
+            FarmCubesHost.Scenes.DebugAnalytics = false;
             string root = Path.Combine(Path.GetTempPath(), "farmcubes-tests", Guid.NewGuid().ToString("N"));
             string assets = Path.Combine(root, "Project", "Assets");
             Directory.CreateDirectory(assets);

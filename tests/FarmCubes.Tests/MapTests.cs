@@ -14,7 +14,7 @@ namespace FarmCubesTests
     public class MapTests
     {
         /// <summary>A returning player: what the first run left, then the game started again on those files.</summary>
-        static FarmCubesMapScene ReturnToTheMap(System.Action<UserProgressController> progress)
+        internal static FarmCubesMapScene ReturnToTheMap(System.Action<UserProgressController> progress)
         {
             Engine.StartNewGame();
             progress(UserProgressHandler.GetInstance().Controller);
