@@ -1,8 +1,8 @@
 // Stand-in for the SponsorPay (Fyber) Unity plug-in's entry points: SponsorPayPluginMonoBehaviour
 // with its plug-in instance, and SponsorPayPlugin's rewarded-video (Brand Engage) calls. No ad
-// network is reachable headless, so there are no offers and a video started without one is
-// aborted. Only a test may set SponsorPayPlugin.TestOffersAvailable: each offer it provides is
-// reported as available and is watched to its end by the next StartBrandEngage.
+// network is reachable headless, so the stand-in is its own: once started, it has a video for
+// every request, and a video shown plays for VideoSeconds of game time and then closes finished.
+// While one plays, a request is answered with an error and another start with "ERROR".
 using UnityEngine;
 
 namespace SponsorPay
@@ -14,12 +14,12 @@ namespace SponsorPay
 
     public class SponsorPayPlugin
     {
-        /// <summary>For tests only: the number of video offers the ad network has. Nothing in the
-        /// program sets it.</summary>
-        public static int TestOffersAvailable;
+        /// <summary>How long a video plays, in game seconds.</summary>
+        public const float VideoSeconds = 3f;
 
         bool loggingEnabled;
         string appId;
+        bool showing;
 
         public event BrandEngageRequestResponseReceivedHandler OnBrandEngageRequestResponseReceived;
         public event BrandEngageRequestErrorReceivedHandler OnBrandEngageRequestErrorReceived;
@@ -34,29 +34,41 @@ namespace SponsorPay
         public string Start(string appId, string userId, string securityToken)
         {
             this.appId = appId;
+            showing = false;
             Log("started for app " + appId);
             return appId + "/" + userId;
         }
 
         public void RequestBrandEngageOffers(string currencyName, bool queryVCS)
         {
-            if (appId == null)
+            string error = appId == null ? "SponsorPay has not been started" : showing ? "a video is showing" : null;
+            if (error != null)
             {
-                if (OnBrandEngageRequestErrorReceived != null) OnBrandEngageRequestErrorReceived("SponsorPay has not been started");
+                if (OnBrandEngageRequestErrorReceived != null) OnBrandEngageRequestErrorReceived(error);
                 return;
             }
-            Log("offers available: " + (TestOffersAvailable > 0));
-            if (OnBrandEngageRequestResponseReceived != null) OnBrandEngageRequestResponseReceived(TestOffersAvailable > 0);
+            Log("offers available: True");
+            if (OnBrandEngageRequestResponseReceived != null) OnBrandEngageRequestResponseReceived(true);
         }
 
         public void StartBrandEngage()
         {
-            string result = "CLOSE_ABORTED";
-            if (TestOffersAvailable > 0)
+            if (appId == null || showing)
             {
-                TestOffersAvailable--;
-                result = "CLOSE_FINISHED";
+                Result("ERROR");
+                return;
             }
+            showing = true;
+            Log("video started");
+            HeadlessPlayer.After(VideoSeconds, () =>
+            {
+                showing = false;
+                Result("CLOSE_FINISHED");
+            });
+        }
+
+        void Result(string result)
+        {
             Log("video result: " + result);
             if (OnBrandEngageResultReceived != null) OnBrandEngageResultReceived(result);
         }

@@ -1,0 +1,35 @@
+using FarmCubesHost;
+using Xunit;
+
+namespace FarmCubesTests
+{
+    public class RewardVideoTests
+    {
+        /// <summary>A player whose last unlocked level is the given one, out of hearts, presses play on its briefing.</summary>
+        static void OutOfHearts(int lastUnlockedLevel)
+        {
+            MapTests.ReturnToTheMap(progress => progress.UnlockAllLevelToLevelId(lastUnlockedLevel));
+            UserItemHandler.GetInstance().Controller.UseHeart(5);
+            MapTests.Run("wait 6", "tap 384 512", "frames 20", "click buttonPlayAll01", "frames 20");
+            Assert.StartsWith("== OutOfHeartsPopUp(Clone)", MapTests.Top());
+        }
+
+        [Fact]
+        public void Past_level_22_an_out_of_hearts_player_watches_a_video_to_its_end_for_one_heart()
+        {
+            OutOfHearts(21);
+            Assert.DoesNotContain("buttonVideo01", SwfInput.Screen());
+
+            OutOfHearts(22);
+            MapTests.Run("click videoBtnContainer01.buttonVideo01", "frames 20");
+            Assert.Equal(0, UserItemHandler.GetInstance().Controller.Hearts);
+            MapTests.Run("wait " + SponsorPay.SponsorPayPlugin.VideoSeconds);
+            Assert.StartsWith("== OneHeartPopup(Clone)", MapTests.Top());
+            Assert.Equal(1, UserItemHandler.GetInstance().Controller.Hearts);
+
+            MapTests.Run("click buttonOk01", "wait 2");
+            Assert.StartsWith("== BriefingPopUp(Clone)", MapTests.Top());
+            Assert.Equal(1, UserItemHandler.GetInstance().Controller.Hearts);
+        }
+    }
+}
