@@ -12,9 +12,7 @@ public class FilterAnimalCubesObjective : VirtualPlayer.MoveFilter
     public FilterAnimalCubesObjective()
     {
         m_PreferencePoints = 3;
-        // This name is the same as FilterChainCombination's, so the two cannot be told apart by
-        // Name.
-        m_sName = "Chain Combination Filter";
+        m_sName = "Animal Cubes Objective Filter";
         m_Chance = 100f;
 
 

@@ -46,9 +46,8 @@ public class FilterCollectCorn : VirtualPlayer.MoveFilter
                 nPriority += blocker.name.Contains("StandardBlocker_B") ? 1 : 0;
             }
         }
-        // This uses the wheat objective check, so corn scoring stops once the wheat objective is
-        // cleared.
-        if (scene.CollectWheatObjectiveCleared() == false)
+        // Blocker points are added only while the corn objective is still open.
+        if (scene.CollectCornObjectiveCleared() == false)
         {
             Move.iImportanceLevel += nPriority;
         }
