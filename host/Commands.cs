@@ -60,6 +60,9 @@ namespace FarmCubesHost
                 case "resume":
                     HeadlessPlayer.Pause(false);
                     break;
+                case "autoplay":
+                    Autoplay.Run(words.Length > 1 ? words[1] : "");
+                    break;
                 case "quit":
                     return false;
                 default:

@@ -45,15 +45,38 @@ namespace FarmCubesHost
 
         public static void Register()
         {
-            HeadlessPlayer.RegisterScene("GameScene", Build);
+            HeadlessPlayer.RegisterScene("GameScene", () => Build(Configure));
         }
 
-        static void Build()
+        /// <summary>
+        /// The level scene opened on its own, as the stand-alone mode (the virtual player's) runs it:
+        /// StandAlone and FastPlay set and the board named before the scene starts; the scene then
+        /// activates its m_StandalonePUBType itself. Beside it only the UI camera its popups use and the
+        /// uniSWF classes its HUD's views name.
+        /// </summary>
+        public static FarmGameScene BuildStandAlone(string levelName)
         {
-            FarmGameScene scene = Scenes.SceneHolder<FarmGameScene>(Configure);
+            Scenes.RegisterLinkages();
+            new GameObject("UICamera") { tag = "UICamera" }.AddComponent<Camera>();
+            // The board's clock runs, as at the start of a session (a level entered from the map sets
+            // it in Init).
+            M3Time.TimeScale = 1f;
+            return Build(scene =>
+            {
+                Configure(scene);
+                scene.StandAlone = true;
+                scene.FastPlay = true;
+                scene.LevelName = levelName;
+            });
+        }
+
+        static FarmGameScene Build(System.Action<FarmGameScene> configure)
+        {
+            FarmGameScene scene = Scenes.SceneHolder(configure);
             Prefabs.PopupManager(scene.transform);
             scene.MainCamera.orthographicSize = 5.12f;
             scene.MainCamera.transform.position = new Vector3(3f, -3.5f, -10f);
+            return scene;
         }
 
         static void Configure(FarmGameScene scene)

@@ -12,8 +12,7 @@ namespace FarmCubesHost
     {
         public static void BuildStartup()
         {
-            MovieClipPlayer.registerGlobalLinkage(typeof(SWFButton));
-            MovieClipPlayer.registerGlobalLinkage(typeof(SWFScrollArea));
+            RegisterLinkages();
             var camera = new GameObject("Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
             var uiCamera = new GameObject("UICamera") { tag = "UICamera" };
@@ -30,6 +29,13 @@ namespace FarmCubesHost
 
             GameSceneBuilder.Register();
             MapSceneBuilder.Register();
+        }
+
+        /// <summary>The uniSWF classes that the SWF views name by kind, as the player has them before any scene.</summary>
+        public static void RegisterLinkages()
+        {
+            MovieClipPlayer.registerGlobalLinkage(typeof(SWFButton));
+            MovieClipPlayer.registerGlobalLinkage(typeof(SWFScrollArea));
         }
 
         static Transform MiniLoader()

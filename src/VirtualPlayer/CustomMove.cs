@@ -8,5 +8,14 @@ namespace VirtualPlayer
     public class CustomMove : PossibleMove
     {
         public event Action<VPlayerBridge> OnMove;
+
+        /// <summary>Plays the move: runs what the filter attached.</summary>
+        public void Execute(VPlayerBridge bridge)
+        {
+            if (OnMove != null)
+            {
+                OnMove(bridge);
+            }
+        }
     }
 }
