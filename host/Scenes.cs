@@ -17,8 +17,7 @@ namespace FarmCubesHost
 
         public static void BuildStartup()
         {
-            MovieClipPlayer.registerGlobalLinkage(typeof(SWFButton));
-            MovieClipPlayer.registerGlobalLinkage(typeof(SWFScrollArea));
+            RegisterLinkages();
             var camera = new GameObject("Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
             var uiCamera = new GameObject("UICamera") { tag = "UICamera" };
@@ -61,6 +60,13 @@ namespace FarmCubesHost
             names.AddRange(GameSceneBuilder.Animals.Select(cube => cube.Replace("Cube", "")).SelectMany(animal => new[] { animal + "Select", animal + "Combine" }));
             names.AddRange(Enumerable.Range(1, 4).Select(step => "Escalate0" + step));
             return names;
+        }
+
+        /// <summary>The uniSWF classes that the SWF views name by kind, as the player has them before any scene.</summary>
+        public static void RegisterLinkages()
+        {
+            MovieClipPlayer.registerGlobalLinkage(typeof(SWFButton));
+            MovieClipPlayer.registerGlobalLinkage(typeof(SWFScrollArea));
         }
 
         static Transform MiniLoader()
