@@ -13,6 +13,7 @@ namespace FarmCubesHost
         public static int Main(string[] args)
         {
             HeadlessPlayer.Release = args.Contains("--release");
+            if (args.Contains("--online")) Online.Start(); else Online.Offline();
             Scenes.BuildStartup();
             string line;
             while (!HeadlessPlayer.QuitRequested && (line = Console.ReadLine()) != null)

@@ -37,6 +37,9 @@ public class CYROTOConfig : ScriptableObject
 
     public List<CYROTOConfigData.Endpoint> Endpoints;
 
+    [Tooltip("Page the connectivity check opens; the game goes online only when it opens")]
+    public string InternetCheckURL = "http://www.google.com";
+
     [Tooltip("Load asset files from server instead of project files")]
     public bool DebugAssetServer;
 

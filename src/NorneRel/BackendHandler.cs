@@ -66,7 +66,7 @@ namespace NorneRel {
         public bool HasInternetConnectivity() {
             try {
                 using (WebClientInternetCheck client = new WebClientInternetCheck()) {
-                    using (client.OpenRead("http://www.google.com")) {
+                    using (client.OpenRead(CYROTOConfig.inst.InternetCheckURL)) {
                         return true;
                     }
                 }

@@ -23,6 +23,15 @@ namespace FarmCubesTests
             return root;
         }
 
+        /// <summary>A new player's first start with the host's --online: the server stand-in runs.</summary>
+        public static BackendServer StartOnline()
+        {
+            Fresh();
+            BackendServer server = FarmCubesHost.Online.Start();
+            StartGame();
+            return server;
+        }
+
         public static void StartGame()
         {
             FarmCubesHost.Scenes.BuildStartup();
@@ -52,6 +61,7 @@ namespace FarmCubesTests
             HeadlessPlayer.DataPath = assets;
             Log = new StringWriter();
             HeadlessPlayer.Log = Log;
+            FarmCubesHost.Online.Offline();
             return root;
         }
 
