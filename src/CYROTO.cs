@@ -36,7 +36,9 @@ public static class CYROTO
 
     /// <summary>
     /// Runs the "AccountManagerInit" and then the "DataCenterInit" sequence; onComplete gets true
-    /// when both were handled.
+    /// when the account was handled. It runs once the data center is set up for the account and
+    /// before an online pull answers, so the modules the game then builds are there when the pulled
+    /// data is merged into them (the game waits for IDataCenter.HasInitialized).
     /// </summary>
     public static void Init(string gameId, string secret, string version, Action<bool> onComplete)
     {
@@ -46,11 +48,11 @@ public static class CYROTO
 
         Services.StartSequence("AccountManagerInit", accountReady =>
         {
-            Services.StartSequence("DataCenterInit", dataReady =>
-            {
-                dataAccountId = Services.GetService<IAccountManager>().AccountId;
-                onComplete(accountReady && dataReady);
-            });
+            dataAccountId = Services.GetService<IAccountManager>().AccountId;
+            Services.StartSequence("DataCenterInit");
+            // From the account to itself: its modules merge the server data when the pull answers.
+            Services.GetService<IDataCenter>().Transfer(dataAccountId);
+            onComplete(accountReady);
         },
         new List<Action<string, string>> { (url, method) => { }, (url, method) => { } },
         new List<Action> { HandleLoginComplete, HandleLoginFailed, HandleLogoutComplete },
@@ -143,9 +145,9 @@ public static class CYROTO
     }
 
     /// <summary>
-    /// When the login gave another account (e.g. the device account of a new player), the data kept
-    /// under the previous one is transferred to it: merged at once with the new account's local
-    /// data, and with its server data when the pull started here comes back.
+    /// The data kept under the previous account (e.g. offline play before a new player's device
+    /// login, or the same account after a relogin) is transferred to the logged-in one: merged at
+    /// once with its local data, and with its server data when the pull started here comes back.
     /// </summary>
     private static void HandleLoginComplete()
     {
@@ -157,10 +159,7 @@ public static class CYROTO
                 OnLoginComplete(true);
             }
         });
-        if (previousAccountId != dataAccountId)
-        {
-            Services.GetService<IDataCenter>().Transfer(previousAccountId);
-        }
+        Services.GetService<IDataCenter>().Transfer(previousAccountId);
     }
 
     private static void HandleLoginFailed()

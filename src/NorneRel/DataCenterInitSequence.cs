@@ -40,6 +40,9 @@ namespace NorneRel
                 backendHandler.Init(monoUtility.MonoEngine, gameID, gameToken, gameVersion, accountManager.AccountId, accountManager.UserItemId, accountManager.AccessToken, 20f);
             }
 
+            // An earlier run whose pull got no answer (a 401 relogs in and runs this again) is
+            // still subscribed; the sequence ends once.
+            dataCenter.OnInitComplete -= HandleOnInitComplete;
             dataCenter.OnInitComplete += HandleOnInitComplete;
             dataCenter
                 .Initialize()

@@ -453,7 +453,8 @@ namespace NorneRel.Data
 
 		/// <summary>
 		/// Overwrites the store with the server data and revision, then lets each module merge its
-		/// local state against it. The unsent batch stays queued for the next push.
+		/// local state against it. The queued operations are dropped: each merged module queues
+		/// anew what differs from the server data.
 		/// </summary>
 		void HandleStaleRevision(DataResponse serverResponse)
 		{
@@ -464,6 +465,7 @@ namespace NorneRel.Data
 			
 			// Save to Kv and merge...
 			SaveDataToDataCore(serverResponse);
+			batchProcessor.RemoveAll();
 			MergeAll();
 			
 			UnityEngine.Debug.Log("<color=green>Stale Revision conflict resolved.</color>");

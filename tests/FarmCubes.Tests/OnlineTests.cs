@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using System.Linq;
+using NorneRel;
+using NorneRel.Account;
+using NorneRel.Data;
+using UnityEngine;
+using Xunit;
+
+namespace FarmCubesTests
+{
+    public class OnlineTests
+    {
+        static void Reach(int level, int beans)
+        {
+            for (int id = 1; id < level; id++)
+            {
+                UserProgressHandler.GetInstance().Controller.SetLevelHighScore(id, 5000, false);
+                UserProgressHandler.GetInstance().Controller.UnlockNextLevel(id);
+            }
+            FarmCubes.getInstance().SoftCurrencyController.Purchase(beans);
+        }
+
+        /// <summary>Quits, and deletes the account's data files as a new install would.</summary>
+        static void QuitAndDeleteDataFiles()
+        {
+            string account = Services.GetService<IAccountManager>().AccountId;
+            HeadlessPlayer.Quit();
+            Directory.Delete(Path.Combine(Application.dataPath, "..", "..", "Documents", "LorriRix", account), true);
+        }
+
+        static bool OnMap(int level)
+        {
+            return UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false) == level
+                && GameObject.Find("SceneHolder")?.GetComponent<FarmCubesMapScene>() != null;
+        }
+
+        [Fact]
+        public void Online_start_a_new_device_logs_in_pulls_its_empty_data_and_plays_level_1_and_logs_in_to_the_same_account_again()
+        {
+            BackendServer server = Engine.StartOnline();
+
+            BackendServer.Account account = server.Accounts.Single();
+            Assert.Equal(account.UserId.ToString(), Services.GetService<IAccountManager>().AccountId);
+            Assert.Equal(account.Token, Services.GetService<IAccountManager>().AccessToken);
+            Assert.Equal(0, Services.GetService<IDataCenter>().GetRevision());
+            Assert.Equal(1, LevelDataManager.GetSelectedLevelData().id);
+            Assert.NotNull(GameObject.Find("SceneHolder").GetComponent<FarmGameScene>());
+
+            Engine.Restart();
+
+            Assert.Single(server.Accounts);
+            Assert.Equal(LoginType.OnlineDevice, Services.GetService<IAccountManager>().LogStatus);
+            Assert.Equal(account.UserId.ToString(), Services.GetService<IAccountManager>().AccountId);
+            Assert.DoesNotContain("Exception", Engine.Log.ToString());
+        }
+
+        [Fact]
+        public void Sync_pushes_what_is_saved_in_play_a_fresh_install_starts_on_the_map_and_a_stale_push_is_merged_and_pushed_again()
+        {
+            BackendServer server = Engine.StartOnline();
+            Reach(6, 300);
+            UserItemHandler.GetInstance().Controller.UseHeart(2);
+            PUBCenterController pubs = FarmCubes.getInstance().PubCenterController;
+            PUB pub = pubs.GetAllPUBS().First(p => p.Locked && !p.IsPremium);
+            pubs.UnlockPUBForLevelAndReturn(pub.UnlockedAtLevel);
+            GoldStore.GoldSyncController.reportBuyInGameBooster(new[] { "plus_five_moves" });
+            HeadlessPlayer.RunSeconds(31);
+
+            BackendServer.Account account = server.Accounts.Single();
+            Assert.Equal("6", account.Data["UserProgressData-LastUnlockedNodeId"]);
+            Assert.Equal("300", account.Data["SoftCurrencyData-Amount"]);
+            Assert.Equal("3", account.Data["UserItemData-Hearts"]);
+            Assert.Equal("inGameBooster", (string)account.GoldReports.Single()["type"]);
+
+            QuitAndDeleteDataFiles();
+            Engine.StartGame();
+            Assert.True(OnMap(6));
+            Assert.Equal(300, FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount());
+            Assert.False(FarmCubes.getInstance().PubCenterController.IsPUBLocked(pub.Type));
+
+            // Another device of the account pushes first.
+            account.Data["SoftCurrencyData-Amount"] = "900";
+            account.Revision++;
+            UserProgressHandler.GetInstance().Controller.UnlockNextLevel(6);
+            FarmCubes.getInstance().SoftCurrencyController.Purchase(50);
+            HeadlessPlayer.RunSeconds(61);
+
+            Assert.Contains("StaleRevision", Engine.Log.ToString());
+            Assert.Equal(900, FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount());
+            Assert.Equal("900", account.Data["SoftCurrencyData-Amount"]);
+            Assert.Equal("7", account.Data["UserProgressData-LastUnlockedNodeId"]);
+        }
+
+        [Fact]
+        public void Offline_first_then_online_keeps_level_6_and_the_beans_and_the_server_gets_them()
+        {
+            Engine.StartNewGame();
+            Reach(6, 300);
+
+            BackendServer server = FarmCubesHost.Online.Start();
+            Engine.Restart();
+            HeadlessPlayer.RunSeconds(31);
+
+            Assert.True(OnMap(6));
+            Assert.Equal(300, FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount());
+            Assert.Equal("6", server.Accounts.Single().Data["UserProgressData-LastUnlockedNodeId"]);
+            Assert.Equal("300", server.Accounts.Single().Data["SoftCurrencyData-Amount"]);
+        }
+
+        [Fact]
+        public void A_401_on_the_first_pull_relogs_in_and_the_start_reaches_the_map_and_without_the_server_the_game_starts_offline()
+        {
+            BackendServer server = Engine.StartOnline();
+            Reach(3, 0);
+            HeadlessPlayer.RunSeconds(31);
+
+            server.TokenLifetime = TimeSpan.Zero;
+            QuitAndDeleteDataFiles();
+            FarmCubesHost.Scenes.BuildStartup();
+            for (int frame = 0; frame < 600 && !Engine.Log.ToString().Contains("401 Unauthorized"); frame++) HeadlessPlayer.RunFrame();
+            server.TokenLifetime = TimeSpan.FromDays(1);
+            HeadlessPlayer.RunSeconds(3);
+
+            string log = Engine.Log.ToString();
+            Assert.Equal(2, log.Substring(log.IndexOf("401 Unauthorized")).Split("DataCenterInit Handled").Length);
+            Assert.DoesNotContain("Exception", log);
+            Assert.True(OnMap(3));
+
+            server.Stop();
+            Engine.Restart();
+            Assert.Equal(LoginType.Offline, Services.GetService<IAccountManager>().LogStatus);
+            Assert.True(OnMap(3));
+        }
+    }
+}
