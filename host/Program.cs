@@ -14,6 +14,7 @@ namespace FarmCubesHost
         {
             HeadlessPlayer.Release = args.Contains("--release");
             Scenes.DebugAnalytics = args.Contains("--debug-analytics");
+            if (args.Contains("--online")) Online.Start(); else Online.Offline();
             Scenes.BuildStartup();
             string line;
             while (!HeadlessPlayer.QuitRequested && (line = Console.ReadLine()) != null)
