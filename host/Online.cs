@@ -26,12 +26,14 @@ namespace FarmCubesHost
             return server;
         }
 
-        /// <summary>Stops the stand-in if one runs; the game starts offline from then on.</summary>
+        /// <summary>Stops the stand-in if one runs; the game starts offline from then on. Profile
+        /// pictures come from the Facebook stand-in's graph, on or offline.</summary>
         public static void Offline()
         {
             if (server != null) server.Stop();
             server = null;
             CYROTOConfig.inst.InternetCheckURL = string.Empty;
+            CYROTOConfig.inst.FacebookPictureURL = SocialGraph.PictureUrl + "?id={0}&size={1}";
         }
     }
 }

@@ -78,6 +78,9 @@ public class CYROTOConfig : ScriptableObject
     [Tooltip("Facebook Profile picture size (in pixel)")]
     public int FacebookProfileSize = 150;
 
+    [Tooltip("Facebook profile picture address: {0} the social id, {1} the size")]
+    public string FacebookPictureURL = "https://graph.facebook.com/{0}/picture?width={1}&height={1}";
+
     [Tooltip("Number of days friends will be marked as idle (Used for Reengagement)")]
     public double DaysFriendIdle = 3;
 

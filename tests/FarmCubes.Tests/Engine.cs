@@ -63,6 +63,8 @@ namespace FarmCubesTests
             Log = new StringWriter();
             HeadlessPlayer.Log = Log;
             FarmCubesHost.Online.Offline();
+            FB.Logout();
+            SocialGraph.Reset();
             return root;
         }
 

@@ -38,7 +38,7 @@ namespace FarmCubesTests
         }
 
         /// <summary>Plays the last unlocked level from the map, wins it and waits through the map's rewards.</summary>
-        static void WinTheLastUnlockedLevel()
+        internal static void WinTheLastUnlockedLevel()
         {
             MapTests.Run("tap 384 512", "frames 20");
             // A level that unlocks a PUB shows it before the briefing.

@@ -192,7 +192,7 @@ namespace NorneRel.Social.Facebook
     public void GetAccountProfilePicture(string socialId, Action<Texture2D> textureCallback)
     {
       int picSize = CYROTOConfig.inst.FacebookProfileSize;
-      string url = string.Format("https://graph.facebook.com/{0}/picture?width={1}&height={1}", socialId, picSize.ToString());
+      string url = string.Format(CYROTOConfig.inst.FacebookPictureURL, socialId, picSize.ToString());
       string cacheFileName = ConvertUrlToKey(url);
 
       // A null cached entry counts as a miss and falls through to the disk copy.

@@ -1,0 +1,81 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using FarmCubesHost;
+using NorneRel;
+using NorneRel.Account;
+using Xunit;
+
+namespace FarmCubesTests
+{
+    /// <summary>
+    /// The Facebook jobs against the server stand-in: the Facebook stand-in logs its graph's user in
+    /// when the game asks; Facebook login needs the server (the account manager asks it).
+    /// </summary>
+    public class SocialTests
+    {
+        static BackendServer OnTheMapOnline(int lastUnlockedLevel)
+        {
+            BackendServer server = Engine.StartOnline();
+            UserProgressHandler.GetInstance().Controller.UnlockAllLevelToLevelId(lastUnlockedLevel);
+            Engine.Restart();
+            MapTests.Run("wait 2");
+            return server;
+        }
+
+        static void AssertFacebookAccount(BackendServer server, bool loggedIn)
+        {
+            IAccountManager account = Services.GetService<IAccountManager>();
+            Assert.Equal(loggedIn, CYROTO.IsLoggedInWithValidSession);
+            Assert.Equal(loggedIn ? LoginType.OnlineSocial : LoginType.OnlineDevice, account.LogStatus);
+            Assert.Equal(server.Accounts.Single(a => a.FacebookId == SocialGraph.Current.me.id).UserId.ToString(), account.AccountId);
+        }
+
+        [Fact]
+        public void The_settings_Facebook_button_logs_in_to_the_Facebook_account_and_out_and_after_level_6_the_connect_popup_logs_in()
+        {
+            BackendServer server = OnTheMapOnline(6);
+            MapTests.Run("click SettingButton:buttonSettings01", "frames 20");
+            Assert.Contains("txtConnectToFacebook text \"Log In\"", SwfInput.Screen());
+            MapTests.Run("click buttonFacebook01", "wait 3");
+            AssertFacebookAccount(server, true);
+
+            MapTests.Run("click SettingButton:buttonSettings01", "frames 20");
+            Assert.Contains("txtConnectToFacebook text \"Log Out\"", SwfInput.Screen());
+            MapTests.Run("click buttonFacebook01", "wait 3");
+            AssertFacebookAccount(server, false);
+
+            LevelPackTests.WinTheLastUnlockedLevel();
+            Assert.StartsWith("== ConnectToFaceBookPopup(Clone)", MapTests.Top());
+            MapTests.Run("click buttonFacebook01", "wait 3");
+            AssertFacebookAccount(server, true);
+            Assert.DoesNotContain("Exception", Engine.Log.ToString());
+        }
+
+        [Fact]
+        public void Hearts_asked_from_friends_are_sent_and_the_message_center_accepts_the_hearts_that_came()
+        {
+            OnTheMapOnline(4);
+            MapTests.Run("click MessageCenterButton:buttonInvisible01", "wait 2");
+            Assert.DoesNotContain("txtItemText", SwfInput.Screen());
+            MapTests.Run("key Escape", "frames 20");
+
+            MapTests.Run("click SettingButton:buttonSettings01", "frames 20", "click buttonFacebook01", "wait 3");
+            UserItemHandler.GetInstance().Controller.UseHeart(2);
+            MapTests.Run("click MessageCenterButton:buttonInvisible01", "wait 2");
+            string screen = SwfInput.Screen();
+            Assert.Contains("txtName text \"Alex Barnes\"", screen);
+            Assert.Contains("txtItemText text \"Sent a Heart\"", screen);
+            Assert.Contains("txtItemText text \"Asked a Heart\"", screen);
+
+            MapTests.Run("click buttonGreenCheck01", "wait 2");
+            Assert.Equal(4, UserItemHandler.GetInstance().Controller.Hearts);
+            Assert.DoesNotContain("txtItemText", SwfInput.Screen());
+            Assert.Contains(SocialGraph.Current.requests, r => r.to == "10000003" && r.action_type == "send");
+            Assert.DoesNotContain(SocialGraph.Current.requests, r => r.to == SocialGraph.Current.me.id);
+
+            UserItemHandler.GetInstance().Controller.UseHeart(4);
+            MapTests.Run("key Escape", "frames 20", "tap 384 512", "frames 20", "click buttonPlayAll01", "frames 20", "click buttonAskFriend", "frames 20");
+            Assert.Equal(new[] { "10000002", "10000003" }, SocialGraph.Current.requests.Where(r => r.action_type == "askfor").Select(r => r.to));
+        }
+    }
+}
