@@ -34,9 +34,14 @@ public class FarmTutorialController
         get { return TutorialSegments[0]; }
     }
 
+    /// <summary>
+    /// A level's tutorial runs while the level is new, as processLevelComplete counts it: the last
+    /// unlocked one. Once it is passed, its tutorial does not run again.
+    /// </summary>
     public bool CanShowTutorial()
     {
-        if (data == null || data.segmentPrefabs == null)
+        if (data == null || data.segmentPrefabs == null
+            || UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false) != LevelDataManager.GetSelectedLevelData().id)
         {
             return false;
         }
