@@ -8,9 +8,10 @@ namespace FarmCubesHost
     /// <summary>
     /// The part of the screen that is not uniSWF clips, printed after them: where a tap or a swap
     /// goes. In a level, each board tile that holds something, with the screen pixel of its centre:
-    ///   (X, Y) at PX PY: KIND LEVEL[, KIND LEVEL][, grass LEVEL][, hint]
-    /// its occupant, then what covers it (a cage, mud, hay), grass still to collect, and "hint" while
-    /// the animal stands on its hint animation. On the map, each level node:
+    ///   (X, Y) at PX PY: KIND LEVEL[, KIND LEVEL][, grass LEVEL][, hint][, hand]
+    /// its occupant, then what covers it (a cage, mud, hay), grass still to collect, "hint" while
+    /// the animal stands on its hint animation, and "hand" on the two tiles of the swap that a
+    /// tutorial step shows. On the map, each level node:
     ///   NUMBER locked|unlocked|coming soon, N stars at PX PY
     /// </summary>
     public static class BoardScreen
@@ -31,6 +32,7 @@ namespace FarmCubesHost
                     var grass = tile as ObjectiveTile;
                     if (grass != null && grass.Level > 0) objects.Add("grass " + grass.Level);
                     if (Hint(GameScene.GetCubeFromObject(tile.GetObject(1)))) objects.Add("hint");
+                    if (Hand(level as FarmGameScene, (int)gameTile.X, (int)gameTile.Y)) objects.Add("hand");
                     if (objects.Count == 0) continue;
                     text.Append("  (").Append(gameTile.X).Append(", ").Append(gameTile.Y).Append(") at ")
                         .Append(Pixel(level.MainCamera, tile.transform.position)).Append(": ").Append(string.Join(", ", objects)).Append('\n');
@@ -63,6 +65,14 @@ namespace FarmCubesHost
             var clip = cube is AnimalCube ? cube.GetComponent<MovieClipBehaviour>() : null;
             return clip != null && clip.stage != null && clip.stage.numChildren > 0
                 && clip.stage.getChildAt(0) is MovieClip root && root.currentLabel == "Hint";
+        }
+
+        /// <summary>A tile of the swap that the current tutorial step's hand shows, while the step takes it.</summary>
+        static bool Hand(FarmGameScene level, int x, int y)
+        {
+            if (level == null || level.farmTutorialController == null || !level.farmTutorialController.HaveTutorialSegments()) return false;
+            TutorialMask mask = level.farmTutorialController.TutorialSegments[0].Mask;
+            return mask.readyForInput && mask.validCoords.Exists(c => c.x == x && c.y == y);
         }
 
         /// <summary>The screen pixel a point shows at through the orthographic camera (the inverse of ScreenPointToRay).</summary>

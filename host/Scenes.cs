@@ -41,6 +41,7 @@ namespace FarmCubesHost
 
             GameSceneBuilder.Register();
             MapSceneBuilder.Register();
+            TutorialPrefabs.Register();
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace FarmCubesTests
             WaitForPopups();
             // The animals have landed.
             Run("wait 2");
-            var tiles = Regex.Matches(SwfInput.Screen(), @"\((\d), (\d)\) at (\d+ \d+): (\w+) 1(, hint)?\n")
+            var tiles = Regex.Matches(SwfInput.Screen(), @"\((\d), (\d)\) at (\d+ \d+): (\w+) 1(, hint)?(, hand)?\n")
                 .ToDictionary(m => (x: int.Parse(m.Groups[1].Value), y: int.Parse(m.Groups[2].Value)), m => (pixel: m.Groups[3].Value, kind: m.Groups[4].Value));
             // A swap of neighbours a and b makes a line when either one, moved, has two more of its kind in a row or column.
             bool Line((int x, int y) at, (int x, int y) from, string kind, (int x, int y) d)
@@ -121,14 +121,14 @@ namespace FarmCubesTests
         {
             Engine.StartNewGame();
             WaitForPopups();
-            // Swapping (2,7) and (3,7) lines up three chickens.
-            Run("wait 2", "down 284 162", "up 384 162", "wait 3");
-            Assert.Superset(new[] { "CowSelect", "CubeSwitch", "ChickenCombine" }.ToHashSet(), SoundsPlaying().ToHashSet());
+            // Swapping (3,1) and (3,0), the tutorial's move, lines up three sheep.
+            Run("wait 2", "down 384 762", "up 384 862", "wait 3");
+            Assert.Superset(new[] { "SheepSelect", "CubeSwitch", "SheepCombine" }.ToHashSet(), SoundsPlaying().ToHashSet());
 
             Run("click buttonPause01", "frames 20", "click buttonSound01", "click buttonPlayAll01", "frames 20");
             Engine.Restart();
             WaitForPopups();
-            Run("wait 2", "down 284 162", "up 384 162", "wait 3");
+            Run("wait 2", "down 384 762", "up 384 862", "wait 3");
             Assert.Contains("txtMoves text \"14\"", SwfInput.Screen());
             Assert.Empty(SoundsPlaying());
         }

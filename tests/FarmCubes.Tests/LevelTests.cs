@@ -19,19 +19,24 @@ namespace FarmCubesTests
             for (int frame = 0; frame < 600 && PopupManager.PopupsArePresent; frame++) HeadlessPlayer.RunFrame();
             Assert.Equal("15", Hud("txtMoves"));
 
+            // Once the animals have landed, the tutorial's swap, (3,1) up to (3,0), lines up three sheep;
+            // its next step ends on OK.
+            HeadlessPlayer.RunSeconds(2);
+            Commands.Run("down 384 762");
+            Commands.Run("up 384 862");
+            HeadlessPlayer.RunSeconds(3);
+            Assert.Equal("14", Hud("txtMoves"));
+            string score = Hud("txtScore");
+            Assert.NotEqual("0", score);
+            Commands.Run("click buttonOK");
+            HeadlessPlayer.RunSeconds(1);
+
             // Level 1's bottom row is 0 0 1 0 3 1 3: swapping the tiles (5,7) and (6,7) makes no line.
             Commands.Run("down 584 162");
             Commands.Run("up 684 162");
             HeadlessPlayer.RunSeconds(2);
-            Assert.Equal("15", Hud("txtMoves"));
-            Assert.Equal("0", Hud("txtScore"));
-
-            // Swapping (2,7) and (3,7) lines up three of animal 0.
-            Commands.Run("down 284 162");
-            Commands.Run("up 384 162");
-            HeadlessPlayer.RunSeconds(3);
             Assert.Equal("14", Hud("txtMoves"));
-            Assert.NotEqual("0", Hud("txtScore"));
+            Assert.Equal(score, Hud("txtScore"));
         }
     }
 }
