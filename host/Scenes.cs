@@ -40,6 +40,7 @@ namespace FarmCubesHost
 
             GameSceneBuilder.Register();
             MapSceneBuilder.Register();
+            TutorialPrefabs.Register();
         }
 
         /// <summary>
