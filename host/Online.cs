@@ -1,11 +1,13 @@
 using System.Reflection;
+using NorneRel;
 
 namespace FarmCubesHost
 {
     /// <summary>
     /// The host's --online switch: the game's server stand-in (stubs/Backend) on a free local port,
-    /// with the config's Game endpoint and connectivity check pointed at it. Without it the check
-    /// has no address to open, so the game runs offline and calls no outside address.
+    /// with the config's Game endpoint and connectivity check, and the services' Passport and
+    /// Leaderboards endpoints, pointed at it. Without it the check has no address to open, so the
+    /// game runs offline and calls no outside address.
     /// </summary>
     public static class Online
     {
@@ -23,6 +25,8 @@ namespace FarmCubesHost
             // starts); it looks the Game endpoint up again.
             typeof(CYROTOConfig).GetField("cachedEndpoints", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(config, null);
             config.InternetCheckURL = server.Address;
+            // The services' servers, Passport and Leaderboards, are the stand-in too.
+            ServicesConfig.inst.Endpoints.ForEach(endpoint => endpoint.address = server.Address);
             return server;
         }
 

@@ -10,7 +10,8 @@ namespace NorneRel
     {
         public enum Server
         {
-            Passport
+            Passport,
+            Leaderboards
         }
 
         [Serializable]
@@ -27,7 +28,8 @@ namespace NorneRel
         {
             return new List<Endpoint>
             {
-                new Endpoint { server = Server.Passport, address = "http://localhost/passport" }
+                new Endpoint { server = Server.Passport, address = "http://localhost/passport" },
+                new Endpoint { server = Server.Leaderboards, address = "http://localhost/leaderboards" }
             };
         }
     }

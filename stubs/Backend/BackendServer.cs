@@ -5,8 +5,12 @@
 // the account of the Facebook user the token names (its text up to the first '|', or all of it),
 // linking that user to the device's account the first time; the player's data is a flat map of
 // strings under a revision that each push raises, and a push at another revision answers
-// StaleRevision with the current data; gold reports are kept. Calls under /users/{id} need that
-// user's unexpired token and get a 401 without it. GET / is the page the connectivity check opens.
+// StaleRevision with the current data; gold reports and device tokens are kept. Calls under
+// /users/{id} need that user's unexpired token and get a 401 without it. GET / is the page the
+// connectivity check opens. It is also the Leaderboards and Passport address: each level's rankings
+// come from the high scores in its users' data, ranked dense (1,1,2) or standard (1,1,3), and the
+// Passport answers users by id with their Facebook id and name. A purchase receipt is verified
+// once; one it has seen answers 400.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,9 +35,14 @@ public class BackendServer
         public Dictionary<string, string> Data = new Dictionary<string, string>();
         public int Revision;
         public List<JObject> GoldReports = new List<JObject>();
+        public string FacebookName;
+        public List<string> DeviceTokens = new List<string>();
     }
 
     public readonly List<Account> Accounts = new List<Account>();
+
+    /// <summary>The bodies of the purchases verified, in order.</summary>
+    public readonly List<JObject> Purchases = new List<JObject>();
 
     /// <summary>How long a token is good for after its login.</summary>
     public TimeSpan TokenLifetime = TimeSpan.FromDays(1);
@@ -48,7 +57,8 @@ public class BackendServer
     /// <summary>The server's root, e.g. http://127.0.0.1:40123: the Game endpoint.</summary>
     public string Address { get; private set; }
 
-    public BackendServer()
+    /// <summary>On a free port, or on the port given: that of a stopped server, back up with no accounts.</summary>
+    public BackendServer(int port = 0)
     {
         endpoints = new Dictionary<string, Func<Account, JObject, (int, object)>>
         {
@@ -58,10 +68,16 @@ public class BackendServer
             { "GET /users/{0}/data", (account, body) => (200, new { data = account.Data, revision = account.Revision }) },
             { "POST /users/{0}/data", PushData },
             { "POST /users/{0}/gold", (account, body) => { account.GoldReports.Add(body); return (200, new { reports = account.GoldReports.Count }); } },
+            { "POST /users/{0}/devices", (account, body) => { account.DeviceTokens.Add((string)body["deviceId"]); return (200, new { devices = account.DeviceTokens.Count }); } },
+            { "POST /purchases/verify", Verify },
+            { "GET /leaderboards", (none, body) => (200, Enumerable.Range((int?)body["offset"] ?? 0, (int?)body["limit"] ?? 10).Select(level => Board(level + 1, body)).ToList()) },
+            { "GET /leaderboards/{level}", (none, body) => (200, Board((int)body["level"], body)) },
+            { "GET /leaderboards/{level}/users/{id}", (none, body) => { RankEntry entry = Rankings((int)body["level"], body).Find(r => r.id == (string)body["id"]); return entry != null ? (200, entry) : (404, new { error = "NotFound" }); } },
+            { "GET /farmcubes/users", (none, body) => (200, new { users = Accounts.Where(a => body["ids"].Values<string>().Contains(a.UserId.ToString())).Select(a => new { id = a.UserId.ToString(), facebook_id = a.FacebookId, facebook_name = a.FacebookName }) }) },
         };
         while (listener == null)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
+            var probe = new TcpListener(IPAddress.Loopback, port);
             probe.Start();
             Address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
@@ -117,10 +133,19 @@ public class BackendServer
     {
         string text = new StreamReader(request.InputStream).ReadToEnd();
         JObject body = text.Trim().Length > 0 ? JObject.Parse(text) : new JObject();
+        foreach (string key in request.QueryString.AllKeys) body[key] = request.QueryString[key];
         Match user = Regex.Match(request.Url.AbsolutePath, @"^/users/(\d+)/");
         string path = user.Success ? "/users/{0}/" + request.Url.AbsolutePath.Substring(user.Length) : request.Url.AbsolutePath;
+        Match board = Regex.Match(path, @"^/leaderboards/(\d+)(/users/(\d+))?$");
+        if (board.Success)
+        {
+            body["level"] = int.Parse(board.Groups[1].Value);
+            body["id"] = board.Groups[3].Value;
+            path = board.Groups[2].Success ? "/leaderboards/{level}/users/{id}" : "/leaderboards/{level}";
+        }
         Func<Account, JObject, (int, object)> endpoint;
-        if (!endpoints.TryGetValue(request.HttpMethod + " " + path, out endpoint)) return (404, new { error = "UnknownError" });
+        string method = request.Headers["X-HTTP-Method-Override"] ?? request.HttpMethod;
+        if (!endpoints.TryGetValue(method + " " + path, out endpoint)) return (404, new { error = "UnknownError" });
         if (!user.Success) return endpoint(null, body);
 
         Account account = Accounts.Find(a => a.UserId == int.Parse(user.Groups[1].Value));
@@ -136,7 +161,7 @@ public class BackendServer
 
     Account NewAccount(string deviceId)
     {
-        var account = new Account { UserId = Accounts.Count + 1, DeviceId = deviceId };
+        var account = new Account { UserId = Accounts.Count == 0 ? 1 : Accounts.Max(a => a.UserId) + 1, DeviceId = deviceId };
         Accounts.Add(account);
         return account;
     }
@@ -174,5 +199,51 @@ public class BackendServer
             else account.Data.Remove((string)op["key"]);
         }
         return (200, new { revision = ++account.Revision });
+    }
+
+    /// <summary>Google's purchase token, Apple's receipt or Amazon's receipt id: each verifies once.</summary>
+    (int, object) Verify(Account none, JObject body)
+    {
+        string receipt = (string)(body["purchaseToken"] ?? body["receiptData"] ?? body["receiptId"]);
+        if (string.IsNullOrEmpty(receipt) || Purchases.Any(p => (string)(p["purchaseToken"] ?? p["receiptData"] ?? p["receiptId"]) == receipt))
+            return (400, new { error = "InvalidReceipt" });
+        Purchases.Add(body);
+        return (200, new { verified = (string)body["productId"] });
+    }
+
+    object Board(int level, JObject query)
+    {
+        return new { level_id = level, rankings = Rankings(level, query).Take((int?)query["length"] ?? 10).ToList() };
+    }
+
+    /// <summary>The users with a high score on the level in their data ("UserProgressData-HighScores",
+    /// one score a level joined by '|'), best first; equal scores share a rank, and the next rank is
+    /// one more (dense) or their place (standard, as ?ranking=standard asks).</summary>
+    List<RankEntry> Rankings(int level, JObject query)
+    {
+        var ranked = new List<RankEntry>();
+        foreach (var entry in Accounts.Select(a => (a.UserId, score: HighScore(a, level))).Where(e => e.score > 0).OrderByDescending(e => e.score).ThenBy(e => e.UserId))
+        {
+            RankEntry last = ranked.LastOrDefault();
+            int rank = last != null && last.score == entry.score ? last.rank
+                : (string)query["ranking"] == "standard" ? ranked.Count + 1 : (last == null ? 0 : last.rank) + 1;
+            ranked.Add(new RankEntry { id = entry.UserId.ToString(), rank = rank, score = entry.score });
+        }
+        return ranked;
+    }
+
+    static int HighScore(Account account, int level)
+    {
+        string scores;
+        string[] perLevel = account.Data.TryGetValue("UserProgressData-HighScores", out scores) ? scores.Split('|') : new string[0];
+        int score;
+        return level <= perLevel.Length && int.TryParse(perLevel[level - 1], out score) ? score : 0;
+    }
+
+    class RankEntry
+    {
+        public string id;
+        public int rank;
+        public int score;
     }
 }
