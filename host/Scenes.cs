@@ -31,6 +31,7 @@ namespace FarmCubesHost
             game.GoogleAnalytics = new GameObject("GoogleAnalytics").AddComponent<GoogleAnalyticsV3>();
             game.EnableDebugAnalytics = DebugAnalytics;
             main.AddComponent<FyberAdsManager>();
+            main.AddComponent<PushNotificationManager>();
             var soundObject = new GameObject("FarmSoundManager");
             soundObject.SetActive(false);
             var sound = soundObject.AddComponent<FarmSoundManager>();

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using Soomla.Store;
 
 /// <summary>
 /// The gold shop: five gold packs bought through the store. It returns GOLD_PURCHASED, the gold
@@ -12,40 +10,6 @@ public class BuyGoldPopup : SwfPopup
 
     private string pendingProductId;
 
-    /// <summary>
-    /// Buys a store pack: done gets the gold it added once the store reports it paid, 0 when the
-    /// buy is cancelled or fails. Returns false, calling nothing, when the store does not offer the
-    /// pack (it could not be reached).
-    /// </summary>
-    public static bool Purchase(string productId, Action<int> done)
-    {
-        VirtualCurrencyPack pack = StoreInfo.CurrencyPacks.Find(p => p.ItemId == productId);
-        if (pack == null)
-        {
-            return false;
-        }
-
-        Action<PurchasableVirtualItem, string, Dictionary<string, string>> paid = null;
-        Action<PurchasableVirtualItem> cancelled = null;
-        Action<string> failed = null;
-        Action<int> finish = amount =>
-        {
-            StoreEvents.OnMarketPurchase -= paid;
-            StoreEvents.OnMarketPurchaseCancelled -= cancelled;
-            StoreEvents.OnUnexpectedErrorInStore -= failed;
-            done(amount);
-        };
-        paid = (item, payload, extra) => { if (item == pack) finish(new FCStoreAssets().GetGoldAmount(productId)); };
-        cancelled = item => { if (item == pack) finish(0); };
-        failed = message => finish(0);
-        StoreEvents.OnMarketPurchase += paid;
-        StoreEvents.OnMarketPurchaseCancelled += cancelled;
-        StoreEvents.OnUnexpectedErrorInStore += failed;
-
-        StoreInventory.BuyItem(productId);
-        return true;
-    }
-
     public override void DidBecomeActive()
     {
         base.DidBecomeActive();
@@ -55,11 +19,10 @@ public class BuyGoldPopup : SwfPopup
     protected override void InitPopup()
     {
         // Prices are shown as the store states them, once it has told them.
-        foreach (VirtualCurrencyPack pack in StoreInfo.CurrencyPacks)
+        for (int index = 0; index < PRODUCT_IDS.Length; index++)
         {
-            int index = Array.IndexOf(PRODUCT_IDS, pack.ItemId);
-            string price = ((PurchaseWithMarket)pack.PurchaseType).MarketItem.MarketPriceAndCurrency;
-            if (index >= 0 && price != null)
+            string price = GoldStore.GetProductPrice(PRODUCT_IDS[index]);
+            if (price != null)
             {
                 SetTextField("goldPack0" + (index + 1) + ".txtPrice", price, null);
             }
@@ -87,7 +50,7 @@ public class BuyGoldPopup : SwfPopup
     {
         pendingProductId = productId;
         FarmCubeAnalytics.getInstance().SelectGold(productId);
-        if (!Purchase(productId, onPurchaseDone))
+        if (!GoldStore.Purchase(productId, onPurchaseDone))
         {
             PopupManager.SpawnPopup(PopupType.BuyGoldReconnectPopup, null, onReconnectDismissed);
         }

@@ -35,7 +35,8 @@ public static class CYROTO
     public static string GameVersion { get; private set; }
 
     /// <summary>
-    /// Runs the "AccountManagerInit" and then the "DataCenterInit" sequence; onComplete gets true
+    /// Runs the "AccountManagerInit" and then the "LeaderboardsInit" and "DataCenterInit" sequences,
+    /// and starts the services that need the account; onComplete gets true
     /// when the account was handled. It runs once the data center is set up for the account and
     /// before an online pull answers, so the modules the game then builds are there when the pulled
     /// data is merged into them (the game waits for IDataCenter.HasInitialized).
@@ -49,7 +50,9 @@ public static class CYROTO
         Services.StartSequence("AccountManagerInit", accountReady =>
         {
             dataAccountId = Services.GetService<IAccountManager>().AccountId;
+            Services.StartSequence("LeaderboardsInit", null, FriendStore);
             Services.StartSequence("DataCenterInit");
+            StartAccountServices();
             // From the account to itself: its modules merge the server data when the pull answers.
             Services.GetService<IDataCenter>().Transfer(dataAccountId);
             onComplete(accountReady);
@@ -134,6 +137,7 @@ public static class CYROTO
     private static void ReloadAccountData(Action onReloaded)
     {
         dataAccountId = Services.GetService<IAccountManager>().AccountId;
+        Services.StartSequence("LeaderboardsInit", null, FriendStore);
         Services.StartSequence("DataCenterInit", success =>
         {
             FarmCubes.getInstance().ReloadModules();
@@ -142,6 +146,19 @@ public static class CYROTO
                 onReloaded();
             }
         });
+        StartAccountServices();
+    }
+
+    /// <summary>
+    /// With the backend handler that DataCenterInit registered for the account (none offline):
+    /// receipts of paid purchases are verified, and the start-up scene's PushNotificationManager
+    /// registers the device for push notifications.
+    /// </summary>
+    private static void StartAccountServices()
+    {
+        IBackendHandler backendHandler = Services.GetService<IBackendHandler>();
+        GoldStore.StartPurchaseVerification(backendHandler);
+        UnityEngine.Object.FindObjectOfType<PushNotificationManager>().Init(backendHandler);
     }
 
     /// <summary>

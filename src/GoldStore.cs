@@ -1,9 +1,12 @@
-using System.Collections.Generic;
-using Soomla.Store;
+using System;
+using NorneRel;
+using NorneRel.Purchase;
+using NorneRel.Purchase.Soomla;
 
 /// <summary>
-/// The player's gold: credited when the store reports a paid gold pack of FCStoreAssets, spent in
-/// the game, and kept on the device. Not static, so CYROTO.GoldStore can stand for it.
+/// The player's gold: bought as the packs of FCStoreAssets through the purchase manager over the
+/// Soomla purchase system, spent in the game, and kept on the device. Online, each paid pack's
+/// receipt is verified by the game server. Not static, so CYROTO.GoldStore can stand for it.
 /// </summary>
 public class GoldStore
 {
@@ -18,18 +21,37 @@ public class GoldStore
 
     private static FCStoreAssets storeAssets;
     private static GoldSyncController goldSyncController;
+    private static SoomlaPurchaseSystem purchaseSystem;
+    private static IPurchaseManager purchaseManager;
+    private static PurchaseVerificationBatcher verificationBatcher;
+    private static IPurchaseVerifier purchaseVerifier;
+    private static bool storeReady;
+    private static string pendingItemKey;
+    private static Action<int> pendingDone;
 
     /// <summary>
-    /// Initializes the store with these assets; from then on every paid pack adds its gold.
+    /// Sets the store up with these assets; from then on every paid pack adds its gold. The store
+    /// is set up once a run of the app: a later start in the same process (as the tests start the
+    /// game again) keeps it, since what subscribed to the store's static events stays subscribed.
     /// </summary>
     public static FCStoreAssets StoreAssets
     {
         set
         {
             storeAssets = value;
-            StoreEvents.OnMarketPurchase -= HandleMarketPurchase;
-            StoreEvents.OnMarketPurchase += HandleMarketPurchase;
-            SoomlaStore.Initialize(value);
+            if (purchaseManager != null)
+            {
+                return;
+            }
+            verificationBatcher = new PurchaseVerificationBatcher();
+            purchaseVerifier = new GooglePlayVerification(verificationBatcher);
+            purchaseSystem = new SoomlaPurchaseSystem();
+            purchaseManager = new PurchaseManager();
+            purchaseManager.InitComplete += () => storeReady = true;
+            purchaseManager.InitFailed += () => storeReady = false;
+            purchaseManager.PurchaseComplete += HandlePurchaseComplete;
+            purchaseManager.PurchaseFailed += productId => FinishPurchase(0);
+            purchaseManager.Init(purchaseSystem, value.Items);
         }
     }
 
@@ -43,6 +65,45 @@ public class GoldStore
             }
             return goldSyncController;
         }
+    }
+
+    /// <summary>
+    /// With the account's backend handler (online), paid purchases are queued for the account and
+    /// their receipts sent to the game server, with what an earlier run could not send; with none
+    /// (offline) nothing is verified.
+    /// </summary>
+    public static void StartPurchaseVerification(IBackendHandler backendHandler)
+    {
+        if (backendHandler != null)
+        {
+            verificationBatcher.Init(backendHandler);
+        }
+        purchaseSystem.SetPurchaseVerifier(backendHandler == null ? null : purchaseVerifier);
+    }
+
+    /// <summary>
+    /// Buys a pack: done gets the gold it added once the store reports it paid, 0 when the buy is
+    /// cancelled or fails. Returns false, calling nothing, when the store could not be set up (it
+    /// could not be reached) or does not sell the pack.
+    /// </summary>
+    public static bool Purchase(string itemKey, Action<int> done)
+    {
+        if (!storeReady || storeAssets.GetGoldAmount(itemKey) == 0)
+        {
+            return false;
+        }
+        pendingItemKey = itemKey;
+        pendingDone = done;
+        purchaseManager.PurchaseItem(itemKey);
+        return true;
+    }
+
+    /// <summary>
+    /// The pack's price as the store states it; null while the store is not set up.
+    /// </summary>
+    public static string GetProductPrice(string itemKey)
+    {
+        return storeReady ? purchaseManager.GetProductPrice(itemKey) : null;
     }
 
     public static int GetGoldLeft()
@@ -73,8 +134,24 @@ public class GoldStore
         }
     }
 
-    private static void HandleMarketPurchase(PurchasableVirtualItem item, string payload, Dictionary<string, string> extra)
+    private static void HandlePurchaseComplete(string productId)
     {
-        SetGold(GetGoldLeft() + storeAssets.GetGoldAmount(item.ItemId));
+        int amount = storeAssets.GetGoldAmount(productId);
+        SetGold(GetGoldLeft() + amount);
+        if (productId == pendingItemKey)
+        {
+            FinishPurchase(amount);
+        }
+    }
+
+    private static void FinishPurchase(int amount)
+    {
+        Action<int> done = pendingDone;
+        pendingDone = null;
+        pendingItemKey = null;
+        if (done != null)
+        {
+            done(amount);
+        }
     }
 }

@@ -50,7 +50,7 @@ public class StarterPackPopup : SwfPopup
 
     private void buy()
     {
-        if (!BuyGoldPopup.Purchase(BundlePackageManager.GetExistBundleFromType(BUNDLE).ProductId, onPurchaseDone))
+        if (!GoldStore.Purchase(BundlePackageManager.GetExistBundleFromType(BUNDLE).ProductId, onPurchaseDone))
         {
             PopupManager.SpawnPopup(PopupType.BuyGoldReconnectPopup, null, onReconnectDismissed);
         }

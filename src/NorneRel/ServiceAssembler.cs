@@ -54,6 +54,7 @@ namespace NorneRel
       this.serviceRegistry.RegisterService(typeof(IDataCenter), new DataCenter());
       this.serviceRegistry.RegisterService(typeof(ISequenceManager), new InitSequenceManager());
       this.serviceRegistry.RegisterService(typeof(ISocialHelper), new FacebookHelper());
+      this.serviceRegistry.RegisterService(typeof(ILeaderboardsManager), new LeaderboardsManager());
     }
 
     private void BuildInitSequenceChain()
@@ -65,10 +66,12 @@ namespace NorneRel
 
       ISequenceManager sequenceManager = this.serviceRegistry.GetService<ISequenceManager>();
       // Sequences are stored by key; Services.StartSequence must use these exact strings
-      // ("AccountManagerInit", "DataCenterInit").
+      // ("AccountManagerInit", "DataCenterInit", "LeaderboardsInit").
       sequenceManager.AddInitSequence("AccountManagerInit", new List<ISequenceHandler> { new AccountManagerInitSequence(this.gameID, this.gameToken, this.gameVersion) });
       // This step gets the registry itself, so it can look up or add services while it runs.
       sequenceManager.AddInitSequence("DataCenterInit", new List<ISequenceHandler> { new DataCenterInitSequence(this.gameID, this.gameToken, this.gameVersion, this.serviceRegistry) });
+      // Started after each login with the friend store as its argument (CYROTO).
+      sequenceManager.AddInitSequence("LeaderboardsInit", new List<ISequenceHandler> { new LeaderboardsInitSequence(ServicesConfig.inst.GetURL(ServicesConfigData.Server.Leaderboards), ServicesConfig.inst.GetURL(ServicesConfigData.Server.Passport), this.serviceRegistry) });
     }
 
     /// <summary>

@@ -1,21 +1,23 @@
 // Stand-in for Prime31's Google Cloud Messaging plug-in for Android: GoogleCloudMessaging and the
-// events of GoogleCloudMessagingManager. Google's servers are not reachable headless, so a
-// registration is recorded (the sender ids asked for) and never succeeds.
+// events of GoogleCloudMessagingManager. Google's servers are not reachable headless: a registration
+// succeeds at once with a registration id made from the sender id and this device's id.
 using System;
-using System.Collections.Generic;
+using UnityEngine;
 
 public static class GoogleCloudMessaging
 {
-    /// <summary>The sender ids register was called with, in order.</summary>
-    public static readonly List<string> RegisteredSenderIds = new List<string>();
-
     public static void register(string gcmSenderId)
     {
-        RegisteredSenderIds.Add(gcmSenderId);
+        GoogleCloudMessagingManager.RegistrationSucceeded(gcmSenderId + ":" + SystemInfo.deviceUniqueIdentifier);
     }
 }
 
 public static class GoogleCloudMessagingManager
 {
     public static event Action<string> registrationSucceededEvent;
+
+    internal static void RegistrationSucceeded(string registrationId)
+    {
+        if (registrationSucceededEvent != null) registrationSucceededEvent(registrationId);
+    }
 }

@@ -20,7 +20,7 @@ namespace NorneRel.Purchase
             if (batchData.Count > 0)
             {
                 batchData[0].verificationBody = batchData[0].verificationBody.Replace("-1", backendHandler.GetUserItemID());
-                backendHandler.MakeBackendRequest(string.Format(batchData[0].url, batchData[0].args), (result) =>
+                backendHandler.MakeBackendRequest(batchData[0].args == null ? batchData[0].url : string.Format(batchData[0].url, batchData[0].args), (result) =>
                 {
                     if (result.Success || result.StatusCode == System.Net.HttpStatusCode.BadRequest)
                     {
@@ -29,6 +29,7 @@ namespace NorneRel.Purchase
                             VerificationComplete.Invoke(batchData[0].productId);
                         }
                         batchData.RemoveAt(0);
+                        SaveBatchData();
                         BatchSend();
                     }
                     else

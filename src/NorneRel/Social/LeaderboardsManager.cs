@@ -55,6 +55,8 @@ namespace NorneRel.Social {
 
 			LoadFromCachedData();
             this.Initialized = true;
+			if (onInitializeCallback != null)
+				onInitializeCallback (true);
 		}
 
 		public void Dispose() {
