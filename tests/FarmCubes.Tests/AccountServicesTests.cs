@@ -1,0 +1,115 @@
+using System.Linq;
+using System.Threading;
+using FarmCubesHost;
+using NorneRel;
+using NorneRel.Account;
+using NorneRel.Data;
+using NorneRel.Social;
+using Soomla.Store;
+using UnityEngine;
+using Xunit;
+
+namespace FarmCubesTests
+{
+    /// <summary>The services started with the account: leaderboards, verified purchases, push registration.</summary>
+    public class AccountServicesTests
+    {
+        static void RunUntil(System.Func<bool> done)
+        {
+            for (int frame = 0; frame < 600 && !done(); frame++) HeadlessPlayer.RunFrame();
+        }
+
+        static string Ranks(ILeaderboardsManager leaderboards, int level)
+        {
+            return string.Join(", ", leaderboards.GetLeaderboardByLevel(level).Rankings.Select(p => p.name + " " + p.rank));
+        }
+
+        [Fact]
+        public void Leaderboards_online_every_level_is_ranked_dense_or_standard_as_asked_with_the_players_own_rank_and_offline_nothing_is_asked()
+        {
+            Engine.StartNewGame();
+            FriendProgressHandler.GetInstance().Initialize();
+            HeadlessPlayer.RunFrames(5);
+            Assert.Contains("Leaderboards initialized. Success? False", Engine.Log.ToString());
+            Assert.DoesNotContain("/leaderboards", Engine.Log.ToString());
+
+            BackendServer server = Engine.StartOnline();
+            Assert.Contains("Leaderboards initialized. Success? True", Engine.Log.ToString());
+            server.Accounts[0].Data["UserProgressData-HighScores"] = "3000";
+            foreach (var (name, scores) in new[] { ("Ann", "7000|100"), ("Bob", "7000"), ("Cid", "5000") })
+                server.Accounts.Add(new BackendServer.Account { UserId = server.Accounts.Count + 1, FacebookId = "fb" + name, FacebookName = name, Data = { ["UserProgressData-HighScores"] = scores } });
+            // As LeaderboardsInitSequence does for a Facebook player: the account's backend handler.
+            string me = Services.GetService<IAccountManager>().AccountId;
+            ILeaderboardsManager leaderboards = Services.GetService<ILeaderboardsManager>();
+            leaderboards.Initialize(ServicesConfig.inst.GetURL(ServicesConfigData.Server.Leaderboards), ServicesConfig.inst.GetURL(ServicesConfigData.Server.Passport),
+                new LeaderboardsController(CYROTO.FriendStore, new DataStorage(me)), Services.GetService<IBackendHandler>(), null);
+
+            // Every level, as long as the friends (none) and the player.
+            FriendProgressHandler.GetInstance().Initialize();
+            RunUntil(() => leaderboards.GetLeaderboardsAsList().Count > 0);
+            Assert.Equal(LevelDataManager.ComingSoonNodeId - 1, leaderboards.GetLeaderboardsAsList().Count);
+            Assert.Equal("Ann 1", Ranks(leaderboards, 2));
+
+            // The device player has no Facebook name, so the boards leave it out.
+            int answers = 0;
+            leaderboards.RefreshRankings(0, 1, 10, Leaderboard.RankingType.Dense, ok => answers++);
+            RunUntil(() => answers == 1);
+            Assert.Equal("Ann 1, Bob 1, Cid 2", Ranks(leaderboards, 1));
+            leaderboards.RefreshRankings(0, 1, 10, Leaderboard.RankingType.Standard, ok => answers++);
+            RunUntil(() => answers == 2);
+            Assert.Equal("Ann 1, Bob 1, Cid 3", Ranks(leaderboards, 1));
+            leaderboards.RefreshParticipantRanking(me, 1, ok => answers++);
+            RunUntil(() => answers == 3);
+            Participant mine = leaderboards.GetParticipantInfoByIxrarexID(me, 1);
+            Assert.Equal((3, 3000), (mine.rank, mine.score));
+        }
+
+        [Fact]
+        public void A_paid_gold_pack_adds_its_gold_once_its_receipt_is_verified_once_and_a_failed_send_is_kept_for_the_next_start_unpaid_nothing()
+        {
+            BackendServer server = Engine.StartOnline();
+            PopupManager.SpawnPopup(PopupType.BuyGoldPopup, null, null);
+            HeadlessPlayer.RunFrames(15);
+            Assert.Contains("txtPrice text \"$4.99\"", SwfInput.Screen());
+            Commands.Run("click goldPack02.buttonGoldPack02");
+            Assert.Equal(0, GoldStore.GetGoldLeft());
+            Assert.DoesNotContain("farm.currency", PlayerPrefs.GetString("1_1_Purchases"));
+
+            SoomlaStore.TestPurchasesSucceed = true;
+            try
+            {
+                // Paid, and the game quits before the server's answer comes: the next start sends it again.
+                Assert.True(GoldStore.Purchase("farm.currency.50", amount => { }));
+                Assert.Contains("farm.currency.50", PlayerPrefs.GetString("1_1_Purchases"));
+                SpinWait.SpinUntil(() => server.Purchases.Count == 1, 5000);
+                Engine.Restart();
+                Assert.Equal("[]", PlayerPrefs.GetString("1_1_Purchases"));
+                Assert.Equal("farm.currency.50", (string)server.Purchases.Single()["productId"]);
+                Assert.Contains("/purchases/verify ERROR:400", Engine.Log.ToString());
+
+                server.Stop();
+                Assert.True(GoldStore.Purchase("farm.currency.15", amount => { }));
+                HeadlessPlayer.RunFrames(5);
+            }
+            finally { SoomlaStore.TestPurchasesSucceed = false; }
+            Assert.Contains("farm.currency.15", PlayerPrefs.GetString("1_1_Purchases"));
+
+            server = new BackendServer(new System.Uri(server.Address).Port);
+            Engine.Restart();
+            server.Stop();
+            Assert.Equal("farm.currency.15", (string)server.Purchases.Single()["productId"]);
+            Assert.Equal("[]", PlayerPrefs.GetString("1_1_Purchases"));
+            Assert.Equal(65, GoldStore.GetGoldLeft());
+        }
+
+        [Fact]
+        public void Push_an_online_start_registers_the_device_with_gcm_and_sends_its_token_to_the_server_once()
+        {
+            BackendServer server = Engine.StartOnline();
+            Assert.StartsWith(CYROTOConfig.inst.GCMSenderId + ":", server.Accounts.Single().DeviceTokens.Single());
+
+            Engine.Restart();
+            Assert.Single(server.Accounts.Single().DeviceTokens);
+        }
+    }
+}
