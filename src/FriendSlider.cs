@@ -483,7 +483,10 @@ public class FriendSlider
 				// and reads its userData.
 				buttonInvite.name = "buttonInvite" + index;
 				buttonInvite.userData = index;
-				popup.registerButtonManually(buttonInvite as SWFButton);
+				// Items are populated again on every refresh (each loaded picture asks one), so the
+				// click is registered once, not once a refresh, which would invite once a refresh.
+				if (!buttonInvite.hasEventListener(MouseEvent.CLICK))
+					popup.registerButtonManually(buttonInvite as SWFButton);
 				
 				item.DrawProfilePicture(profilePicArea);
 				defaultPic.visible = false;

@@ -10,7 +10,8 @@
 // connectivity check opens. It is also the Leaderboards and Passport address: each level's rankings
 // come from the high scores in its users' data, ranked dense (1,1,2) or standard (1,1,3), and the
 // Passport answers users by id with their Facebook id and name. A purchase receipt is verified
-// once; one it has seen answers 400.
+// once; one it has seen answers 400. The friends of the Facebook stand-in's social graph are its
+// users from the start, with the high scores the graph gives them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,6 +76,11 @@ public class BackendServer
             { "GET /leaderboards/{level}/users/{id}", (none, body) => { RankEntry entry = Rankings((int)body["level"], body).Find(r => r.id == (string)body["id"]); return entry != null ? (200, entry) : (404, new { error = "NotFound" }); } },
             { "GET /farmcubes/users", (none, body) => (200, new { users = Accounts.Where(a => body["ids"].Values<string>().Contains(a.UserId.ToString())).Select(a => new { id = a.UserId.ToString(), facebook_id = a.FacebookId, facebook_name = a.FacebookName }) }) },
         };
+        // The Facebook stand-in's friends play too, with the progress their data holds.
+        foreach (SocialGraph.Person friend in SocialGraph.Current.friends)
+        {
+            Accounts.Add(new Account { UserId = friend.userId, FacebookId = friend.id, FacebookName = friend.name, Data = { ["UserProgressData-HighScores"] = string.Join("|", friend.highScores) } });
+        }
         while (listener == null)
         {
             var probe = new TcpListener(IPAddress.Loopback, port);
@@ -159,9 +165,12 @@ public class BackendServer
         return Accounts.Find(a => a.DeviceId == deviceId) ?? NewAccount(deviceId);
     }
 
+    /// <summary>The lowest user id not taken.</summary>
     Account NewAccount(string deviceId)
     {
-        var account = new Account { UserId = Accounts.Count == 0 ? 1 : Accounts.Max(a => a.UserId) + 1, DeviceId = deviceId };
+        int userId = 1;
+        while (Accounts.Any(a => a.UserId == userId)) userId++;
+        var account = new Account { UserId = userId, DeviceId = deviceId };
         Accounts.Add(account);
         return account;
     }
@@ -174,6 +183,7 @@ public class BackendServer
         Account account = Accounts.Find(a => a.FacebookId == facebookId)
             ?? Accounts.Find(a => a.DeviceId == deviceId && a.FacebookId == null) ?? NewAccount(deviceId);
         account.FacebookId = facebookId;
+        account.FacebookName = facebookId == SocialGraph.Current.me.id ? SocialGraph.Current.me.name : null;
         return Login(account);
     }
 

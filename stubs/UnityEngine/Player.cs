@@ -94,7 +94,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxEditor = 16 }
 
-    public enum NetworkReachability { NotReachable }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     /// <summary>The player runs as Unity's editor does: app files are read from StreamingAssets.</summary>
     public static class Application
@@ -107,8 +107,9 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
         public static string persistentDataPath { get { return Path.GetFullPath(dataPath + "/../PersistentData"); } }
 
-        /// <summary>Offline: there is no server to reach.</summary>
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+        /// <summary>As on a device with a network: the machine's local one. Whether a server answers
+        /// there is for the game's own connectivity check.</summary>
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int targetFrameRate { get; set; }
 
         public static bool HasProLicense() { return false; }

@@ -33,35 +33,26 @@ namespace FarmCubesTests
             Assert.Contains("Leaderboards initialized. Success? False", Engine.Log.ToString());
             Assert.DoesNotContain("/leaderboards", Engine.Log.ToString());
 
+            // A Facebook player's online start: the boards, as long as the friends and the player,
+            // come from the scores the server's users synced.
             BackendServer server = Engine.StartOnline();
-            Assert.Contains("Leaderboards initialized. Success? True", Engine.Log.ToString());
-            server.Accounts[0].Data["UserProgressData-HighScores"] = "3000";
-            foreach (var (name, scores) in new[] { ("Ann", "7000|100"), ("Bob", "7000"), ("Cid", "5000") })
-                server.Accounts.Add(new BackendServer.Account { UserId = server.Accounts.Count + 1, FacebookId = "fb" + name, FacebookName = name, Data = { ["UserProgressData-HighScores"] = scores } });
-            // As LeaderboardsInitSequence does for a Facebook player: the account's backend handler.
-            string me = Services.GetService<IAccountManager>().AccountId;
+            UserProgressHandler.GetInstance().Controller.SetLevelHighScore(1, 6100, false);
+            HeadlessPlayer.RunSeconds(31);
+            LoginHelper.GetInstance().Login(ok => { });
             ILeaderboardsManager leaderboards = Services.GetService<ILeaderboardsManager>();
-            leaderboards.Initialize(ServicesConfig.inst.GetURL(ServicesConfigData.Server.Leaderboards), ServicesConfig.inst.GetURL(ServicesConfigData.Server.Passport),
-                new LeaderboardsController(CYROTO.FriendStore, new DataStorage(me)), Services.GetService<IBackendHandler>(), null);
-
-            // Every level, as long as the friends (none) and the player.
-            FriendProgressHandler.GetInstance().Initialize();
             RunUntil(() => leaderboards.GetLeaderboardsAsList().Count > 0);
             Assert.Equal(LevelDataManager.ComingSoonNodeId - 1, leaderboards.GetLeaderboardsAsList().Count);
-            Assert.Equal("Ann 1", Ranks(leaderboards, 2));
+            Assert.Equal("Kim Meadows 1, Sam Fields 1, Alex Barnes 2", Ranks(leaderboards, 1));
 
-            // The device player has no Facebook name, so the boards leave it out.
             int answers = 0;
-            leaderboards.RefreshRankings(0, 1, 10, Leaderboard.RankingType.Dense, ok => answers++);
-            RunUntil(() => answers == 1);
-            Assert.Equal("Ann 1, Bob 1, Cid 2", Ranks(leaderboards, 1));
             leaderboards.RefreshRankings(0, 1, 10, Leaderboard.RankingType.Standard, ok => answers++);
-            RunUntil(() => answers == 2);
-            Assert.Equal("Ann 1, Bob 1, Cid 3", Ranks(leaderboards, 1));
+            RunUntil(() => answers == 1);
+            Assert.Equal("Kim Meadows 1, Sam Fields 1, Alex Barnes 3", Ranks(leaderboards, 1));
+            string me = Services.GetService<IAccountManager>().AccountId;
             leaderboards.RefreshParticipantRanking(me, 1, ok => answers++);
-            RunUntil(() => answers == 3);
+            RunUntil(() => answers == 2);
             Participant mine = leaderboards.GetParticipantInfoByIxrarexID(me, 1);
-            Assert.Equal((3, 3000), (mine.rank, mine.score));
+            Assert.Equal((1, 6100), (mine.rank, mine.score));
         }
 
         [Fact]
@@ -106,10 +97,10 @@ namespace FarmCubesTests
         public void Push_an_online_start_registers_the_device_with_gcm_and_sends_its_token_to_the_server_once()
         {
             BackendServer server = Engine.StartOnline();
-            Assert.StartsWith(CYROTOConfig.inst.GCMSenderId + ":", server.Accounts.Single().DeviceTokens.Single());
+            Assert.StartsWith(CYROTOConfig.inst.GCMSenderId + ":", server.Accounts.Single(a => a.DeviceId != null).DeviceTokens.Single());
 
             Engine.Restart();
-            Assert.Single(server.Accounts.Single().DeviceTokens);
+            Assert.Single(server.Accounts.Single(a => a.DeviceId != null).DeviceTokens);
         }
     }
 }

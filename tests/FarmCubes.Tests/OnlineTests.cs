@@ -40,7 +40,7 @@ namespace FarmCubesTests
         {
             BackendServer server = Engine.StartOnline();
 
-            BackendServer.Account account = server.Accounts.Single();
+            BackendServer.Account account = server.Accounts.Single(a => a.DeviceId != null);
             Assert.Equal(account.UserId.ToString(), Services.GetService<IAccountManager>().AccountId);
             Assert.Equal(account.Token, Services.GetService<IAccountManager>().AccessToken);
             Assert.Equal(0, Services.GetService<IDataCenter>().GetRevision());
@@ -49,7 +49,7 @@ namespace FarmCubesTests
 
             Engine.Restart();
 
-            Assert.Single(server.Accounts);
+            Assert.Single(server.Accounts, a => a.DeviceId != null);
             Assert.Equal(LoginType.OnlineDevice, Services.GetService<IAccountManager>().LogStatus);
             Assert.Equal(account.UserId.ToString(), Services.GetService<IAccountManager>().AccountId);
             Assert.DoesNotContain("Exception", Engine.Log.ToString());
@@ -67,7 +67,7 @@ namespace FarmCubesTests
             GoldStore.GoldSyncController.reportBuyInGameBooster(new[] { "plus_five_moves" });
             HeadlessPlayer.RunSeconds(31);
 
-            BackendServer.Account account = server.Accounts.Single();
+            BackendServer.Account account = server.Accounts.Single(a => a.DeviceId != null);
             Assert.Equal("6", account.Data["UserProgressData-LastUnlockedNodeId"]);
             Assert.Equal("300", account.Data["SoftCurrencyData-Amount"]);
             Assert.Equal("3", account.Data["UserItemData-Hearts"]);
@@ -104,8 +104,8 @@ namespace FarmCubesTests
 
             Assert.True(OnMap(6));
             Assert.Equal(300, FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount());
-            Assert.Equal("6", server.Accounts.Single().Data["UserProgressData-LastUnlockedNodeId"]);
-            Assert.Equal("300", server.Accounts.Single().Data["SoftCurrencyData-Amount"]);
+            Assert.Equal("6", server.Accounts.Single(a => a.DeviceId != null).Data["UserProgressData-LastUnlockedNodeId"]);
+            Assert.Equal("300", server.Accounts.Single(a => a.DeviceId != null).Data["SoftCurrencyData-Amount"]);
         }
 
         [Fact]

@@ -77,5 +77,23 @@ namespace FarmCubesTests
             MapTests.Run("key Escape", "frames 20", "tap 384 512", "frames 20", "click buttonPlayAll01", "frames 20", "click buttonAskFriend", "frames 20");
             Assert.Equal(new[] { "10000002", "10000003" }, SocialGraph.Current.requests.Where(r => r.action_type == "askfor").Select(r => r.to));
         }
+
+        [Fact]
+        public void A_Facebook_players_friends_stand_on_the_map_at_their_levels_and_in_the_lose_popups_slider_which_invites()
+        {
+            OnTheMapOnline(3);
+            MapTests.Run("click SettingButton:buttonSettings01", "frames 20", "click buttonFacebook01", "wait 3");
+            // The friends' progress came with the login; the map shows it when it is built again.
+            Engine.Restart();
+            FarmCubesMapScene map = UnityEngine.Object.FindObjectOfType<FarmCubesMapScene>();
+            Assert.Equal(new[] { "2", "4" }, map.LevelNodeButtons.Where(node => node.GetComponentInChildren<FriendAvatar>() != null).Select(node => node.Text.text));
+
+            MapTests.Run("wait 2", "tap 384 112", "frames 20", "click buttonPlayAll01", "wait 3", "wait 2", "gui God Mode", "gui Lose", "wait 3");
+            string screen = SwfInput.Screen();
+            Assert.Matches(@"txtRank text ""1""[\s\S]*?txtScore text ""6100""[\s\S]*?txtRank text ""2""[\s\S]*?txtScore text ""5200""", screen);
+            // After the two friends come the people to invite.
+            MapTests.Run("click screenModuleFriendSlider.scrollAreaFriends01.ScrollItem3.poloaroidOneFriend01.buttonInvite0", "frames 5");
+            Assert.Single(SocialGraph.Current.requests, r => r.action_type == "invite" && SocialGraph.Current.invitable.Any(person => person.id == r.to));
+        }
     }
 }
