@@ -973,6 +973,13 @@ public class FarmGameScene : GameScene
     {
         base.Update();
         eggcellentDelay -= M3Time.deltaTime;
+        // The end of the eggcellent delay lays the frenzy's egg: the chain animal's icon flies from
+        // the frenzy effect's spot to the egg goals.
+        if (eggcellentDelay <= 0f && eggcellentDelay + M3Time.deltaTime > 0f)
+        {
+            AnimalCube chainCube = cubePrefabs.First(p => p.GetComponent<Cube>().Type == lastExplodedCubeType).GetComponent<AnimalCube>();
+            spawnCollectIcon(chainCube.CollectPrefab, new Vector3((base.BoardWidth - 1) / 2f, -(base.BoardHeight - 2) / 2f, -2f));
+        }
         if (Input.GetKeyDown(KeyCode.Escape) && !PopupManager.PopupsArePresent && !LevelCleared())
         {
             BackConfirmPopup.BackParams param = new BackConfirmPopup.BackParams();
