@@ -872,6 +872,7 @@ public class FarmGameScene : GameScene
         upgradedCubeInfo.Clear();
         animalsBeingEatenByWolf.Clear();
         moveCountWhenWolfLastUpdated = gameStats.MoveUsed;
+        gameboardUI.PauseButtonEnabled = true;
         FarmSoundManager.Instance.startMusic();
         if (StandAlone)
         {
