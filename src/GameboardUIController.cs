@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// The level's HUD: moves left, score, the goal panel and the pause button. The goal slots follow
 /// the briefing's order (blockers, grass, corn, wheat, animals, eggs) and show what is still to
-/// do; they update when a collected item has flown in, or after a move.
+/// do; they update when a collected item has flown in, or when the board has settled.
 /// </summary>
 public class GameboardUIController : SwfScreen
 {
@@ -70,8 +70,8 @@ public class GameboardUIController : SwfScreen
     public void SetupGUI()
     {
         scene = FindObjectOfType<FarmGameScene>();
-        scene.MoveComplete -= UpdateObjectivePanelNextFrame;
-        scene.MoveComplete += UpdateObjectivePanelNextFrame;
+        scene.BeginWaitForUserAction -= UpdateObjectivePanelNextFrame;
+        scene.BeginWaitForUserAction += UpdateObjectivePanelNextFrame;
 
         TransformTopUI topUI = FindObjectOfType<TransformTopUI>();
         if (topUI != null)
@@ -128,10 +128,8 @@ public class GameboardUIController : SwfScreen
 
     public void ResetObjectiveUI()
     {
-        if (isSetUp && IsLoaded)
-        {
-            updateObjectiveCounts();
-        }
+        // Counted at the next frame, from the board the restart rebuilds.
+        UpdateObjectivePanelNextFrame();
     }
 
     public void UpdateObjectivePanelNextFrame()
