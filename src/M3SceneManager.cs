@@ -61,6 +61,8 @@ public class M3SceneManager : MonoBehaviour
 	{
 		if(string.IsNullOrEmpty(prevSceneName))
 		{
+			// A level the game opened at start-up has no previous scene: the map is the way out.
+			LoadScene("AdvScene", parameter);
 			return;
 		}
 
