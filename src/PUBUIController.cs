@@ -1,12 +1,14 @@
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// The booster's place on the level HUD: its charge meter and its button. A tap on a charged
-/// booster activates it (and applies one that needs no target); while it waits for a target the
-/// valid tiles are highlighted and a second tap cancels. When the booster starts working, the
-/// character's animation runs and signals the booster's effects through the Messenger.
+/// booster activates it (and applies one that needs no target, if a tile qualifies, else leaves it
+/// ready); while it waits for a target the valid tiles are highlighted and a second tap cancels.
+/// When the booster starts working, the character's animation runs and signals the booster's
+/// effects through the Messenger.
 /// </summary>
 public class PUBUIController : SwfScreen
 {
@@ -45,7 +47,7 @@ public class PUBUIController : SwfScreen
         {
             gamePUB.CancelActivatePUB();
         }
-        else if (gamePUB.CanActivatePUB())
+        else if (gamePUB.CanActivatePUB() && (gamePUB.IsTargetRequired() || scene.GameBoard.AllTilesByRow().Any(t => gamePUB.ValidateTile(t))))
         {
             FarmSoundManager.Instance.Play((gamePUB.ActivePUB.AudioPrefix + "Activate").GetHashCode());
             gamePUB.ActivatePUB();
