@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace FarmCubesHost
@@ -59,7 +60,7 @@ namespace FarmCubesHost
         static void Configure(FarmGameScene scene)
         {
             Hud<GameboardUIController>(scene, "GameboardUI");
-            Hud<PUBUIController>(scene, "PUBUI");
+            PubAvatar(Hud<PUBUIController>(scene, "PUBUI"));
             scene.cubePrefabs = Animals.Select((name, i) => AnimalPrefab(name, i + 1)).ToArray();
             scene.obstaclePrefabs = Obstacles.Select(ObstaclePrefab).ToArray();
             scene.fxPrefabs = Effects.Select((fx, i) => i == SplashWaterIndex ? SwfEffectPrefab(fx.Key) : EffectPrefab(fx.Key, fx.Value)).ToArray();
@@ -148,14 +149,29 @@ namespace FarmCubesHost
         }
 
         /// <summary>A part of the level's HUD, under the SceneHolder so it goes with the scene.</summary>
-        static void Hud<T>(FarmGameScene scene, string symbol) where T : Component
+        static T Hud<T>(FarmGameScene scene, string symbol) where T : Component
         {
             var go = new GameObject(symbol);
             go.transform.parent = scene.transform;
             var clip = go.AddComponent<InteractiveUIMovieClipBehaviour>();
             clip.swf = "swf/" + symbol + ".swf";
             clip.symbolName = symbol;
-            go.AddComponent<T>();
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>The active booster's character under the booster HUD: a child per PUB type, the active one shown.</summary>
+        static void PubAvatar(PUBUIController pubUI)
+        {
+            var avatar = new GameObject("PUBAvatar");
+            avatar.transform.parent = pubUI.transform;
+            foreach (string type in System.Enum.GetNames(typeof(PUBType)))
+            {
+                var child = new GameObject(type);
+                child.transform.parent = avatar.transform;
+                child.SetActive(false);
+            }
+
+            typeof(PUBAvatar).GetField("pubUIController", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(avatar.AddComponent<PUBAvatar>(), pubUI);
         }
 
         static void Clip(GameObject go, string symbol)
