@@ -40,8 +40,8 @@ public class StarterPackBundleButton: SwfScreen
 
     void updateCountDownTimer(TimeSpan time)
     {
-        // Only Hours is shown, so whole days are dropped; 1 day 2 hours shows as 02.
-        setCountDownTimerText(time.Hours, time.Minutes, time.Seconds); 
+        // The total hours are shown, so 1 day 2 hours shows as 26, as the popup does.
+        setCountDownTimerText((int)time.TotalHours, time.Minutes, time.Seconds); 
     }
     
     void updateCountDownTimer()
@@ -52,7 +52,7 @@ public class StarterPackBundleButton: SwfScreen
         // the same second.
         if (time.Seconds < previousTime.Seconds || time.Minutes < previousTime.Minutes)
         {
-            setCountDownTimerText(time.Hours, time.Minutes, time.Seconds);
+            setCountDownTimerText((int)time.TotalHours, time.Minutes, time.Seconds);
         }
 
         // The popup is spawned once, when the time turns negative, and it carries the last-chance
