@@ -34,6 +34,8 @@ namespace FarmCubesTests
 
         public static void StartGame()
         {
+            // A static, which the new process a start stands for starts without.
+            SoftCurrencyRewardCalculator.ShowPopup = false;
             FarmCubesHost.Scenes.BuildStartup();
             HeadlessPlayer.RunSeconds(3);
         }

@@ -20,8 +20,6 @@ namespace FarmCubesTests
             progress(UserProgressHandler.GetInstance().Controller);
             SoftCurrencyRewardCalculator.CalculateMissingSoftCurrency(true);
             FarmCubes.getInstance().SoftRewardController.ClaimLastRewardedAmount();
-            // A static, which the new process the restart stands for starts without.
-            SoftCurrencyRewardCalculator.ShowPopup = false;
             Engine.Restart();
             return GameObject.Find("SceneHolder").GetComponent<FarmCubesMapScene>();
         }
