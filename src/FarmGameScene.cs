@@ -2408,7 +2408,9 @@ public class FarmGameScene : GameScene
                 Cube sourceCube = GameScene.GetCubeFromGameTile(gameTile, 1, out tile);
                 Tile tile2;
                 Cube cube = GameScene.GetCubeFromGameTile(current6, 1, out tile2);
-                if (cube != null && cube.Type == sourceCube.Type)
+                // The bomb cube may have been blasted away before its bomb came; the bomb then
+                // upgrades no type.
+                if (cube != null && sourceCube != null && cube.Type == sourceCube.Type)
                 {
                     Transform projectile = null;
                     if (tile != tile2)

@@ -20,7 +20,7 @@ namespace FarmCubesTests
             HeadlessPlayer.RunSeconds(3);
             Settle();
             FarmGameScene scene = Object.FindObjectOfType<FarmGameScene>();
-            // Off for the tests' swaps: a five-line's super bomb looks for its exploded animal (createBomb) and stalls the board.
+            // Off, as the level's data can set it: bombs make long chains, and the tests wait for a level's end.
             scene.farmLevelData.disableBombs = true;
             return scene;
         }
