@@ -3,7 +3,7 @@ using NorneRel.Data;
 /// <summary>
 /// Data center module for one of the game's player data classes (progress, items, beans, bean
 /// rewards). It is kept locally and on the server, under the name of the data class; merges keep
-/// the furthest progress.
+/// the furthest progress, and what is spent or claimed as the device has it (UserDataMerger).
 /// </summary>
 public class UserDataModule<T> : DataModuleAbstract<T> where T : IUserData, new()
 {

@@ -55,11 +55,27 @@ namespace FarmCubesTests
             Assert.DoesNotContain("Exception", Engine.Log.ToString());
         }
 
+        /// <summary>Claims the reward waiting for the stars and spends the beans down to 800, fewer than the 900 synced.</summary>
+        static void ClaimAndSpend()
+        {
+            FarmCubes.getInstance().SoftRewardController.ClaimLastRewardedAmount();
+            FarmCubes.getInstance().SoftCurrencyController.Spend(FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount() - 800);
+        }
+
+        static void AssertSpentAndClaimed(BackendServer.Account account)
+        {
+            Assert.Equal(800, FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount());
+            Assert.Equal(0, FarmCubes.getInstance().SoftRewardController.LastRewardedAmount);
+            Assert.Equal("800", account.Data["SoftCurrencyData-Amount"]);
+            Assert.Equal("0", account.Data["SoftCurrencyRewardData-LastRewardedAmount"]);
+            Assert.Equal("7", account.Data["UserProgressData-LastUnlockedNodeId"]);
+        }
+
         [Fact]
-        public void Sync_pushes_what_is_saved_in_play_a_fresh_install_starts_on_the_map_and_a_stale_push_is_merged_and_pushed_again()
+        public void Sync_pushes_what_is_saved_in_play_a_stale_push_keeps_what_was_spent_and_claimed_and_a_fresh_install_starts_on_the_map()
         {
             BackendServer server = Engine.StartOnline();
-            Reach(6, 300);
+            Reach(6, 900);
             UserItemHandler.GetInstance().Controller.UseHeart(2);
             PUBCenterController pubs = FarmCubes.getInstance().PubCenterController;
             PUB pub = pubs.GetAllPUBS().First(p => p.Locked && !p.IsPremium);
@@ -69,43 +85,54 @@ namespace FarmCubesTests
 
             BackendServer.Account account = server.Accounts.Single(a => a.DeviceId != null);
             Assert.Equal("6", account.Data["UserProgressData-LastUnlockedNodeId"]);
-            Assert.Equal("300", account.Data["SoftCurrencyData-Amount"]);
+            Assert.Equal("900", account.Data["SoftCurrencyData-Amount"]);
+            Assert.Equal("600", account.Data["SoftCurrencyRewardData-LastRewardedAmount"]);
             Assert.Equal("3", account.Data["UserItemData-Hearts"]);
             Assert.Equal("inGameBooster", (string)account.GoldReports.Single()["type"]);
 
-            QuitAndDeleteDataFiles();
-            Engine.StartGame();
-            Assert.True(OnMap(6));
-            Assert.Equal(300, FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount());
-            Assert.False(FarmCubes.getInstance().PubCenterController.IsPUBLocked(pub.Type));
-
-            // Another device of the account pushes first.
-            account.Data["SoftCurrencyData-Amount"] = "900";
+            // Another device of the account pushes first, with the older data.
             account.Revision++;
+            ClaimAndSpend();
             UserProgressHandler.GetInstance().Controller.UnlockNextLevel(6);
-            FarmCubes.getInstance().SoftCurrencyController.Purchase(50);
             HeadlessPlayer.RunSeconds(61);
 
             Assert.Contains("StaleRevision", Engine.Log.ToString());
-            Assert.Equal(900, FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount());
-            Assert.Equal("900", account.Data["SoftCurrencyData-Amount"]);
-            Assert.Equal("7", account.Data["UserProgressData-LastUnlockedNodeId"]);
+            AssertSpentAndClaimed(account);
+
+            QuitAndDeleteDataFiles();
+            Engine.StartGame();
+            Assert.True(OnMap(7));
+            Assert.False(FarmCubes.getInstance().PubCenterController.IsPUBLocked(pub.Type));
         }
 
         [Fact]
-        public void Offline_first_then_online_keeps_level_6_and_the_beans_and_the_server_gets_them()
+        public void Offline_first_then_online_keeps_level_6_and_the_beans_and_what_is_spent_and_claimed_offline_stays_so_online()
         {
             Engine.StartNewGame();
-            Reach(6, 300);
+            Reach(6, 900);
 
             BackendServer server = FarmCubesHost.Online.Start();
             Engine.Restart();
             HeadlessPlayer.RunSeconds(31);
 
+            BackendServer.Account account = server.Accounts.Single(a => a.DeviceId != null);
             Assert.True(OnMap(6));
-            Assert.Equal(300, FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount());
-            Assert.Equal("6", server.Accounts.Single(a => a.DeviceId != null).Data["UserProgressData-LastUnlockedNodeId"]);
-            Assert.Equal("300", server.Accounts.Single(a => a.DeviceId != null).Data["SoftCurrencyData-Amount"]);
+            Assert.Equal(900, FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount());
+            Assert.Equal("6", account.Data["UserProgressData-LastUnlockedNodeId"]);
+            Assert.Equal("900", account.Data["SoftCurrencyData-Amount"]);
+
+            // A start with no connection, then one with it.
+            CYROTOConfig.inst.InternetCheckURL = string.Empty;
+            Engine.Restart();
+            Assert.Equal(LoginType.Offline, Services.GetService<IAccountManager>().LogStatus);
+            ClaimAndSpend();
+            UserProgressHandler.GetInstance().Controller.UnlockNextLevel(6);
+            CYROTOConfig.inst.InternetCheckURL = server.Address;
+            Engine.Restart();
+            HeadlessPlayer.RunSeconds(31);
+
+            Assert.True(OnMap(7));
+            AssertSpentAndClaimed(account);
         }
 
         [Fact]
