@@ -70,7 +70,7 @@ public class CYROTOConfig : ScriptableObject
     public string ConversionValue = "0.50";
 
     [Tooltip("Id provided in Google Console used for Notification")]
-    public string GCMSenderId = "YOUR_GCM_SENDER_ID";
+    public string GCMSenderId = string.Empty;
 
     [Tooltip("Time (in hours) to refresh Facebook profile picture")]
     public int FacebookProfilePicUpdateInterval = 24;
