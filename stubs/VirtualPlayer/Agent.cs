@@ -103,7 +103,7 @@ namespace VirtualPlayer
             Ended = true;
             Cleared = cleared;
             Score = stats.Score;
-            Stars = starScores.Count(s => Score >= s);
+            Stars = cleared ? starScores.Count(s => Score >= s) : 0;
             bridge.FillGatheredStatistics(Objectives);
         }
     }
