@@ -21,8 +21,8 @@ namespace FarmCubesHost
                 new Animator.Transition { Trigger = "TransitionIn", State = "Base Layer.Swipe" },
                 new Animator.Transition { Trigger = "TransitionOut", State = "Base Layer.Hidden" }
             });
-            Resources.RegisterHostPrefab("Tutorial/Hand", hand);
-            Resources.RegisterHostPrefab("Tutorial/Narrator", HeadlessPlayer.NewPrefab("Narrator"));
+            HeadlessPlayer.RegisterHostPrefab("Tutorial/Hand", hand);
+            HeadlessPlayer.RegisterHostPrefab("Tutorial/Narrator", HeadlessPlayer.NewPrefab("Narrator"));
 
             // Level 1: swap the sheep at (3, 1) up to (3, 0), which lines up three sheep, then OK.
             Segment("Level001Move", TutorialSegment.CompletionType.MOVE, 3, 0, 3, 1);
@@ -56,7 +56,7 @@ namespace FarmCubesHost
             });
             segment.SpeechBubble = bubble.AddComponent<TutorialSpeechBubble>();
             segment.NarratorPosition = Child(go, "NarratorPosition");
-            Resources.RegisterHostPrefab("Tutorial/" + name, go);
+            HeadlessPlayer.RegisterHostPrefab("Tutorial/" + name, go);
         }
 
         static GameObject Child(GameObject parent, string name)

@@ -1,7 +1,8 @@
 // Stand-in for the Unity player itself: the part of the engine stand-in that the host drives.
 // Unity has no public form for these members (run a frame, feed the mouse and keys, register how a
-// scene is built, build a prefab), so they are gathered here. Everything else in stubs/UnityEngine
-// is Unity's own public surface.
+// scene is built, build a prefab and register it for Resources.Load), so they are gathered here.
+// Everything else in stubs/UnityEngine is Unity's own public surface, but Animator.Controller: the
+// table of transitions that stands for the animator controller asset a prefab gives its Animator.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,6 +67,12 @@ namespace UnityEngine
         }
 
         public static void RegisterScene(string name, Action build) { sceneBuilders[name] = build; }
+
+        internal static readonly Dictionary<string, Object> hostPrefabs = new Dictionary<string, Object>();
+
+        /// <summary>The host registers a prefab it builds in code under the path that Resources.Load
+        /// names it by, as Unity finds a prefab saved under Assets/Resources.</summary>
+        public static void RegisterHostPrefab(string path, Object prefab) { hostPrefabs[path] = prefab; }
 
         /// <summary>A prefab the host builds in code: an asset outside the scene, so it gets no
         /// messages and is not found; Instantiate brings copies of it to life.</summary>

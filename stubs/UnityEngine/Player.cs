@@ -197,19 +197,13 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly Dictionary<string, Object> hostPrefabs = new Dictionary<string, Object>();
-
-        /// <summary>Not Unity's: the host registers a prefab it builds in code under the path that
-        /// Load names it by, as Unity finds a prefab saved under Assets/Resources.</summary>
-        public static void RegisterHostPrefab(string path, Object prefab) { hostPrefabs[path] = prefab; }
-
-        /// <summary>A prefab the host registered under that path; else an asset saved as
+        /// <summary>A prefab the host registered under that path (HeadlessPlayer.RegisterHostPrefab); else an asset saved as
         /// Assets/Resources/path.json, whose "__type" names its ScriptableObject class and whose
         /// other members are its fields; else null.</summary>
         public static Object Load(string path)
         {
             Object prefab;
-            if (hostPrefabs.TryGetValue(path, out prefab)) return prefab;
+            if (HeadlessPlayer.hostPrefabs.TryGetValue(path, out prefab)) return prefab;
             string file = Path.Combine(Application.dataPath, "Resources", path + ".json");
             if (!File.Exists(file)) return null;
             var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
