@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using FarmCubesHost;
 using UnityEngine;
@@ -28,7 +27,7 @@ namespace FarmCubesTests
                 Assert.Contains("objectivePanel01 clip @goalWithSlots" + (goals == 0 ? "Score" : goals.ToString()), screen);
 
                 // The lose popup names every objective the level failed.
-                typeof(FarmGameScene).GetMethod("forceLoseGame", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Object.FindObjectOfType<FarmGameScene>(), null);
+                MapTests.Run("gui God Mode", "gui Lose");
                 for (int frame = 0; frame < 600 && !PopupManager.PopupsArePresent; frame++) HeadlessPlayer.RunFrame();
                 HeadlessPlayer.RunSeconds(1);
                 Assert.True(PopupManager.isSpawned<LoseScreenPopup>(), "level " + level.id);

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using FarmCubesHost;
 using UnityEngine;
@@ -35,13 +34,11 @@ namespace FarmCubesTests
             foreach (string command in commands) Commands.Run(command);
         }
 
-        /// <summary>The level's god-mode "Win" button, which the headless OnGUI cannot press.</summary>
+        /// <summary>Wins the level with the debug buttons of the level's OnGUI: God Mode, then Win1..Win3.</summary>
         internal static void WinTheLevel(int stars)
         {
             for (int frame = 0; frame < 600 && PopupManager.PopupsArePresent; frame++) HeadlessPlayer.RunFrame();
-            typeof(FarmGameScene).GetMethod("forceWinGame", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(Object.FindObjectOfType<FarmGameScene>(), new object[] { stars });
-            Run("frames 20", "click buttonNextAll01", "wait 3");
+            Run("gui God Mode", "gui Win" + stars, "frames 20", "click buttonNextAll01", "wait 3");
         }
 
         [Fact]
