@@ -14,11 +14,6 @@ namespace FarmCubesTests
     /// <summary>The services started with the account: leaderboards, verified purchases, push registration.</summary>
     public class AccountServicesTests
     {
-        static void RunUntil(System.Func<bool> done)
-        {
-            for (int frame = 0; frame < 600 && !done(); frame++) HeadlessPlayer.RunFrame();
-        }
-
         static string Ranks(ILeaderboardsManager leaderboards, int level)
         {
             return string.Join(", ", leaderboards.GetLeaderboardByLevel(level).Rankings.Select(p => p.name + " " + p.rank));
@@ -37,20 +32,20 @@ namespace FarmCubesTests
             // come from the scores the server's users synced.
             BackendServer server = Engine.StartOnline();
             UserProgressHandler.GetInstance().Controller.SetLevelHighScore(1, 6100, false);
-            HeadlessPlayer.RunSeconds(31);
+            OnlineTests.Sync();
             LoginHelper.GetInstance().Login(ok => { });
             ILeaderboardsManager leaderboards = Services.GetService<ILeaderboardsManager>();
-            RunUntil(() => leaderboards.GetLeaderboardsAsList().Count > 0);
+            Engine.RunUntil(() => leaderboards.GetLeaderboardsAsList().Count > 0);
             Assert.Equal(LevelDataManager.ComingSoonNodeId - 1, leaderboards.GetLeaderboardsAsList().Count);
             Assert.Equal("Kim Meadows 1, Sam Fields 1, Alex Barnes 2", Ranks(leaderboards, 1));
 
             int answers = 0;
             leaderboards.RefreshRankings(0, 1, 10, Leaderboard.RankingType.Standard, ok => answers++);
-            RunUntil(() => answers == 1);
+            Engine.RunUntil(() => answers == 1);
             Assert.Equal("Kim Meadows 1, Sam Fields 1, Alex Barnes 3", Ranks(leaderboards, 1));
             string me = Services.GetService<IAccountManager>().AccountId;
             leaderboards.RefreshParticipantRanking(me, 1, ok => answers++);
-            RunUntil(() => answers == 2);
+            Engine.RunUntil(() => answers == 2);
             Participant mine = leaderboards.GetParticipantInfoByIxrarexID(me, 1);
             Assert.Equal((1, 6100), (mine.rank, mine.score));
         }
@@ -74,6 +69,7 @@ namespace FarmCubesTests
                 Assert.Contains("farm.currency.50", PlayerPrefs.GetString("1_1_Purchases"));
                 SpinWait.SpinUntil(() => server.Purchases.Count == 1, 5000);
                 Engine.Restart();
+                Engine.RunUntil(() => PlayerPrefs.GetString("1_1_Purchases") == "[]");
                 Assert.Equal("[]", PlayerPrefs.GetString("1_1_Purchases"));
                 Assert.Equal("farm.currency.50", (string)server.Purchases.Single()["productId"]);
                 Assert.Contains("/purchases/verify ERROR:400", Engine.Log.ToString());
@@ -87,6 +83,7 @@ namespace FarmCubesTests
 
             server = new BackendServer(new System.Uri(server.Address).Port);
             Engine.Restart();
+            Engine.RunUntil(() => PlayerPrefs.GetString("1_1_Purchases") == "[]");
             server.Stop();
             Assert.Equal("farm.currency.15", (string)server.Purchases.Single()["productId"]);
             Assert.Equal("[]", PlayerPrefs.GetString("1_1_Purchases"));
@@ -97,6 +94,8 @@ namespace FarmCubesTests
         public void Push_an_online_start_registers_the_device_with_gcm_and_sends_its_token_to_the_server_once()
         {
             BackendServer server = Engine.StartOnline();
+            // Until the game has taken the server's answer.
+            Engine.RunUntil(() => PersistentStorage.Exists("RegisteredDeviceToken"));
             Assert.StartsWith(CYROTOConfig.inst.GCMSenderId + ":", server.Accounts.Single(a => a.DeviceId != null).DeviceTokens.Single());
 
             Engine.Restart();

@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using NorneRel;
+using NorneRel.Account;
+using NorneRel.Data;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +42,23 @@ namespace FarmCubesTests
             SoftCurrencyRewardCalculator.ShowPopup = false;
             FarmCubesHost.Scenes.BuildStartup();
             HeadlessPlayer.RunSeconds(3);
+            // Online, the start ends when the login and the pull of the account's data have come.
+            if (!string.IsNullOrEmpty(CYROTOConfig.inst.InternetCheckURL)) RunUntilLoggedIn(LoginType.OnlineDevice, LoginType.OnlineSocial);
+        }
+
+        /// <summary>
+        /// Runs frames until done, at most 20 s of game time. The server stand-in answers in real
+        /// time, which a busy machine slows; a frame waits for real time only while a request is out.
+        /// </summary>
+        public static void RunUntil(Func<bool> done)
+        {
+            for (int frame = 0; frame < 1200 && !done(); frame++) HeadlessPlayer.RunFrame();
+        }
+
+        /// <summary>Runs frames until the account is logged in one of these ways and the data center holds its data.</summary>
+        public static void RunUntilLoggedIn(params LoginType[] logins)
+        {
+            RunUntil(() => logins.Contains(Services.GetService<IAccountManager>().LogStatus) && Services.GetService<IDataCenter>().HasInitialized);
         }
 
         /// <summary>Quits as the player does and starts the game again on the same files.</summary>

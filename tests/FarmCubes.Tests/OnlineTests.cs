@@ -29,6 +29,13 @@ namespace FarmCubesTests
             Directory.Delete(Path.Combine(Application.dataPath, "..", "..", "Documents", "LorriRix", account), true);
         }
 
+        /// <summary>Runs past the next push (the data center pushes every 30 s) until the server has taken it.</summary>
+        internal static void Sync(int seconds = 31)
+        {
+            HeadlessPlayer.RunSeconds(seconds);
+            Engine.RunUntil(() => ((DataCenter)Services.GetService<IDataCenter>()).GetOperationCount() == 0);
+        }
+
         static bool OnMap(int level)
         {
             return UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false) == level
@@ -81,7 +88,7 @@ namespace FarmCubesTests
             PUB pub = pubs.GetAllPUBS().First(p => p.Locked && !p.IsPremium);
             pubs.UnlockPUBForLevelAndReturn(pub.UnlockedAtLevel);
             GoldStore.GoldSyncController.reportBuyInGameBooster(new[] { "plus_five_moves" });
-            HeadlessPlayer.RunSeconds(31);
+            Sync();
 
             BackendServer.Account account = server.Accounts.Single(a => a.DeviceId != null);
             Assert.Equal("6", account.Data["UserProgressData-LastUnlockedNodeId"]);
@@ -94,7 +101,7 @@ namespace FarmCubesTests
             account.Revision++;
             ClaimAndSpend();
             UserProgressHandler.GetInstance().Controller.UnlockNextLevel(6);
-            HeadlessPlayer.RunSeconds(61);
+            Sync(61);
 
             Assert.Contains("StaleRevision", Engine.Log.ToString());
             AssertSpentAndClaimed(account);
@@ -113,7 +120,7 @@ namespace FarmCubesTests
 
             BackendServer server = FarmCubesHost.Online.Start();
             Engine.Restart();
-            HeadlessPlayer.RunSeconds(31);
+            Sync();
 
             BackendServer.Account account = server.Accounts.Single(a => a.DeviceId != null);
             Assert.True(OnMap(6));
@@ -129,7 +136,7 @@ namespace FarmCubesTests
             UserProgressHandler.GetInstance().Controller.UnlockNextLevel(6);
             CYROTOConfig.inst.InternetCheckURL = server.Address;
             Engine.Restart();
-            HeadlessPlayer.RunSeconds(31);
+            Sync();
 
             Assert.True(OnMap(7));
             AssertSpentAndClaimed(account);
@@ -140,13 +147,14 @@ namespace FarmCubesTests
         {
             BackendServer server = Engine.StartOnline();
             Reach(3, 0);
-            HeadlessPlayer.RunSeconds(31);
+            Sync();
 
             server.TokenLifetime = TimeSpan.Zero;
             QuitAndDeleteDataFiles();
             FarmCubesHost.Scenes.BuildStartup();
-            for (int frame = 0; frame < 600 && !Engine.Log.ToString().Contains("401 Unauthorized"); frame++) HeadlessPlayer.RunFrame();
+            Engine.RunUntil(() => Engine.Log.ToString().Contains("401 Unauthorized"));
             server.TokenLifetime = TimeSpan.FromDays(1);
+            Engine.RunUntil(() => Engine.Log.ToString().Split("401 Unauthorized")[1].Contains("DataCenterInit Handled"));
             HeadlessPlayer.RunSeconds(3);
 
             string log = Engine.Log.ToString();

@@ -22,6 +22,14 @@ namespace FarmCubesTests
             return server;
         }
 
+        /// <summary>Clicks a Facebook button, waits until the account has logged in or out as asked, then for the map the button loads again.</summary>
+        static void ClickFacebook(LoginType login)
+        {
+            MapTests.Run("click buttonFacebook01");
+            Engine.RunUntilLoggedIn(login);
+            MapTests.Run("wait 3");
+        }
+
         static void AssertFacebookAccount(BackendServer server, bool loggedIn)
         {
             IAccountManager account = Services.GetService<IAccountManager>();
@@ -36,17 +44,21 @@ namespace FarmCubesTests
             BackendServer server = OnTheMapOnline(6);
             MapTests.Run("click SettingButton:buttonSettings01", "frames 20");
             Assert.Contains("txtConnectToFacebook text \"Log In\"", SwfInput.Screen());
-            MapTests.Run("click buttonFacebook01", "wait 3");
+            ClickFacebook(LoginType.OnlineSocial);
             AssertFacebookAccount(server, true);
 
             MapTests.Run("click SettingButton:buttonSettings01", "frames 20");
             Assert.Contains("txtConnectToFacebook text \"Log Out\"", SwfInput.Screen());
-            MapTests.Run("click buttonFacebook01", "wait 3");
+            ClickFacebook(LoginType.OnlineDevice);
             AssertFacebookAccount(server, false);
+            // The button loads the map at once, before the device account's data has come from the
+            // server: the map is loaded again now that it has.
+            M3SceneManager.GetInstance().LoadScene("AdvScene");
+            MapTests.Run("wait 3");
 
             LevelPackTests.WinTheLastUnlockedLevel();
             Assert.StartsWith("== ConnectToFaceBookPopup(Clone)", MapTests.Top());
-            MapTests.Run("click buttonFacebook01", "wait 3");
+            ClickFacebook(LoginType.OnlineSocial);
             AssertFacebookAccount(server, true);
             Assert.DoesNotContain("Exception", Engine.Log.ToString());
         }
@@ -59,7 +71,8 @@ namespace FarmCubesTests
             Assert.DoesNotContain("txtItemText", SwfInput.Screen());
             MapTests.Run("key Escape", "frames 20");
 
-            MapTests.Run("click SettingButton:buttonSettings01", "frames 20", "click buttonFacebook01", "wait 3");
+            MapTests.Run("click SettingButton:buttonSettings01", "frames 20");
+            ClickFacebook(LoginType.OnlineSocial);
             UserItemHandler.GetInstance().Controller.UseHeart(2);
             MapTests.Run("click MessageCenterButton:buttonInvisible01", "wait 2");
             string screen = SwfInput.Screen();
@@ -82,8 +95,10 @@ namespace FarmCubesTests
         public void A_Facebook_players_friends_stand_on_the_map_at_their_levels_and_in_the_lose_popups_slider_which_invites()
         {
             OnTheMapOnline(3);
-            MapTests.Run("click SettingButton:buttonSettings01", "frames 20", "click buttonFacebook01", "wait 3");
-            // The friends' progress came with the login; the map shows it when it is built again.
+            MapTests.Run("click SettingButton:buttonSettings01", "frames 20");
+            ClickFacebook(LoginType.OnlineSocial);
+            // The friends' progress comes after the login; the map shows it when it is built again.
+            Engine.RunUntil(() => CYROTO.FriendStore.GetFriendScoreList().Any(level => level.FriendScoreList.Any(friend => friend.Score > 0)));
             Engine.Restart();
             FarmCubesMapScene map = UnityEngine.Object.FindObjectOfType<FarmCubesMapScene>();
             Assert.Equal(new[] { "2", "4" }, map.LevelNodeButtons.Where(node => node.GetComponentInChildren<FriendAvatar>() != null).Select(node => node.Text.text));
