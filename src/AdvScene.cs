@@ -168,7 +168,7 @@ public class AdvScene : M3BaseScene {
 			Vector2 inputPosition 	= M3InputManager.GetInstance().GetInputPosition();
 			
 			// handle inertia
-			if (!pressed && moveVelocity != 0) {
+			if (!pressed && !hold && moveVelocity != 0) {
 				// Step is (2v - v0) * dt. For example, v = v0 = 4 and dt = 0.02 give a step of
 				// 0.08, and with MoveFriction 1 the velocity drops to 3.92.
 				float moveDelta = (2*moveVelocity-startMoveVelocity) * Time.deltaTime;
@@ -222,9 +222,9 @@ public class AdvScene : M3BaseScene {
 		// A zero oldScreenInput means no drag is in progress. It is set on press and cleared on
 		// release.
 		if(hold && !this.oldScreenInput.Equals(Vector2.zero)) {
-			// Converts screen pixels to world units. For example, a 100 px drag on a 1000 px tall
-			// screen with orthographicSize 5 moves the camera 0.5.
-			float moveDelta = (screenInput.y - this.oldScreenInput.y) / Screen.height * MainCamera.orthographicSize;
+			// Converts screen pixels to world units; the view is twice orthographicSize tall. For
+			// example, a 100 px drag on a 1000 px tall screen with orthographicSize 5 moves the camera 1.
+			float moveDelta = (screenInput.y - this.oldScreenInput.y) / Screen.height * 2 * MainCamera.orthographicSize;
 			
 			// Near a limit the camera snaps to it instead of moving, and the velocity is left
 			// unchanged.

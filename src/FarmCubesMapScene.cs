@@ -573,7 +573,7 @@ public class FarmCubesMapScene : M3BaseScene
             bool isHold = M3InputManager.GetInstance().GetInputHold();
             Vector2 inputPosition = M3InputManager.GetInstance().GetInputPosition();
 
-            if (!isPressed && moveVelocity != 0)
+            if (!isPressed && !isHold && moveVelocity != 0)
             {
                 float dragD = (2 * moveVelocity - startMoveVelocity)*Time.smoothDeltaTime;
                 moveVelocity -= dragD * MoveFriction;
@@ -1006,7 +1006,7 @@ public class FarmCubesMapScene : M3BaseScene
             float x = ease(startPosition.x, targetPosition.x, t);
             
             float y = ease(startPosition.y, targetPosition.y, t);
-            float z = ease(startPosition.z, targetPosition.y, t);
+            float z = ease(startPosition.z, targetPosition.z, t);
             obj.position = new Vector3(x, y, z);
             focusToObject(obj);
             t += Time.deltaTime/time;

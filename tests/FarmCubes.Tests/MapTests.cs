@@ -152,8 +152,9 @@ namespace FarmCubesTests
 
             Run("down 100 300", "down 100 400", "down 100 500", "down 100 500", "up 100 500", "frames 60");
 
+            // The node follows the finger's 200 pixels, 100 a unit, and no further.
             float y = map.LevelNodeButtons[3].transform.position.y;
-            Assert.InRange(y, 1.9f, 4f);
+            Assert.InRange(y, 1.9f, 2.1f);
             Run("tap 384 " + (512 + 100 * y).ToString(System.Globalization.CultureInfo.InvariantCulture), "frames 20");
             Assert.Contains("txtLevelNumber text \"Level 4\"", SwfInput.Screen());
         }
