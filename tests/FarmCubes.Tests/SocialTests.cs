@@ -39,13 +39,18 @@ namespace FarmCubesTests
         }
 
         [Fact]
-        public void The_settings_Facebook_button_logs_in_to_the_Facebook_account_and_out_and_after_level_6_the_connect_popup_logs_in()
+        public void The_settings_Facebook_button_logs_in_to_the_Facebook_account_whose_picture_the_map_shows_and_out_and_after_level_6_the_connect_popup_logs_in()
         {
             BackendServer server = OnTheMapOnline(6);
             MapTests.Run("click SettingButton:buttonSettings01", "frames 20");
             Assert.Contains("txtConnectToFacebook text \"Log In\"", SwfInput.Screen());
             ClickFacebook(LoginType.OnlineSocial);
             AssertFacebookAccount(server, true);
+            // Loaded again, the map puts the player's picture, now at hand at once, on the player's marker.
+            M3SceneManager.GetInstance().LoadScene("AdvScene");
+            MapTests.Run("wait 3");
+            UserIndicator marker = UnityEngine.GameObject.Find("SceneHolder").GetComponent<FarmCubesMapScene>().LevelNodeButtons[5].GetComponentInChildren<UserIndicator>();
+            Assert.NotNull(marker.transform.FindChild("Anim/bg/imageHolder/userImage" + CYROTO.SocialUserId));
 
             MapTests.Run("click SettingButton:buttonSettings01", "frames 20");
             Assert.Contains("txtConnectToFacebook text \"Log Out\"", SwfInput.Screen());
