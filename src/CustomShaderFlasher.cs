@@ -43,7 +43,7 @@ public class CustomShaderFlasher : MonoBehaviour
 	void handleFlashWhite (CEvent e)
 	{
 		CustomShaderMovieClipBehaviour cmcb = getCustomShaderMovieClipBehaviour ();
-		flashed ++;
+		flashed = 1;
 		cmcb.movieClip.colorTransform = new Color (1, 1, 1, 1);
 	}
 }

@@ -33,10 +33,10 @@ public class LevelNodeMovieClip : MovieClip
 	/// </summary>
 	string[] levelNodeStates = { "LevelNode_State1", "LevelNode_Normal", "LevelNode_Complete_Normal", "LevelNode_Pressed" };
 	/// <summary>
-	/// Indexed by (int)LevelNodeState; only indices 4 and 5 hold labels, and PlayAnim is meant for
+	/// Indexed by (int)LevelNodeState; only indices 5 and 6 hold labels, and PlayAnim is meant for
 	/// the two animation states that map there.
 	/// </summary>
-	string[] animationNames = {string.Empty, string.Empty, string.Empty, string.Empty, "LevelNode_State2", "LevelNode_State5" };
+	string[] animationNames = {string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, "LevelNode_State2", "LevelNode_State5" };
 
 	bool inited = false;
 	string levelNumber;

@@ -29,9 +29,9 @@ public class QuestClearExistingLevel : QuestCollect
 	public override void HandleEvent (FarmEvent farmEvent, int[] args) {
 		base.HandleEvent(farmEvent, args);
 		
-		// Any level event carrying a different level number wipes the first goal, even one counted
+		// Clearing an old level other than the tagged one wipes the first goal, even one counted
 		// in the same call by the base handler.
-		if(args != null && args[0] != TaggedLevel) {
+		if(farmEvent == FarmEvent.ClearLevelOld && args != null && args.Length > 0 && args[0] != TaggedLevel) {
 			// Only the first goal is reset; further goals keep their counts.
 			Goals[0].Reset();	
 		}

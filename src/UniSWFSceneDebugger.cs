@@ -52,7 +52,7 @@ public class UniSWFSceneDebugger : MonoBehaviour
         "horizontalslider",
         "slider thumb active",
         "slider thumb",
-        "slidert humb hover", 
+        "slider thumb hover", 
         "toggle active",
 		"toggle hover",
 		"toggle on hover",
@@ -525,7 +525,8 @@ public class UniSWFSceneDebugger : MonoBehaviour
 
     public static void dumpComponentToXml(UniSWFXmlDump xml, Component component)
     {
-		// The two UniSWF behaviours get full dumps. All other components get a one-line summary.
+		// The two UniSWF behaviours get full dumps. All other components get a one-line summary; the
+		// null entry of a missing script gets none.
 		if (component is MovieClipBehaviour)
 		{
 	        dumpMovieClipBehaviour(xml, component as MovieClipBehaviour);
@@ -534,7 +535,7 @@ public class UniSWFSceneDebugger : MonoBehaviour
 		{
 	        dumpMovieClipOverlayCameraBehaviour(xml, component as MovieClipOverlayCameraBehaviour);
 		}
-		else
+		else if (component != null)
 		{
 	        xml.beginNodeOpen("Component");
 	        xml.attr("name", component.name);
@@ -652,8 +653,8 @@ public class UniSWFSceneDebugger : MonoBehaviour
 
             for (int i = 0; i < container.numChildren; i++)
             {
-                // Children are dumped with the default All flags, not this call's flags.
-                dumpDisplayObjectToXml(xml, container.getChildAt(i));
+                // Children are dumped with this call's flags.
+                dumpDisplayObjectToXml(xml, container.getChildAt(i), flags);
             }
         }
         // Closing with objTypeName keeps the end tag equal to the tag opened above.
