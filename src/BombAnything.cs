@@ -263,8 +263,8 @@ public class BombAnything : PUB
 			animalCube.PlayAnimation(AnimalCube.STATE.DIZZY);
 		}
 
-		//Spawn Dizzy Effect here
-		Vector3 spawnPosition = tileCube.transform.position;
+		//Spawn Dizzy Effect here; a blocker with no cube on layer 1 takes it at its tile
+		Vector3 spawnPosition = (tileCube != null ? tileCube.transform : gameTile.UserData).position;
 
 		Vector3 backSpawnPosition = spawnPosition;
 

@@ -261,12 +261,13 @@ public class MudRemover : PUB
 		Cube tileCube = GameScene.GetCubeFromGameTile(pickedGameTile, 1);
 		Blocker blocker = GameScene.GetCubeFromGameTile(pickedGameTile, 0) as Blocker;
 		
-		Vector3 cubePosition = tileCube.transform.position;
+		// A mud or cage with no animal under it takes the effect at its tile.
+		Vector3 cubePosition = (tileCube != null ? tileCube.transform : pickedGameTile.UserData).position;
 
 		cubePosition.z = -1f;
 				
-		//if there is a removable cube, then it is a valid cube to apply pub on
-		if (tileCube != null && blocker != null && blocker.IsCombinable == true)
+		//a combinable blocker makes the tile a valid target, with or without an animal under it
+		if (blocker != null && blocker.IsCombinable == true)
 		{
 			gameScene.SpawnFarmFx(gameScene.SplashWaterEffect, cubePosition, Quaternion.identity, false, 0f, callback);
 		}

@@ -95,6 +95,25 @@ namespace FarmCubesTests
         }
 
         [Fact]
+        public void A_booster_aimed_at_mud_with_no_animal_under_it_breaks_the_mud_and_ends()
+        {
+            foreach (PUBType pub in new[] { PUBType.MudRemover, PUBType.BombAnything })
+            {
+                FarmGameScene scene = Play(24, pub);
+                var states = new System.Collections.Generic.List<GamePUB.GamePUBState>();
+                scene.ActivePUB.PUBStateChanged += states.Add;
+                MapTests.Run("gui God Mode", "gui Activate", "click buttonPUB01");
+                // Level 24 has mud at (1,3); the animal under it is gone, as when nothing can fall into its place.
+                Tile tile = GameScene.GetTileFromObject(scene.GameBoard[1, 3].UserData);
+                Object.Destroy(tile.GetObject(1).gameObject);
+                tile.SetObject(null, 1);
+                MapTests.Run("tap 184 562", "wait 8");
+                Assert.Contains(GamePUB.GamePUBState.PUBEnded, states);
+                Assert.Null(GameScene.GetCubeFromGameTile(scene.GameBoard[1, 3], 0));
+            }
+        }
+
+        [Fact]
         public void A_new_player_who_loses_level_1_and_quits_is_on_the_map()
         {
             Engine.StartNewGame();
