@@ -41,8 +41,8 @@ public class FilterDeepestCombination : VirtualPlayer.MoveFilter
         // Non-cube moves are never scored here.
         var onlyCubes = Moves.Where(m => m is VirtualPlayer.CubesMove).ToList().ConvertAll(m => m as VirtualPlayer.CubesMove);
 
-        // Max throws on an empty sequence, so this needs at least one cube move, each with tiles.
-        uint maxY = onlyCubes.Max(x => x.Move.Tiles.Max(y => y.Y));
+        // With no cube move, maxY is 0 and no move is scored.
+        uint maxY = onlyCubes.Select(x => x.Move.Tiles.Max(y => y.Y)).DefaultIfEmpty().Max();
 
         // Ties all score: with rows {3,5} and {4,6}, maxY is 6 and only the second move gains the
         // point.

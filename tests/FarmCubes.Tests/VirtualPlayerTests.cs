@@ -85,6 +85,8 @@ namespace FarmCubesTests
             HeadlessPlayer.RunFrame();
 
             Assert.Equal("2,5>3,5", Preferred(scene, "Walls", new FilterDeepestCombination()));
+            // A list with no swap in it leaves it nothing to score.
+            Assert.True(new FilterDeepestCombination().Exec(new List<PossibleMove>(), scene));
             Assert.Equal("2,0>3,0", Preferred(scene, "Animals", new FilterChainCombination()));
             Assert.Equal("2,0>3,0", Preferred(scene, "Animals", new FilterAnimalCubesObjective()));
             Assert.Equal("2,0>3,0", Preferred(scene, "Walls", new FilterDestroyStandardWall()));
