@@ -886,7 +886,7 @@ public class FarmGameScene : GameScene
             resetGUI();
         }
 
-        if (FarmFrenzyChain != null)
+        if (FarmFrenzyEnd != null)
         {
             FarmFrenzyEnd();
         }
@@ -3594,7 +3594,7 @@ public class FarmGameScene : GameScene
 
         foreach (KeyValuePair<string, float> current2 in dictionary)
         {
-            if (current2.Value < 100f)
+            if (current2.Value < 1f)
             {
                 dictionary2.Add(current2.Key, current2.Value);
             }

@@ -34,9 +34,8 @@ public class GamePUB {
 		this.gameScene = gameScene;
 		this.activeMeterLevel = 0;
 		this.PUBState = GamePUBState.WaitingForBoard;
-		// Passing 0 does nothing because applyCharge ignores charges of zero or less, so no
-		// ChargeChanged event is raised here.
-		applyCharge(0);
+		// Raises ChargeChanged, so listeners show the emptied meter.
+		resetCharge();
 	}
 
 	public GamePUBState PUBState
