@@ -255,8 +255,10 @@ public abstract class BaseAccountManager<T> : NorneRel.Account.IAccountManager w
 
     void MakeSureSocialIsInitialised(Action afterSocialInitCallback) {
         if (isInitialising) {
-            while(socialHelper.IsInitialised == false) {
-                // Blocking...
+            if (socialHelper.IsInitialised == false) {
+                // Not initialised yet: the callback waits for the social SDK's init to complete.
+                socialHelper.Init(afterSocialInitCallback);
+                return;
             }
             if (afterSocialInitCallback != null) {
                 afterSocialInitCallback();
@@ -358,10 +360,10 @@ public abstract class BaseAccountManager<T> : NorneRel.Account.IAccountManager w
 		    MakeSureSocialIsInitialised(() => {
                 if (!socialHelper.IsSessionValid || string.IsNullOrEmpty(socialHelper.AccessToken)) {
                     LoginSocialNetwork(() => {
-                        LoginTriesByToken(3, LoginComplete);
-                    });
+                        LoginTriesByToken(3, LoginComplete, LoginFailed);
+                    }, LoginFailed);
                 } else {
-                    LoginTriesByToken(3, LoginComplete);
+                    LoginTriesByToken(3, LoginComplete, LoginFailed);
                 }   
             });
 		}

@@ -61,6 +61,16 @@ namespace FarmCubesTests
             ClickFacebook(LoginType.OnlineSocial);
             AssertFacebookAccount(server, true);
             Assert.DoesNotContain("Exception", Engine.Log.ToString());
+
+            // Logging in again while the server can't be reached fails, and says so.
+            bool? relogin = null;
+            System.Action<bool> answer = ok => relogin = ok;
+            CYROTO.OnLoginComplete += answer;
+            server.Stop();
+            CYROTO.Relogin();
+            Engine.RunUntil(() => relogin != null);
+            CYROTO.OnLoginComplete -= answer;
+            Assert.False(relogin);
         }
 
         [Fact]
