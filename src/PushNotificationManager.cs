@@ -38,11 +38,13 @@ public class PushNotificationManager : MonoBehaviour
         {
             string key = getIsSentKey(backendHandler.GetUserID(), registeredId);
             int isSent = PersistentStorage.GetInt(key);
-            // A token already sent for this user is not sent again.
+            // A token already sent for this user is not sent again; one stored but not yet sent for
+            // this user (e.g. after a user switch) is sent now.
             if (isSent > 0)
             {
                 return;
             }
+            this.sendDeviceTokenToBackend(registeredId);
         }
         else
         {

@@ -91,15 +91,23 @@ namespace FarmCubesTests
         }
 
         [Fact]
-        public void Push_an_online_start_registers_the_device_with_gcm_and_sends_its_token_to_the_server_once()
+        public void Push_an_online_start_registers_the_device_with_gcm_and_sends_its_token_to_the_server_once_and_to_an_account_switched_to()
         {
             BackendServer server = Engine.StartOnline();
             // Until the game has taken the server's answer.
             Engine.RunUntil(() => PersistentStorage.Exists("RegisteredDeviceToken"));
-            Assert.StartsWith(CYROTOConfig.inst.GCMSenderId + ":", server.Accounts.Single(a => a.DeviceId != null).DeviceTokens.Single());
+            string token = server.Accounts.Single(a => a.DeviceId != null).DeviceTokens.Single();
+            Assert.StartsWith(CYROTOConfig.inst.GCMSenderId + ":", token);
 
             Engine.Restart();
             Assert.Single(server.Accounts.Single(a => a.DeviceId != null).DeviceTokens);
+
+            // The Facebook player has an account from another device: logging in here switches to it.
+            var other = new BackendServer.Account { UserId = 50, FacebookId = SocialGraph.Current.me.id };
+            server.Accounts.Add(other);
+            LoginHelper.GetInstance().Login(ok => { });
+            Engine.RunUntil(() => other.DeviceTokens.Count > 0);
+            Assert.Equal(token, other.DeviceTokens.Single());
         }
     }
 }
