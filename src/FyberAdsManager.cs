@@ -70,6 +70,13 @@ public class FyberAdsManager : MonoBehaviour, IVideoAdsManager
     public void OnSPBrandEngageErrorReceived( string message )
     {
         Debug.LogError( "OnSPBrandEngageErrorReceived: " + message );
+
+        // A failed request has no offer: the cached availability and a pending check say so.
+        isRewardAvailable = false;
+        if( checkVideoRewardDel != null )
+        {
+            checkVideoRewardDel( false );
+        }
     }
 
     public void OnMBEResultReceived( string message )

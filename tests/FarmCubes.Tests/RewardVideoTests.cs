@@ -23,6 +23,11 @@ namespace FarmCubesTests
             OutOfHearts(22);
             MapTests.Run("click videoBtnContainer01.buttonVideo01", "frames 20");
             Assert.Equal(0, UserItemHandler.GetInstance().Controller.Hearts);
+            // While it plays, the plug-in refuses to ask for another: none is available.
+            bool? available = null;
+            FyberAdsManager.Instance.CheckVideoReward(ok => available = ok);
+            Assert.False(available);
+            Assert.False(FyberAdsManager.Instance.IsRewardVideoAvailable);
             MapTests.Run("wait " + SponsorPay.SponsorPayPlugin.VideoSeconds);
             Assert.StartsWith("== OneHeartPopup(Clone)", MapTests.Top());
             Assert.Equal(1, UserItemHandler.GetInstance().Controller.Hearts);
