@@ -85,13 +85,11 @@ public class BundlePackageManager {
 
     /// <summary>
     /// Despite the name, this is the time left until EndTime; it is negative once expired, and zero
-    /// for unknown types.
+    /// for unknown types and for a bundle that was never started (EndTime -1).
     /// </summary>
     public static TimeSpan GetTimeDifferentFromStartTime(BundleEventData.BundleType type){
-        if (bundleInfomation.ContainsKey(type))
+        if (bundleInfomation.ContainsKey(type) && bundleInfomation[type].EndTime!=-1)
         {
-            // For a bundle that was never started, EndTime is -1, which DateTime rejects as out of
-            // range.
             DateTime endDate = new DateTime (bundleInfomation[type].EndTime,DateTimeKind.Utc);
             TimeSpan diff = endDate.Subtract(DateTime.UtcNow);
             return diff;
@@ -163,7 +161,8 @@ public class BundlePackageManager {
     }
 
     public static void CheckTimeAndUpdateStatus (BundleEventData.BundleType type, bool isSetLastVisitStatus) {
-        if (bundleInfomation.ContainsKey (type)) {
+        // A bundle that was never started (EndTime -1) has not expired.
+        if (bundleInfomation.ContainsKey (type) && bundleInfomation[type].EndTime!=-1) {
             // Expiry is when the remaining time reaches zero or less.
             if (GetTimeDifferentFromStartTime (type).TotalSeconds<=0) {
 

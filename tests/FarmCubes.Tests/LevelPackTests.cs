@@ -48,13 +48,16 @@ namespace FarmCubesTests
         }
 
         [Fact]
-        public void Winning_level_6_asks_to_connect_to_facebook_and_winning_level_12_starts_the_starter_pack()
+        public void Winning_level_6_asks_to_connect_to_facebook_and_winning_level_12_starts_the_starter_pack_not_run_out_before()
         {
             MapTests.ReturnToTheMap(progress => progress.UnlockAllLevelToLevelId(6));
             WinTheLastUnlockedLevel();
             Assert.StartsWith("== ConnectToFaceBookPopup(Clone)", MapTests.Top());
 
             Assert.False(MapTests.ReturnToTheMap(progress => progress.UnlockAllLevelToLevelId(12)).StarterPackBundleButton.activeSelf);
+            // Not started yet, it has no time left and a check of its time does not end it.
+            Assert.Equal(System.TimeSpan.Zero, BundlePackageManager.GetTimeDifferentFromStartTime(BundleEventData.BundleType.StarterPack));
+            BundlePackageManager.CheckTimeAndUpdateStatus(BundleEventData.BundleType.StarterPack, true);
             WinTheLastUnlockedLevel();
             Assert.StartsWith("== StarterPackPopup(Clone)", MapTests.Top());
             MapTests.Run("click buttonClose", "wait 2");
