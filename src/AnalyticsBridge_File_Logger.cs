@@ -63,6 +63,7 @@ public class AnalyticsBridge_File_Logger : IAnalyticsBridge
 		// unpadded month, so 5 March 2024 14:07:09 gives "2024-05-3--14-07-09"; names don't sort
 		// by date.
 		string filePath = UnityEngine.Application.dataPath + "/../../Documents/FarmCubes/" + System.DateTime.Now.ToString("yyyy-dd-M--HH-mm-ss") + ".csv";
+		System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(filePath));
 		System.IO.File.WriteAllText(filePath, fileContents.ToString());
 		UnityEngine.Debug.Log("Analytics log saved to file : " + filePath);
 	}

@@ -225,9 +225,9 @@ public class Main : MonoBehaviour
         }
 
         // Open App event
-        if (pause == false)
+        if (pause == false && !isInited)
         {
-            // Runs on every resume, so with isInited true OpenApp is reported twice.
+            // Before initialization; once initialized, the resume above reports it.
             FarmCubeAnalytics.getInstance().OpenApp();
         }
 
