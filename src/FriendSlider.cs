@@ -95,7 +95,7 @@ public class FriendSlider
 	{
 		
 		FriendScoreList friendScores = CYROTO.FriendStore.GetFriendScoreList();
-		Debug.Log("Prototype Dimentions: " + scrollArea.prototypeBounds.rect.width + " x " + scrollArea.prototypeBounds.rect.width);
+		Debug.Log("Prototype Dimentions: " + scrollArea.prototypeBounds.rect.width + " x " + scrollArea.prototypeBounds.rect.height);
 		// The player's own entry; it joins the ranking only once the level has a high score above
 		// zero.
 		FriendScoreItemData userData = new FriendScoreItemData(CYROTO.SocialHelper.SocialUserId, UserProgressHandler.GetInstance().Controller.GetLevelHighScore(levelNumber), scrollArea.prototypeBounds.rect.width, scrollArea.prototypeBounds.rect.height);
@@ -115,8 +115,9 @@ public class FriendSlider
 			foreach (FriendScore friendScore in list) {
 				FriendData friend = friendList.Find (f => f.SocialId == friendScore.SocialId);
 				
-				// Friends with no score on this level are left out of the ranking.
-				if (friendScore.Score > 0) {
+				// Friends with no score on this level, and scores of players no longer in the friend
+				// list, are left out of the ranking.
+				if (friend != null && friendScore.Score > 0) {
 					FriendScoreItemData friendItem = new FriendScoreItemData(friendScore.SocialId, friend.Name, friendScore.Score, onPictureLoaded, scrollArea.prototypeBounds.width, scrollArea.prototypeBounds.height);
 					insertFriendScoreItem(friendItem);
 				}
@@ -490,6 +491,13 @@ public class FriendSlider
 				
 				item.DrawProfilePicture(profilePicArea);
 				defaultPic.visible = false;
+			} else {
+				// A reused clip may still show the previous entry's picture, rank background and
+				// invite button.
+				bgForRank.visible = false;
+				buttonInvite.visible = false;
+				profilePicArea.graphics.clear();
+				defaultPic.visible = true;
 			}
 		} else {
 			// Rank is 1-based and follows the sorted order.
@@ -504,6 +512,12 @@ public class FriendSlider
 				buttonInvite.visible = false;
 				friendScoreItems[id].DrawProfilePicture(profilePicArea);
 				defaultPic.visible = false;
+			} else {
+				bgForRank.visible = true;
+				txtInvite.visible = false;
+				buttonInvite.visible = false;
+				profilePicArea.graphics.clear();
+				defaultPic.visible = true;
 			}
 		}
 	}
