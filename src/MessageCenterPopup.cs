@@ -274,8 +274,10 @@ public class MessageCenterPopup : SwfPopup
 					//Analytics
 					FarmCubeAnalytics.getInstance().ViralAction(Analytics.ViralActionType.Action_306_SendHeart);
 					
-                    // An Ask row is removed only after the server confirms it.
-                    removeAtIndexAndRefreshMessages(index);
+                    // An Ask row is removed only after the server confirms it; rows accepted
+                    // meanwhile move it, so it is looked up again.
+                    int at = messageList.IndexOf(selectedMessages[0]);
+                    if(at >= 0) removeAtIndexAndRefreshMessages(at);
                 }
             });
         }
