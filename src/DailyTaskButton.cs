@@ -36,12 +36,12 @@ public class DailyTaskButton : SwfScreen {
   protected override void handleClick(string buttonName) {
     switch( buttonName ) {
     case "buttonInvisible01":
-      FarmCubes.getInstance().DailyQuestSystem.Refresh();
+      // Refreshes the quests and recomputes the flag, since a quest may have changed since the
+      // last Refresh call.
+      updateNotificationStatus();
 
       FarmSoundManager.Instance.Play("FCSidePanelIn".GetHashCode());
 
-      // Passes the flag cached by the last Refresh call, since the quest refresh above does not
-      // recompute it.
       PopupManager.SpawnPopup(PopupType.DailyTaskPopup, notificationWasOn, null);
       break;
     }

@@ -119,5 +119,20 @@ namespace FarmCubesTests
             HeadlessPlayer.RunFrame();
             Assert.Equal(Enumerable.Range(2, 6), shown);
         }
+
+        [Fact]
+        public void The_daily_task_button_opens_the_popup_telling_it_of_a_task_finished_since_the_map_last_looked()
+        {
+            MapTests.ReturnToTheMap(progress =>
+            {
+                progress.UnlockAllLevelToLevelId(4);
+                Scenes.DebugAnalytics = true;
+            });
+            foreach (FarmEventGoal goal in FarmCubes.getInstance().DailyQuestSystem.GetTodaysQuests().AllQuests[0].Goals)
+                FarmEventCenter.SubmitEvent(goal.TargetEvent, new[] { goal.TargetCount });
+            FarmEventCenter.SubmitEvent(FarmEvent.LevelSuccess);
+            Commands.Run("click DailyTaskButton:buttonInvisible01");
+            Assert.Matches("402_OpenDailyFarmTask, .*NotificationWasOn=True", Engine.Log.ToString());
+        }
     }
 }
