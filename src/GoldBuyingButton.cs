@@ -29,4 +29,7 @@ public class GoldBuyingButton : SwfScreen {
 	private void handleGoldChanged(int gold) {
 		setGoldAmountText(gold.ToString());
     }
+	void OnDestroy() {
+		GoldStore.OnGoldChanged -= handleGoldChanged;
+	}
 }

@@ -157,5 +157,14 @@ namespace FarmCubesTests
             Run("tap 384 " + (512 + 100 * y).ToString(System.Globalization.CultureInfo.InvariantCulture), "frames 20");
             Assert.Contains("txtLevelNumber text \"Level 4\"", SwfInput.Screen());
         }
+
+        [Fact]
+        public void The_gold_counter_leaves_the_gold_event_with_the_map()
+        {
+            ReturnToTheMap(progress => progress.UnlockAllLevelToLevelId(4));
+            Run("tap 384 512", "frames 20", "click buttonPlayAll01", "wait 3");
+            var handlers = (System.Delegate)typeof(GoldStore).GetField("OnGoldChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            Assert.DoesNotContain(handlers == null ? new System.Delegate[0] : handlers.GetInvocationList(), handler => handler.Target is GoldBuyingButton);
+        }
     }
 }
