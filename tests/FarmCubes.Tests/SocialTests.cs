@@ -110,5 +110,20 @@ namespace FarmCubesTests
             MapTests.Run("click screenModuleFriendSlider.scrollAreaFriends01.ScrollItem3.poloaroidOneFriend01.buttonInvite0", "frames 5");
             Assert.Single(SocialGraph.Current.requests, r => r.action_type == "invite" && SocialGraph.Current.invitable.Any(person => person.id == r.to));
         }
+
+        [Fact]
+        public void A_heart_accepted_on_its_row_comes_only_if_its_request_is_still_there()
+        {
+            OnTheMapOnline(4);
+            MapTests.Run("click SettingButton:buttonSettings01", "frames 20");
+            ClickFacebook(LoginType.OnlineSocial);
+            UserItemHandler.GetInstance().Controller.UseHeart(2);
+            MapTests.Run("click MessageCenterButton:buttonInvisible01", "wait 2");
+            // Taken meanwhile on another device.
+            SocialGraph.Current.requests.RemoveAll(r => r.action_type == "send");
+            MapTests.Run("click scrollAreaMessageCenter01.ScrollItem1.buttonMC01", "wait 1");
+            Assert.Equal(3, UserItemHandler.GetInstance().Controller.Hearts);
+            Assert.DoesNotContain("Sent a Heart", SwfInput.Screen());
+        }
     }
 }
