@@ -32,7 +32,8 @@ public class FriendAvatar : MonoBehaviour
 		// and unpress triggers.
 		if (EnableInput && M3InputManager.GetInstance().GetInputPressed())
 		{
-			if (CheckColliderHitTest())
+			// With nothing to display a tap changes nothing, so the next tap still expands.
+			if (numberToDisplay != 0 && CheckColliderHitTest())
 			{
 				isExpanded = !isExpanded;
 				if (isExpanded)
@@ -59,7 +60,7 @@ public class FriendAvatar : MonoBehaviour
 
 	private void displayPictureFrame(bool display)
 	{
-		// With nothing to display no trigger is fired, but isExpanded has already flipped.
+		// With nothing to display no trigger is fired.
 		if (numberToDisplay == 0)
 		{
 			return;

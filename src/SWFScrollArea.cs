@@ -222,6 +222,9 @@ public class SWFScrollArea : MovieClip
         }
         foreach (DisplayObject displayObject in displayObjectList)
             this.removeChild(displayObject);
+        // Init adds these again.
+        this.removeEventListener(MouseEvent.MOUSE_DOWN, new EventDispatcher.EventCallback(this.touchedEnter));
+        this.removeEventListener(CEvent.ENTER_FRAME, new EventDispatcher.EventCallback(this.updateLoop));
         this.prototype.visible = true;
         this.isInitialized = false;
     }
