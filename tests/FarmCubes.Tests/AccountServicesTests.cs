@@ -20,7 +20,7 @@ namespace FarmCubesTests
         }
 
         [Fact]
-        public void Leaderboards_online_every_level_is_ranked_dense_or_standard_as_asked_with_the_players_own_rank_and_offline_nothing_is_asked()
+        public void Leaderboards_online_every_level_is_ranked_dense_or_standard_as_asked_with_the_players_own_rank_offline_nothing_is_asked_and_the_last_boards_are_read_back()
         {
             Engine.StartNewGame();
             FriendProgressHandler.GetInstance().Initialize();
@@ -48,6 +48,11 @@ namespace FarmCubesTests
             Engine.RunUntil(() => answers == 2);
             Participant mine = leaderboards.GetParticipantInfoByIxrarexID(me, 1);
             Assert.Equal((1, 6100), (mine.rank, mine.score));
+
+            // A start without the server reads back the boards last asked for (level 1) from the player's cache.
+            server.Stop();
+            Engine.Restart();
+            Assert.Equal(new[] { 1 }, Services.GetService<ILeaderboardsManager>().GetLeaderboardsAsTable().Keys);
         }
 
         [Fact]

@@ -240,6 +240,8 @@ namespace NorneRel.Social {
                 SortCollection();
                 RemoveNulls();
             }
+
+            dataUpdated = true;
 		}
 		#endregion
 
