@@ -20,9 +20,10 @@ namespace NorneRel.Data
 
         public void Convert(T data, Action<string, object> callback)
         {
-            // Null data only logs a warning; flattening continues.
+            // Null data only logs a warning; nothing is flattened.
             if (data == null) {
                 Debug.LogWarning(string.Format("DataConverter<{0}> | data to flatten is null.", typeof(T).ToString()));
+                return;
             }
 
             foreach (FieldInfo field in fieldArr)
@@ -42,13 +43,13 @@ namespace NorneRel.Data
         {
             string finalValue = string.Empty;
             StringBuilder stringBuilder = new StringBuilder();
-            // Joins the elements with ConcatMember, serialising non-primitive ones. For [1, 2] the
-            // result is ConcatMember("1", "2"). While the joined value is still empty, the next
-            // element replaces it.
+            // Joins the elements with ConcatMember, serialising null and non-primitive ones. For
+            // [1, 2] the result is ConcatMember("1", "2"). While the joined value is still empty,
+            // the next element replaces it.
             foreach (var value in (member as IEnumerable))
             {
                 string memberValue;
-                if (!ConverterUtility.IsPrimitive(value.GetType()))
+                if (value == null || !ConverterUtility.IsPrimitive(value.GetType()))
                 {
                     memberValue = serializer.Serialize(value);
                     stringBuilder.Length = 0;
@@ -110,7 +111,7 @@ namespace NorneRel.Data
                         else
                         {
                             Type childType = fieldType;
-                            FieldInfo[] childFields = childType.GetFields();
+                            FieldInfo[] childFields = childType.GetFields(BindingFlags.Public | BindingFlags.Instance);
                             foreach (FieldInfo childField in childFields)
                             {
                                 // Child keys extend the parent key, so nested fields get paths

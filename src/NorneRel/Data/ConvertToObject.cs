@@ -260,8 +260,9 @@ namespace NorneRel.Data
             }
             else
             {
-                // Loop through each field in the target class to make recursive call
-                FieldInfo[] fieldArr = type.GetFields();
+                // Loop through each instance field in the target class to make recursive call; the
+                // static ones (an enum's values, decimal's constants) are of the type itself
+                FieldInfo[] fieldArr = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
 
                 // keep track of current local object
                 object currObjectData = field.GetValue(localData);

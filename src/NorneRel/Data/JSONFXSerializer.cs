@@ -1,6 +1,7 @@
 using JsonFx.Json;
 
 using System;
+using System.Globalization;
 using System.Text;
 
 namespace NorneRel.Data
@@ -18,8 +19,8 @@ namespace NorneRel.Data
 			public static readonly JsonReaderSettings readerSettings = new JsonReaderSettings() { TypeHintName = "__type" };
 			
 			static void DateTimeWriter(JsonWriter writer, DateTime data) {
-				// Uses the current culture's format, which the reader must parse the same way.
-				writer.Write(data.ToString());
+				// ISO 8601 round-trip text, the same in every culture, keeping the ticks and the kind.
+				writer.Write(data.ToString("o", CultureInfo.InvariantCulture));
 			}
 		}
 		
