@@ -146,9 +146,6 @@ namespace NorneRel {
                 if (string.IsNullOrEmpty(www.Error) && !string.IsNullOrEmpty(www.Text) && ((result.StatusCode == HttpStatusCode.OK) || (result.StatusCode == HttpStatusCode.Created))) {
                     result.Success = true;
                     result.Body = www.Text;
-                    if (RequestStopped != null) {
-                        RequestStopped(www.Url, www.HTTPMethod);
-                    }
                 }else{
                     // A 401 starts a relogin, and the callback below is skipped for this request.
                     if (isReloginNeeded(www)) {
@@ -162,6 +159,11 @@ namespace NorneRel {
                 // A timed-out result carries no Body.
                 result.StatusCode = HttpStatusCode.RequestTimeout;
                 result.Success = false;
+            }
+
+            // Every request that started stops here: answered, failed or timed out.
+            if (RequestStopped != null) {
+                RequestStopped(www.Url, www.HTTPMethod);
             }
 
             if(callback != null && !isReloginNeeded(www)){

@@ -115,6 +115,7 @@ namespace NorneRel
             if (leaderboardsManager == null)
             {
                 Debug.LogError("LeaderboardsInitSequence | leaderboards service cannot be null!");
+                HandleOnLeaderboardsInitialize(false);
             }
             else
             {

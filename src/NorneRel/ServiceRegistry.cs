@@ -57,7 +57,10 @@ namespace NorneRel
         {
             try
             {
-                serviceRegistry.Remove(typeof(T));
+                if (!serviceRegistry.Remove(typeof(T)))
+                {
+                    throw new KeyNotFoundException();
+                }
             }
             catch (KeyNotFoundException)
             {

@@ -163,6 +163,12 @@ namespace NorneRel.Data
 				syncController.Dispose();
 			}
 			syncController = null;
+
+			if ( engine != null ) {
+				engine.UnregisterCallback(Push);
+				engine.OnApplicationFocusEvent -= HandleOnApplicationFocusEvent;
+				engine = null;
+			}
 		}
 
 		public void Register(IDataModule module)
@@ -395,9 +401,11 @@ namespace NorneRel.Data
 			}
 
 			// Init completes only once, on the first pull, whether that pull succeeded or failed.
-			if (!HasInitialized && OnInitComplete != null) {
+			if (!HasInitialized) {
 				HasInitialized = true;
-				OnInitComplete(result.Successful);
+				if (OnInitComplete != null) {
+					OnInitComplete(result.Successful);
+				}
 			}
 			
 			pullOperationsLocked = false;
@@ -515,7 +523,7 @@ namespace NorneRel.Data
 			result += "],\"revision\":" + revision + "}";
 			
 			// remove all the extra white spaces
-			result.Trim();
+			result = result.Trim();
 
 			return result;
 		}

@@ -109,8 +109,12 @@ namespace NorneRel.Utilities.Mono
 					}
 
 					// Reset to zero, not reduced by the interval, so overshoot is dropped:
-					// interval 1 with frames of 0.6 fires at 1.2, then again at 2.4.
-					timerPool[interval] = 0f;
+					// interval 1 with frames of 0.6 fires at 1.2, then again at 2.4. An interval
+					// whose last callback unregistered itself is gone and stays gone.
+					if(timerPool.ContainsKey(interval))
+					{
+						timerPool[interval] = 0f;
+					}
 				}
 			}
 
