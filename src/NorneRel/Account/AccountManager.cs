@@ -71,8 +71,8 @@ namespace NorneRel.Account
 
         protected override bool IsSocialLogin()
         {
-            // This flag is true while the stored expiry lies after the current local time.
-            bool expiredUserData = accountData.AccessTokenExpiredDate > System.DateTime.Now;
+            // This flag is true once the stored expiry no longer lies after the current local time.
+            bool expiredUserData = accountData.AccessTokenExpiredDate <= System.DateTime.Now;
             // A social login needs a valid social session and a stored social flag. When an
             // account exists, the flag above must also be false.
             return socialHelper.IsSessionValid
