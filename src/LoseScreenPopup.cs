@@ -130,6 +130,7 @@ public class LoseScreenPopup : SwfPopup{
 	int blockerTotalNum = 0;
 	int objectiveSlotNumber = 1;
 	int totalObjectiveNumber = 0;
+	int failedEggObjectives = 0;
 	pumpkin.display.MovieClip movieClip = GetMovieClip("animationFailObjectives01");	
 
 	if (levelData.scoreObjective != 0 && findFailureObjective ("Score") != 0) 
@@ -204,18 +205,21 @@ public class LoseScreenPopup : SwfPopup{
 						
 	}
 	
-	if (levelData.collectEggcellentObjectives.Count != 0 && findFailureObjective ("Egg") > 0) 
+	if (levelData.collectEggcellentObjectives != null && levelData.collectEggcellentObjectives.Count != 0 && findFailureObjective ("Egg") > 0) 
 	{
+		// Only the eggs still uncollected in the level's scene take a slot.
+		List<FarmGameScene.EggcellentCollectionData> eggs = FindObjectOfType<FarmGameScene>().farmLevelData.collectEggcellentObjectives;
 		for (int i = 0; i < levelData.collectEggcellentObjectives.Count; i++) 
 		{
-			selectFrameToPlayByFrameLabel(movieClip, "collectEggcellentObjectives", objectiveSlotNumber+i, i);						
+			if (!eggs[i].Completed)
+				selectFrameToPlayByFrameLabel(movieClip, "collectEggcellentObjectives", objectiveSlotNumber + failedEggObjectives++, i);						
 		}
-		objectiveSlotNumber++; //Increment slot number for next objectives
+		objectiveSlotNumber += failedEggObjectives; //Increment slot number for next objectives
 	}
 
 	// The frame label depends on this sum, e.g. one corn and two animal failures select
 	// "objectiveWithSlots3".
-	totalObjectiveNumber = findFailureObjective("BreakObjective") + findFailureObjective("Collect") + findFailureObjective ("Corn") + findFailureObjective ("Wheat") + checkFailureAnimalObjective() + findFailureObjective ("Egg");
+	totalObjectiveNumber = findFailureObjective("BreakObjective") + findFailureObjective("Collect") + findFailureObjective ("Corn") + findFailureObjective ("Wheat") + checkFailureAnimalObjective() + failedEggObjectives;
 	
 	// A failed score objective takes the score layout in place of the slot layouts.
 	if (hasScoreObjective) 

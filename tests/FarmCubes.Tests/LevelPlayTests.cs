@@ -11,9 +11,10 @@ namespace FarmCubesTests
     public class LevelPlayTests
     {
         /// <summary>That level started with the booster, its opening popups gone, its bombs off.</summary>
-        static FarmGameScene Play(int level, PUBType? pub = null)
+        static FarmGameScene Play(int level, PUBType? pub = null, System.Action<FCLevelData> data = null)
         {
             Engine.StartNewGame();
+            data?.Invoke((FCLevelData)LevelDataManager.GetLevelDataById(level));
             if (pub != null) FarmCubes.getInstance().PubCenterController.ActivatePUB(pub.Value);
             LevelDataManager.SelectLevelById(level);
             M3SceneManager.GetInstance().LoadScene("GameScene");
@@ -60,6 +61,24 @@ namespace FarmCubesTests
             Assert.True(scene.LevelCleared());
             MapTests.Run("wait 1");
             Assert.Equal("ChickenCube_Egg_Level1 0", Slots()[0]);
+        }
+
+        [Fact]
+        public void A_level_lost_with_one_of_its_two_eggs_collected_shows_only_the_other_on_the_lose_screen()
+        {
+            // Level 7 has no sheep, so its sheep egg stays uncollected.
+            FarmGameScene scene = Play(7, null, level => level.collectEggcellentObjectives.Add(
+                new FarmGameScene.EggcellentCollectionData { Name = "SheepCube", Required = 1, EggcellentCount = 2 }));
+            // A chicken chain's frenzy lays its egg.
+            scene.spawnCollectIcon(scene.cubePrefabs[0].GetComponent<AnimalCube>().CollectPrefab, Vector3.zero);
+            Assert.True(scene.farmLevelData.collectEggcellentObjectives[0].Completed);
+
+            MapTests.Run("wait 2", "gui God Mode", "gui Lose");
+            for (int frame = 0; frame < 600 && !PopupManager.PopupsArePresent; frame++) HeadlessPlayer.RunFrame();
+            MapTests.Run("frames 60");
+            Assert.StartsWith("== LosePopUp(Clone)", MapTests.Top());
+            Assert.Contains("animationFailObjectives01 clip @objectiveWithSlots1\n", SwfInput.Screen());
+            Assert.Matches("objectiveSlot1 clip @SheepCube_Egg_Level2\n *objectiveSlot2 clip @empty\n", SwfInput.Screen());
         }
 
         [Fact]
