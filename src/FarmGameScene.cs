@@ -928,7 +928,7 @@ public class FarmGameScene : GameScene
 
         FCLevelData fCLevelData = LevelDataManager.GetSelectedLevelData() as FCLevelData;
         levelNumber = fCLevelData.id.ToString();
-        int[] breakObstaclesObjectives = fCLevelData.breakObstaclesObjectives;
+        int[] breakObstaclesObjectives = fCLevelData.breakObstaclesObjectives ?? new int[0];
         levelData.breakObstaclesObjectives = new int[breakObstaclesObjectives.Length];
         Array.Copy(breakObstaclesObjectives, levelData.breakObstaclesObjectives, breakObstaclesObjectives.Length);
         levelData.collectObjectiveTile = fCLevelData.collectObjectiveTile;

@@ -91,7 +91,7 @@ public class GoalReminderPopup : SwfPopup
 			hasScoreObjective = true;
 		}
 		
-		for (int i = 0; i < levelData.breakObstaclesObjectives.Length; i++) {
+		for (int i = 0; levelData.breakObstaclesObjectives != null && i < levelData.breakObstaclesObjectives.Length; i++) {
 			obstacle = levelData.breakObstaclesObjectives[i];
 			if (obstacle != 0) {
 				youKnow++;
@@ -138,7 +138,7 @@ public class GoalReminderPopup : SwfPopup
 			slotNumber++;
 		}
 		
-		if (levelData.collectAnimalObjectives.Count != 0) {
+		if (levelData.collectAnimalObjectives != null && levelData.collectAnimalObjectives.Count != 0) {
 			int tempSlot = 0;
 			for (int i = 0; i < levelData.collectAnimalObjectives.Count; i++) {
 				 selectFramToPlayByFrameLabel(mainPanel, "collectAnimalObjectives", slotNumber,i);
@@ -150,7 +150,7 @@ public class GoalReminderPopup : SwfPopup
 			slotNumber += tempSlot;
 		}
 
-		if (levelData.collectEggcellentObjectives.Count != 0) {
+		if (levelData.collectEggcellentObjectives != null && levelData.collectEggcellentObjectives.Count != 0) {
 			for (int i = 0; i < levelData.collectEggcellentObjectives.Count; i++) {
 				selectFramToPlayByFrameLabel(mainPanel, "collectEggcellentObjectives", slotNumber, i);
 			}

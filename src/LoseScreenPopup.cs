@@ -139,7 +139,7 @@ public class LoseScreenPopup : SwfPopup{
 	}
 					
 	//if blocker objective not zero, show one slot to display all blocker icon		
-	for (int i = 0; i < levelData.breakObstaclesObjectives.Length; i++) 
+	for (int i = 0; levelData.breakObstaclesObjectives != null && i < levelData.breakObstaclesObjectives.Length; i++) 
 	{
 		blockerObjectiveNum = levelData.breakObstaclesObjectives[i];
 		if (blockerObjectiveNum != 0) {
@@ -147,8 +147,6 @@ public class LoseScreenPopup : SwfPopup{
 		}		
 	}		
 		
-	// The blocker check runs after the loop above, so the loop reads Length before this null check
-	// can apply.
 	if (levelData.breakObstaclesObjectives != null && levelData.breakObstaclesObjectives.Length != 0 && blockerTotalNum !=0 && findFailureObjective("BreakObjective") > 0)
 	{
 		int breakObstaclesNumber = 0;
@@ -191,7 +189,7 @@ public class LoseScreenPopup : SwfPopup{
 			
 	// checkFailureAnimalObjective appends to animalFail and animalIndex on every call, so calling
 	// it twice here and once more below grows both lists again.
-	if (levelData.collectAnimalObjectives.Count != 0 && checkFailureAnimalObjective() > 0) 
+	if (levelData.collectAnimalObjectives != null && levelData.collectAnimalObjectives.Count != 0 && checkFailureAnimalObjective() > 0) 
 	{
 		int foundAnimalObjective = 0;	
 		int numOfAnimalFailueObjectives = checkFailureAnimalObjective();
@@ -269,7 +267,7 @@ public class LoseScreenPopup : SwfPopup{
 			trueAnimalObjNumber = failueCubeObjectiveCounter;
 		}
 		
-		for (int i = 0; i < levelData.collectAnimalObjectives.Count; ++i) {
+		for (int i = 0; levelData.collectAnimalObjectives != null && i < levelData.collectAnimalObjectives.Count; ++i) {
 			for (int j = 0; j < animalFail.Count; ++j) {
 				if (levelData.collectAnimalObjectives[i].Name == animalFail[j]) {
 					animalIndex.Add(i);

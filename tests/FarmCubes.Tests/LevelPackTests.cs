@@ -13,6 +13,11 @@ namespace FarmCubesTests
         {
             Engine.StartNewGame();
             Assert.Equal(28, LevelDataManager.levelDataPack.Count);
+            // A level may leave out the lists of goals it has none of.
+            var grass = (FCLevelData)LevelDataManager.GetLevelDataById(4);
+            grass.breakObstaclesObjectives = null;
+            grass.collectAnimalObjectives = null;
+            grass.collectEggcellentObjectives = null;
             foreach (FCLevelData level in LevelDataManager.levelDataPack.Cast<FCLevelData>())
             {
                 LevelDataManager.SelectLevelById(level.id);
@@ -21,9 +26,9 @@ namespace FarmCubesTests
                 for (int frame = 0; frame < 600 && PopupManager.PopupsArePresent; frame++) HeadlessPlayer.RunFrame();
                 string screen = SwfInput.Screen();
                 Assert.Equal(level.objConfig.ToString(), Regex.Match(screen, "txtMoves text \"([^\"]*)\"").Groups[1].Value);
-                int goals = (level.breakObstaclesObjectives.Any(count => count > 0) ? 1 : 0) + (level.collectObjectiveTile > 0 ? 1 : 0)
+                int goals = (level.breakObstaclesObjectives?.Any(count => count > 0) == true ? 1 : 0) + (level.collectObjectiveTile > 0 ? 1 : 0)
                     + (level.collectCornObjective > 0 ? 1 : 0) + (level.collectWheatObjective > 0 ? 1 : 0)
-                    + level.collectAnimalObjectives.Count + level.collectEggcellentObjectives.Count;
+                    + (level.collectAnimalObjectives?.Count ?? 0) + (level.collectEggcellentObjectives?.Count ?? 0);
                 Assert.Contains("objectivePanel01 clip @goalWithSlots" + (goals == 0 ? "Score" : goals.ToString()), screen);
 
                 // The lose popup names every objective the level failed.
