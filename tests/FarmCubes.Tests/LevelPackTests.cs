@@ -86,5 +86,20 @@ namespace FarmCubesTests
                 Assert.False(FarmCubes.getInstance().PubCenterController.GetAllPUBS().Find(p => p.Type == pub).Locked);
             }
         }
+
+        [Fact]
+        public void Growing_a_PUB_shows_it_at_its_old_then_its_new_level_and_returns_to_its_upgrade_popup()
+        {
+            MapTests.ReturnToTheMap(progress => progress.UnlockAllLevelToLevelId(6));
+            MapTests.Run("wait 2", "tap 384 512", "frames 20", "click buttonOk01", "wait 2", "click buttonCloseAll01", "wait 2",
+                "gui God Mode", "frames 20", "click buttonSoftCurrency", "click buttonBackAll01", "wait 2",
+                "click PUBCenterButton:buttonPubCenter01", "frames 20", "click pubSlot01.pubLevelInfoX.buttonUpGrade01", "frames 30",
+                "click buttonGrow01", "frames 2");
+            Assert.Contains("pubDisplayBefore clip @pub_c_UpgradeAnimals_1\n  pubDisplayAfter clip @pub_c_UpgradeAnimals_2\n", SwfInput.Screen());
+
+            MapTests.Run("wait 2");
+            Assert.StartsWith("== PUBUpgradePopup(Clone) (swf/PUBUpgradePopup.swf:PUBUpgradePopup) @idle\n", SwfInput.Screen());
+            Assert.Contains("pubDisplayCurrent clip @pub_c_UpgradeAnimals_2", SwfInput.Screen());
+        }
     }
 }
