@@ -11,8 +11,13 @@ public class PUBCenterButton : SwfScreen
 
         setupPUBmovieClip();
         UpdatePUBDisplay();
-        // Subscribes so the icon refreshes whenever a new one is unlocked.
+        // Subscribes so the icon refreshes whenever a new one is unlocked; OnDestroy unsubscribes.
         FarmCubes.getInstance().PubCenterController.PUBUnlocked += UpdatePUBDisplay;
+    }
+
+    void OnDestroy()
+    {
+        FarmCubes.getInstance().PubCenterController.PUBUnlocked -= UpdatePUBDisplay;
     }
 
     void setupPUBmovieClip()
