@@ -104,6 +104,7 @@ public class PUBCenterPopup : SwfPopup
                 // Get the correct MovieClip state and update the UI elements
                 GetMovieClip("pubSlot0" + (i+1)).gotoAndStop("normal");
 
+                button.visible = true;
                 checkTodDisplayButtonAndButtonEffect(pub, i, button);
 
                 button.Enable();

@@ -55,11 +55,12 @@ public class StarterPackBundleButton: SwfScreen
             setCountDownTimerText((int)time.TotalHours, time.Minutes, time.Seconds);
         }
 
-        // The popup is spawned once, when the time turns negative, and it carries the last-chance
-        // close callback.
+        // When the time turns negative the timer shows zeros and stops, and the popup is spawned
+        // once, carrying the last-chance close callback.
         if (time.CompareTo(TimeSpan.Zero) < 0)
         {
             shouldStopUpdating = true;
+            updateCountDownTimer(TimeSpan.Zero);
 
             if (!PopupManager.isSpawned<StarterPackPopup>())
             {
