@@ -130,6 +130,7 @@ public class LoseScreenPopup : SwfPopup{
 	int blockerTotalNum = 0;
 	int objectiveSlotNumber = 1;
 	int totalObjectiveNumber = 0;
+	int failedEggObjectives = 0;
 	pumpkin.display.MovieClip movieClip = GetMovieClip("animationFailObjectives01");	
 
 	if (levelData.scoreObjective != 0 && findFailureObjective ("Score") != 0) 
@@ -138,7 +139,7 @@ public class LoseScreenPopup : SwfPopup{
 	}
 					
 	//if blocker objective not zero, show one slot to display all blocker icon		
-	for (int i = 0; i < levelData.breakObstaclesObjectives.Length; i++) 
+	for (int i = 0; levelData.breakObstaclesObjectives != null && i < levelData.breakObstaclesObjectives.Length; i++) 
 	{
 		blockerObjectiveNum = levelData.breakObstaclesObjectives[i];
 		if (blockerObjectiveNum != 0) {
@@ -146,8 +147,6 @@ public class LoseScreenPopup : SwfPopup{
 		}		
 	}		
 		
-	// The blocker check runs after the loop above, so the loop reads Length before this null check
-	// can apply.
 	if (levelData.breakObstaclesObjectives != null && levelData.breakObstaclesObjectives.Length != 0 && blockerTotalNum !=0 && findFailureObjective("BreakObjective") > 0)
 	{
 		int breakObstaclesNumber = 0;
@@ -190,7 +189,7 @@ public class LoseScreenPopup : SwfPopup{
 			
 	// checkFailureAnimalObjective appends to animalFail and animalIndex on every call, so calling
 	// it twice here and once more below grows both lists again.
-	if (levelData.collectAnimalObjectives.Count != 0 && checkFailureAnimalObjective() > 0) 
+	if (levelData.collectAnimalObjectives != null && levelData.collectAnimalObjectives.Count != 0 && checkFailureAnimalObjective() > 0) 
 	{
 		int foundAnimalObjective = 0;	
 		int numOfAnimalFailueObjectives = checkFailureAnimalObjective();
@@ -204,18 +203,21 @@ public class LoseScreenPopup : SwfPopup{
 						
 	}
 	
-	if (levelData.collectEggcellentObjectives.Count != 0 && findFailureObjective ("Egg") > 0) 
+	if (levelData.collectEggcellentObjectives != null && levelData.collectEggcellentObjectives.Count != 0 && findFailureObjective ("Egg") > 0) 
 	{
+		// Only the eggs still uncollected in the level's scene take a slot.
+		List<FarmGameScene.EggcellentCollectionData> eggs = FindObjectOfType<FarmGameScene>().farmLevelData.collectEggcellentObjectives;
 		for (int i = 0; i < levelData.collectEggcellentObjectives.Count; i++) 
 		{
-			selectFrameToPlayByFrameLabel(movieClip, "collectEggcellentObjectives", objectiveSlotNumber+i, i);						
+			if (!eggs[i].Completed)
+				selectFrameToPlayByFrameLabel(movieClip, "collectEggcellentObjectives", objectiveSlotNumber + failedEggObjectives++, i);						
 		}
-		objectiveSlotNumber++; //Increment slot number for next objectives
+		objectiveSlotNumber += failedEggObjectives; //Increment slot number for next objectives
 	}
 
 	// The frame label depends on this sum, e.g. one corn and two animal failures select
 	// "objectiveWithSlots3".
-	totalObjectiveNumber = findFailureObjective("BreakObjective") + findFailureObjective("Collect") + findFailureObjective ("Corn") + findFailureObjective ("Wheat") + checkFailureAnimalObjective() + findFailureObjective ("Egg");
+	totalObjectiveNumber = findFailureObjective("BreakObjective") + findFailureObjective("Collect") + findFailureObjective ("Corn") + findFailureObjective ("Wheat") + checkFailureAnimalObjective() + failedEggObjectives;
 	
 	// A failed score objective takes the score layout in place of the slot layouts.
 	if (hasScoreObjective) 
@@ -265,7 +267,7 @@ public class LoseScreenPopup : SwfPopup{
 			trueAnimalObjNumber = failueCubeObjectiveCounter;
 		}
 		
-		for (int i = 0; i < levelData.collectAnimalObjectives.Count; ++i) {
+		for (int i = 0; levelData.collectAnimalObjectives != null && i < levelData.collectAnimalObjectives.Count; ++i) {
 			for (int j = 0; j < animalFail.Count; ++j) {
 				if (levelData.collectAnimalObjectives[i].Name == animalFail[j]) {
 					animalIndex.Add(i);

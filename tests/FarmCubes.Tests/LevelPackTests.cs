@@ -13,6 +13,11 @@ namespace FarmCubesTests
         {
             Engine.StartNewGame();
             Assert.Equal(28, LevelDataManager.levelDataPack.Count);
+            // A level may leave out the lists of goals it has none of.
+            var grass = (FCLevelData)LevelDataManager.GetLevelDataById(4);
+            grass.breakObstaclesObjectives = null;
+            grass.collectAnimalObjectives = null;
+            grass.collectEggcellentObjectives = null;
             foreach (FCLevelData level in LevelDataManager.levelDataPack.Cast<FCLevelData>())
             {
                 LevelDataManager.SelectLevelById(level.id);
@@ -21,9 +26,9 @@ namespace FarmCubesTests
                 for (int frame = 0; frame < 600 && PopupManager.PopupsArePresent; frame++) HeadlessPlayer.RunFrame();
                 string screen = SwfInput.Screen();
                 Assert.Equal(level.objConfig.ToString(), Regex.Match(screen, "txtMoves text \"([^\"]*)\"").Groups[1].Value);
-                int goals = (level.breakObstaclesObjectives.Any(count => count > 0) ? 1 : 0) + (level.collectObjectiveTile > 0 ? 1 : 0)
+                int goals = (level.breakObstaclesObjectives?.Any(count => count > 0) == true ? 1 : 0) + (level.collectObjectiveTile > 0 ? 1 : 0)
                     + (level.collectCornObjective > 0 ? 1 : 0) + (level.collectWheatObjective > 0 ? 1 : 0)
-                    + level.collectAnimalObjectives.Count + level.collectEggcellentObjectives.Count;
+                    + (level.collectAnimalObjectives?.Count ?? 0) + (level.collectEggcellentObjectives?.Count ?? 0);
                 Assert.Contains("objectivePanel01 clip @goalWithSlots" + (goals == 0 ? "Score" : goals.ToString()), screen);
 
                 // The lose popup names every objective the level failed.
@@ -83,6 +88,21 @@ namespace FarmCubesTests
                 Assert.StartsWith("== PUBUnlockedPopup(Clone)", MapTests.Top());
                 Assert.False(FarmCubes.getInstance().PubCenterController.GetAllPUBS().Find(p => p.Type == pub).Locked);
             }
+        }
+
+        [Fact]
+        public void Growing_a_PUB_shows_it_at_its_old_then_its_new_level_and_returns_to_its_upgrade_popup()
+        {
+            MapTests.ReturnToTheMap(progress => progress.UnlockAllLevelToLevelId(6));
+            MapTests.Run("wait 2", "tap 384 512", "frames 20", "click buttonOk01", "wait 2", "click buttonCloseAll01", "wait 2",
+                "gui God Mode", "frames 20", "click buttonSoftCurrency", "click buttonBackAll01", "wait 2",
+                "click PUBCenterButton:buttonPubCenter01", "frames 20", "click pubSlot01.pubLevelInfoX.buttonUpGrade01", "frames 30",
+                "click buttonGrow01", "frames 2");
+            Assert.Contains("pubDisplayBefore clip @pub_c_UpgradeAnimals_1\n  pubDisplayAfter clip @pub_c_UpgradeAnimals_2\n", SwfInput.Screen());
+
+            MapTests.Run("wait 2");
+            Assert.StartsWith("== PUBUpgradePopup(Clone) (swf/PUBUpgradePopup.swf:PUBUpgradePopup) @idle\n", SwfInput.Screen());
+            Assert.Contains("pubDisplayCurrent clip @pub_c_UpgradeAnimals_2", SwfInput.Screen());
         }
     }
 }
