@@ -164,10 +164,9 @@ public class OutOfHeartsPopup : SwfPopup
         // retried with the new balance.
         if (returnData.ContainsKey("GOLD_PURCHASED") && returnData["GOLD_PURCHASED"] != "0")
         {
-            if (GoldStore.SpendGold(goldExpense))
+            // With hearts refilled to full meanwhile, no gold is spent.
+            if (!UserItemHandler.GetInstance().Controller.IsHeartFull() && GoldStore.SpendGold(goldExpense))
             {
-                // Gold is spent before this check, so with full hearts the gold is taken, no
-                // hearts are added and the popup stays open.
                 if (!UserItemHandler.GetInstance().Controller.IsHeartFull())
                 {
                     selectAnalyticEventToBeFiredForGetRefillHeart();
@@ -250,6 +249,11 @@ public class OutOfHeartsPopup : SwfPopup
                 break;
             case "buttonRefillFor":
                 selectAnalyticEventToBeFiredForSelectRefillHeart();
+                // Hearts refilled to full while the popup was open: there is nothing to buy.
+                if (UserItemHandler.GetInstance().Controller.IsHeartFull())
+                {
+                    break;
+                }
                 // SpendGold returning false means too little gold, which opens the gold store
                 // instead.
                 if (GoldStore.SpendGold(goldExpense))

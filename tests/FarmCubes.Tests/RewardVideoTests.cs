@@ -1,4 +1,5 @@
 using FarmCubesHost;
+using Soomla.Store;
 using Xunit;
 
 namespace FarmCubesTests
@@ -35,6 +36,25 @@ namespace FarmCubesTests
             MapTests.Run("click buttonOk01", "wait 2");
             Assert.StartsWith("== BriefingPopUp(Clone)", MapTests.Top());
             Assert.Equal(1, UserItemHandler.GetInstance().Controller.Hearts);
+        }
+
+        [Fact]
+        public void An_out_of_hearts_player_buys_gold_and_refills_the_hearts_for_it_but_pays_nothing_once_they_have_come_back()
+        {
+            OutOfHearts(21);
+            var items = UserItemHandler.GetInstance().Controller;
+            MapTests.Run("click buttonRefillFor", "frames 20");
+            // The hearts come back while the gold is bought, and again after they are used.
+            items.AddHeart(5);
+            SoomlaStore.TestPurchasesSucceed = true;
+            try { MapTests.Run("click goldPack01.buttonGoldPack01", "frames 20", "click buttonGreenCheck01", "frames 20"); }
+            finally { SoomlaStore.TestPurchasesSucceed = false; }
+            MapTests.Run("click buttonRefillFor", "frames 20");
+            Assert.Equal((5, 15), (items.Hearts, GoldStore.GetGoldLeft()));
+
+            items.UseHeart(5);
+            MapTests.Run("click buttonRefillFor", "frames 20");
+            Assert.Equal((5, 3), (items.Hearts, GoldStore.GetGoldLeft()));
         }
     }
 }
