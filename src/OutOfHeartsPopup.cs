@@ -164,10 +164,10 @@ public class OutOfHeartsPopup : SwfPopup
         // retried with the new balance.
         if (returnData.ContainsKey("GOLD_PURCHASED") && returnData["GOLD_PURCHASED"] != "0")
         {
-            // With hearts refilled to full meanwhile, no gold is spent.
-            if (!UserItemHandler.GetInstance().Controller.IsHeartFull() && GoldStore.SpendGold(goldExpense))
+            // Hearts are checked first, so with hearts refilled to full meanwhile no gold is spent.
+            if (!UserItemHandler.GetInstance().Controller.IsHeartFull())
             {
-                if (!UserItemHandler.GetInstance().Controller.IsHeartFull())
+                if (GoldStore.SpendGold(goldExpense))
                 {
                     selectAnalyticEventToBeFiredForGetRefillHeart();
                     GoldStore.GoldSyncController.reportBuyFullHearts();
