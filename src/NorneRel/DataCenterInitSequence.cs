@@ -51,7 +51,7 @@ namespace NorneRel
                 .ProcessInit(backendHandler != null);
         }
 
-        private void HandleOnInitComplete (bool obj)
+        private void HandleOnInitComplete (bool success)
         {
             IDataCenter dataCenter = serviceRegistry.GetService<IDataCenter>();
             if (dataCenter != null)
