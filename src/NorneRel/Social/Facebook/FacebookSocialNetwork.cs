@@ -273,16 +273,16 @@ namespace NorneRel.Social.Facebook
         {
           var jsonData = global::Facebook.MiniJSON.Json.Deserialize(result.Text);
           var dictionaryResult = jsonData as IDictionary;
-          var invitationData = new List<FacebookFriendData>();
+          var friendsData = new List<FacebookFriendData>();
           // A missing "data" key or a non-dictionary body throws here; the failed event is not
           // raised.
           foreach (IDictionary friendItem in ((IList)dictionaryResult["data"]))
           {
-            invitationData.Add(new FacebookFriendData(this, friendItem["id"].ToString(), friendItem["name"].ToString()));
+            friendsData.Add(new FacebookFriendData(this, friendItem["id"].ToString(), friendItem["name"].ToString()));
           }
 
           if (GetFriendsDataCompleted != null)
-            GetFriendsDataCompleted(invitationData.ToArray());
+            GetFriendsDataCompleted(friendsData.ToArray());
         }
         else
         {
