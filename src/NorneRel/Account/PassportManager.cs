@@ -232,14 +232,14 @@ namespace NorneRel.Account
             /// </summary>
             public string ToJson() {
                 string json = JsonWriter.Serialize(this);
-                var objectStuff = JsonReader.Deserialize<Dictionary<string, object>>(json);
-                if (objectStuff["id"] == null) {
-                    objectStuff.Remove("id");
+                var bodyFields = JsonReader.Deserialize<Dictionary<string, object>>(json);
+                if (bodyFields["id"] == null) {
+                    bodyFields.Remove("id");
                 }
-                if (objectStuff["facebook_token"] == null) {
-                    objectStuff.Remove("facebook_token");
+                if (bodyFields["facebook_token"] == null) {
+                    bodyFields.Remove("facebook_token");
                 }
-                return JsonWriter.Serialize(objectStuff);
+                return JsonWriter.Serialize(bodyFields);
             }
         }
 
