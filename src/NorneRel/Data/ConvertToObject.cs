@@ -81,9 +81,6 @@ namespace NorneRel.Data
             // one bad value aborts the whole Convert.
             object convertedData = typeConverter.ConvertFromString(value);
 
-			// retrieve curr value
-			object currValue = field.GetValue(localData);
-			
             // pass result value to target data object
             field.SetValue(localData, convertedData);
         }
