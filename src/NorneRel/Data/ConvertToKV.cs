@@ -42,7 +42,6 @@ namespace NorneRel.Data
         private string ArrayToString(object member)
         {
             string finalValue = string.Empty;
-            StringBuilder stringBuilder = new StringBuilder();
             // Joins the elements with ConcatMember, serialising null and non-primitive ones. For
             // [1, 2] the result is ConcatMember("1", "2"). While the joined value is still empty,
             // the next element replaces it.
@@ -52,7 +51,6 @@ namespace NorneRel.Data
                 if (value == null || !ConverterUtility.IsPrimitive(value.GetType()))
                 {
                     memberValue = serializer.Serialize(value);
-                    stringBuilder.Length = 0;
                 }
                 else
                 {
