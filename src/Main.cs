@@ -68,7 +68,7 @@ public class Main : MonoBehaviour
             PlayerPrefs.DeleteAll();
         }
 
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Application.targetFrameRate = 60;
 
 		GoldStore.StoreAssets = new FCStoreAssets();
