@@ -56,7 +56,7 @@ public class ManualProfiler
 			{
 				totalTime += time;
 			}
-			return (float)totalTime / (float)ManualProfiler.Timer.ELAPSED_TIME_HISTORY_COUNT;
+			return (float)totalTime / ManualProfiler.Timer.ELAPSED_TIME_HISTORY_COUNT;
 		}
 	}
 
