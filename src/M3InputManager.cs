@@ -24,8 +24,8 @@ public class M3InputManager : MonoBehaviour
 	{
 		if(instance == null)
 		{
-			GameObject obj = new GameObject("M3InputManager");
-			instance = obj.AddComponent<M3InputManager>();
+			GameObject managerObject = new GameObject("M3InputManager");
+			instance = managerObject.AddComponent<M3InputManager>();
 		}
 		
 		return instance;
