@@ -171,20 +171,20 @@ public class M3SceneManager : MonoBehaviour
 
 	private void deleteObjectsAndUnloadResuoruce(params GameObject[] destroyObjects)
 	{
-		foreach(var obj in destroyObjects)
+		foreach(var destroyObject in destroyObjects)
 		{
-			if(obj == null)
+			if(destroyObject == null)
 			{
 				continue;
 			}
 
 			// Children are destroyed one by one as well as the parent.
-			foreach(Transform t in obj.transform)
+			foreach(Transform child in destroyObject.transform)
 			{
-				Destroy(t.gameObject);
+				Destroy(child.gameObject);
 			}
 
-			Destroy(obj);
+			Destroy(destroyObject);
 		}
 
 		if(removeUnusedAssetsWhenSwitchingScenes)
