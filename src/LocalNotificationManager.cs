@@ -80,16 +80,16 @@ public abstract class LocalNotificationManager
         var actionText = getTextAction();
         
         // With no controller, or with all hearts full, no refill reminder is scheduled.
-        UserItemController i = UserItemHandler.GetInstance().Controller;
-        if (i != null && !i.IsHeartFull())
+        UserItemController itemController = UserItemHandler.GetInstance().Controller;
+        if (itemController != null && !itemController.IsHeartFull())
         {
-            System.TimeSpan t = i.GetTimeToNextHeartFulfilment();
+            System.TimeSpan timeToNextHeart = itemController.GetTimeToNextHeartFulfilment();
             // Counts hearts still missing after the one already refilling; e.g. 5 slots, 2 hearts
             // gives 2 more full cooldowns.
-            int heartsToMax = UserItemHandler.GetInstance().Controller.GetHeartSlotCount() - i.Hearts - 1;
+            int heartsToMax = UserItemHandler.GetInstance().Controller.GetHeartSlotCount() - itemController.Hearts - 1;
             // With a 600 s remainder, 2 missing hearts and a 1800 s cooldown this gives 600 + 3600
             // = 4200 s.
-            double seconds = t.TotalSeconds + (heartsToMax * CYROTOConfig.inst.HeartCooldown);
+            double seconds = timeToNextHeart.TotalSeconds + (heartsToMax * CYROTOConfig.inst.HeartCooldown);
 
             // A zero or negative delay would fire at once, so it is skipped.
             if (seconds > 0)
