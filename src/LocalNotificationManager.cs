@@ -104,8 +104,7 @@ public abstract class LocalNotificationManager
     {
         // Ids are joined with ';', which CancelAllNotification splits on; an empty list stores an
         // empty string.
-        string str = string.Join(";", notiIdList.ToArray());
-        PersistentStorage.SetString("NotiIdList", str);
+        PersistentStorage.SetString("NotiIdList", string.Join(";", notiIdList.ToArray()));
     }
 
     /// <summary>
