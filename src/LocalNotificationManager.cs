@@ -126,11 +126,11 @@ public abstract class LocalNotificationManager
     {
         // Splitting an empty stored value yields one empty entry, which the length check below
         // skips.
-        string[] str = PersistentStorage.GetString("NotiIdList").Split(';');
+        string[] storedIds = PersistentStorage.GetString("NotiIdList").Split(';');
 
-        foreach (string s in str)
+        foreach (string storedId in storedIds)
         {
-            string notiId = s.Replace(";", string.Empty);
+            string notiId = storedId.Replace(";", string.Empty);
             if (notiId.Length > 0)
             {
                 // int.Parse throws if a stored entry is not a number, which stops the remaining
