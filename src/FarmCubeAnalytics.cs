@@ -681,8 +681,8 @@ public class FarmCubeAnalytics : Analytics
             var parameters = getDefaultParameters();
             // The stored text has no kind marker, so it is parsed and then subtracted from UtcNow
             // as if both were UTC.
-            System.DateTime PassedTime = System.DateTime.Parse(PersistentStorage.GetString("StartedFCTime"));
-            float passedSeconds = (float)(System.DateTime.UtcNow - PassedTime).TotalSeconds;
+            System.DateTime startedTime = System.DateTime.Parse(PersistentStorage.GetString("StartedFCTime"));
+            float passedSeconds = (float)(System.DateTime.UtcNow - startedTime).TotalSeconds;
             parameters.Add("TimPassed", passedSeconds.ToString("0.00"));
             AnalyticsCenter.getInstance().logEventWithParameters("601_FinishLoading", parameters);
         }
