@@ -294,10 +294,9 @@ public class CYROTOConfig : ScriptableObject
 
     private string GetServerURL(CYROTOConfigData.Server server, CYROTOConfigData.Environment environment = CYROTOConfigData.Environment.Any)
     {
-        var targetEnv = environment;
         // Matches server and environment exactly, so the default Any only finds entries stored
         // with Any.
-        var endpoint = Endpoints.FirstOrDefault(endpoint1 => ((endpoint1.server == server) && (endpoint1.environment == targetEnv)));
+        var endpoint = Endpoints.FirstOrDefault(e => ((e.server == server) && (e.environment == environment)));
         // Throws when no entry matches, because FirstOrDefault returns null.
         return endpoint.address;
     }
