@@ -34,8 +34,7 @@ public class FileOperationQueue
 	
 	public FileOperationData Peek()
     {
-        FileOperationData op = queue[0];
-        return op;
+        return queue[0];
     }
 	
 	public void Clear()
