@@ -80,16 +80,16 @@ public abstract class LocalNotificationManager
         var actionText = getTextAction();
         
         // With no controller, or with all hearts full, no refill reminder is scheduled.
-        UserItemController i = UserItemHandler.GetInstance().Controller;
-        if (i != null && !i.IsHeartFull())
+        UserItemController itemController = UserItemHandler.GetInstance().Controller;
+        if (itemController != null && !itemController.IsHeartFull())
         {
-            System.TimeSpan t = i.GetTimeToNextHeartFulfilment();
+            System.TimeSpan timeToNextHeart = itemController.GetTimeToNextHeartFulfilment();
             // Counts hearts still missing after the one already refilling; e.g. 5 slots, 2 hearts
             // gives 2 more full cooldowns.
-            int heartsToMax = UserItemHandler.GetInstance().Controller.GetHeartSlotCount() - i.Hearts - 1;
+            int heartsToMax = UserItemHandler.GetInstance().Controller.GetHeartSlotCount() - itemController.Hearts - 1;
             // With a 600 s remainder, 2 missing hearts and a 1800 s cooldown this gives 600 + 3600
             // = 4200 s.
-            double seconds = t.TotalSeconds + (heartsToMax * CYROTOConfig.inst.HeartCooldown);
+            double seconds = timeToNextHeart.TotalSeconds + (heartsToMax * CYROTOConfig.inst.HeartCooldown);
 
             // A zero or negative delay would fire at once, so it is skipped.
             if (seconds > 0)
@@ -104,8 +104,7 @@ public abstract class LocalNotificationManager
     {
         // Ids are joined with ';', which CancelAllNotification splits on; an empty list stores an
         // empty string.
-        string str = string.Join(";", notiIdList.ToArray());
-        PersistentStorage.SetString("NotiIdList", str);
+        PersistentStorage.SetString("NotiIdList", string.Join(";", notiIdList.ToArray()));
     }
 
     /// <summary>
@@ -127,11 +126,11 @@ public abstract class LocalNotificationManager
     {
         // Splitting an empty stored value yields one empty entry, which the length check below
         // skips.
-        string[] str = PersistentStorage.GetString("NotiIdList").Split(';');
+        string[] storedIds = PersistentStorage.GetString("NotiIdList").Split(';');
 
-        foreach (string s in str)
+        foreach (string storedId in storedIds)
         {
-            string notiId = s.Replace(";", string.Empty);
+            string notiId = storedId.Replace(";", string.Empty);
             if (notiId.Length > 0)
             {
                 // int.Parse throws if a stored entry is not a number, which stops the remaining
