@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Dinosaur;
 using pumpkin.events;
 using pumpkin.display;
 using pumpkin.text;
