@@ -10,7 +10,7 @@ public class HUDFPS : MonoBehaviour
 
 	private float timeleft;
 
-    string s = " ";
+    string fpsText = " ";
 
     public GameObject versionText;
 
@@ -34,8 +34,7 @@ public class HUDFPS : MonoBehaviour
 				// Mean of per-frame rates; frames is at least 1 here, e.g. 30 frames at 60 give
 				// 60.
 				float fps = accum/frames;
-				string s = fps.ToString() + " FPS";
-	            this.s = s;
+				fpsText = fps.ToString() + " FPS";
 
 				timeleft = updateInterval;
 				accum = 0.0F;
@@ -46,7 +45,7 @@ public class HUDFPS : MonoBehaviour
 
     void OnGUI() {
     	if (Debug.isDebugBuild) {
-            GUI.TextField(new Rect(0, Screen.height - 20, 300, 20), "1.17.09" + " -- " + this.s + " -- " + "CYROTO: " + CYROTOBundleData.CoreVersion);
+            GUI.TextField(new Rect(0, Screen.height - 20, 300, 20), "1.17.09" + " -- " + this.fpsText + " -- " + "CYROTO: " + CYROTOBundleData.CoreVersion);
         }
     }
 }
