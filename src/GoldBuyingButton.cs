@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public class GoldBuyingButton : SwfScreen {
-	private static Dictionary<string, int> us;
 	private void setGoldAmountText(string number) {
 		SetTextField ("goldCounterTextHolder.txtGoldCounter", number, "Shadow");
 	}

@@ -9,8 +9,6 @@ public class HeartBarController : SwfScreen {
 	// Reference to the UserItem controller
 	private UserItemController userItemController;
 
-	private static Dictionary<string, int> wd;
-
 	// Cached time span
 	private System.TimeSpan oldTimeSpan = System.TimeSpan.MaxValue;
 	#endregion
