@@ -24,7 +24,7 @@ public class RewardPopup : SwfPopup
 
 	private void setupMovieClipForDisplaying(int amount)
 	{
-		int value = FarmCubes.getInstance().SoftRewardController.Stars;
+		int stars = FarmCubes.getInstance().SoftRewardController.Stars;
 		// Each known amount picks a different intro animation; any other amount plays none,
 		// leaving only the amount text set.
 		switch (amount)
@@ -37,7 +37,7 @@ public class RewardPopup : SwfPopup
 			break;
 		case 300:
 			// 300 is reached two ways: two stars at once, or a third star added on top of two.
-			if (value == 2)
+			if (stars == 2)
 			{
 				base.gotoAndPlay("transitionIn_0Plus2");
 			}
