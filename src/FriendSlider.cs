@@ -158,7 +158,7 @@ public class FriendSlider
 		}
 	}
 	
-	private void onInvitedFriends (bool success, string arg2, string[] arg3)
+	private void onInvitedFriends (bool success, string requestId, string[] friendIds)
 	{
 		
 	}
