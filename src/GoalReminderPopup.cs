@@ -80,7 +80,7 @@ public class GoalReminderPopup : SwfPopup
 	private void setObjective(int levelNumber)
 	{
 		int obstacle = 0;
-		int youKnow = 0;
+		int obstacleGoalCount = 0;
 		int slotNumber = 1;
 		int sumOfTarget = 0;
 		
@@ -94,13 +94,13 @@ public class GoalReminderPopup : SwfPopup
 		for (int i = 0; levelData.breakObstaclesObjectives != null && i < levelData.breakObstaclesObjectives.Length; i++) {
 			obstacle = levelData.breakObstaclesObjectives[i];
 			if (obstacle != 0) {
-				youKnow++;
+				obstacleGoalCount++;
 			}
 		}
 		
 		// Every required obstacle goes to the one first slot; each call replaces the frame, so the
 		// last required obstacle decides what is shown.
-		if (levelData.breakObstaclesObjectives != null && levelData.breakObstaclesObjectives.Length != 0 && youKnow != 0) {
+		if (levelData.breakObstaclesObjectives != null && levelData.breakObstaclesObjectives.Length != 0 && obstacleGoalCount != 0) {
 
 			int whatObstacle = 0;
 			string[] BKLabels = {"HeavyBlocker_hp1", "HeavyBlocker_hp2", "HeavyBlocker_hp3", "HeavyCage_hp1", "HeavyCage_hp2", "Mud",
