@@ -111,9 +111,9 @@ public class OutOfHeartsPopup : SwfPopup
     {
         // A FarmGameScene being present selects the level-end screen type; its absence selects the
         // map screen type.
-        FarmGameScene isMapScene = UnityEngine.Object.FindObjectOfType<FarmGameScene>() as FarmGameScene;
+        FarmGameScene gameScene = UnityEngine.Object.FindObjectOfType<FarmGameScene>();
 
-        if (isMapScene == null )
+        if (gameScene == null )
         {
             // levelNumber comes from param in DidBecomeActive; int.Parse throws if it is null or
             // not numeric.
@@ -127,9 +127,9 @@ public class OutOfHeartsPopup : SwfPopup
 
     void selectAnalyticEventToBeFiredForGetRefillHeart()
     {
-        FarmGameScene isMapScene = UnityEngine.Object.FindObjectOfType<FarmGameScene>() as FarmGameScene;
+        FarmGameScene gameScene = UnityEngine.Object.FindObjectOfType<FarmGameScene>();
 
-        if (isMapScene == null )
+        if (gameScene == null )
         {
             FarmCubeAnalytics.getInstance().GetRefillHeart(int.Parse(levelNumber), Analytics.ScreenType.MapScreen);
         }
@@ -141,9 +141,9 @@ public class OutOfHeartsPopup : SwfPopup
 
     void selectAnalyticEventToBeFiredForViewThisScreenFromEvent()
     {
-        FarmGameScene isMapScene = UnityEngine.Object.FindObjectOfType<FarmGameScene>() as FarmGameScene;
+        FarmGameScene gameScene = UnityEngine.Object.FindObjectOfType<FarmGameScene>();
 
-        if (isMapScene == null )
+        if (gameScene == null )
         {
             FarmCubeAnalytics.getInstance().ViewThisScreenFrom(Analytics.ScreenType.GoldScreen, Analytics.ScreenType.MapScreen);
         }
@@ -184,11 +184,11 @@ public class OutOfHeartsPopup : SwfPopup
 
     public override void OnAndroidBack()
     {
-        FarmGameScene isMapScene = UnityEngine.Object.FindObjectOfType<FarmGameScene>() as FarmGameScene;
+        FarmGameScene gameScene = UnityEngine.Object.FindObjectOfType<FarmGameScene>();
 
         // In the game scene the caller expects a DID_BUY_HEARTS result; on the map only the close
         // sound plays.
-        if (isMapScene != null )
+        if (gameScene != null )
         {
             returnData.Add("DID_BUY_HEARTS", "false");
             closeSelf();
@@ -309,9 +309,9 @@ public class OutOfHeartsPopup : SwfPopup
                 FarmCubeAnalytics.getInstance().ViralAction(Analytics.ViralActionType.Action_304_RequestHeart);
                 break;
             case "buttonBackAll01":
-                FarmGameScene targetObject = UnityEngine.Object.FindObjectOfType<FarmGameScene>() as FarmGameScene;
+                FarmGameScene gameScene = UnityEngine.Object.FindObjectOfType<FarmGameScene>();
 
-                if (targetObject != null)
+                if (gameScene != null)
                 {
                     returnData.Add("DID_BUY_HEARTS", "false");
                     closeSelf();
