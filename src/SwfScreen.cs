@@ -78,11 +78,11 @@ public class SwfScreen : MonoBehaviour
 	}
 	
 	virtual protected void processSwf(pumpkin.display.MovieClip movieClip, string path = ""){
-		string tmp = movieClip.name;
+		string clipName = movieClip.name;
 		// Clips with the default instance name and their children are skipped.
-		if (!String.IsNullOrEmpty(tmp) && tmp.StartsWith("instance"))
+		if (!String.IsNullOrEmpty(clipName) && clipName.StartsWith("instance"))
 			return;
-		path = (String.IsNullOrEmpty(path)) ? tmp : (path + "." + tmp);
+		path = (String.IsNullOrEmpty(path)) ? clipName : (path + "." + clipName);
 		int numOfChildren = movieClip.numChildren;
 
 		for(int i = 0; i < numOfChildren; i++){
