@@ -563,10 +563,10 @@ public class UniSWFSceneDebugger : MonoBehaviour
         {
             xml.addBool("renderOnAwake", mcb.renderOnAwake);
 
-            MeshRenderer meshRduiered = null;
+            MeshRenderer meshRenderer = null;
             // The Mesh returned by applyToMeshRenderer is what gets dumped. No renderer is passed
             // in.
-            dumpMeshToXml(xml, mcb.gfxGenerator.applyToMeshRenderer(meshRduiered));
+            dumpMeshToXml(xml, mcb.gfxGenerator.applyToMeshRenderer(meshRenderer));
             
             // Dumps the whole display tree under the stage recursively.
             dumpDisplayObjectToXml(xml, mcb.stage);
