@@ -59,12 +59,12 @@ public class SWFScrollArea : MovieClip
         this.offset = 0f;
         this.topIndex = 0;
         this.scrollProgress = 0f;
-        this.addEventListener(MouseEvent.MOUSE_DOWN, new EventDispatcher.EventCallback(this.touchedEnter));
-        this.addEventListener(CEvent.ENTER_FRAME, new EventDispatcher.EventCallback(this.updateLoop));
-        if (this.prototype == (MovieClip) null)
+        this.addEventListener(MouseEvent.MOUSE_DOWN, this.touchedEnter);
+        this.addEventListener(CEvent.ENTER_FRAME, this.updateLoop);
+        if (this.prototype == null)
             this.prototype = this.getChildByName<MovieClip>(this.prototypeName);
-        this.areaBounds = this.getBounds((DisplayObject) this);
-        this.prototypeBounds = this.prototype.getBounds((DisplayObject) this);
+        this.areaBounds = this.getBounds(this);
+        this.prototypeBounds = this.prototype.getBounds(this);
         this.visibleAreaInervalSize = this.calculateVisibleAreaIntervalSize();
         this.maxProgress = this.calculateMaxProgress();
         this.scrollableItemPool = new List<MovieClip>();
@@ -162,19 +162,19 @@ public class SWFScrollArea : MovieClip
         if (this.scrollType == SWFScrollArea.ScrollType.Vertical)
         {
             visibleItem.x = this.prototype.x;
-            visibleItem.y = this.prototype.y + this.prototype.getBounds((DisplayObject) this).height * (float) displayOrder - this.offset;
+            visibleItem.y = this.prototype.y + this.prototype.getBounds(this).height * displayOrder - this.offset;
         }
         else
         {
             visibleItem.y = this.prototype.y;
-            visibleItem.x = this.prototype.x + this.offset + this.prototype.getBounds((DisplayObject) this).width * (float) displayOrder;
+            visibleItem.x = this.prototype.x + this.offset + this.prototype.getBounds(this).width * displayOrder;
         }
     }
 
     private float calculateVisibleAreaIntervalSize()
     {
-        Rectangle bounds = this.getBounds((DisplayObject) this);
-        Rectangle rectangle = this.prototype.getBounds((DisplayObject) this);
+        Rectangle bounds = this.getBounds(this);
+        Rectangle rectangle = this.prototype.getBounds(this);
         if (this.scrollType == SWFScrollArea.ScrollType.Vertical)
             return bounds.height / rectangle.height;
         return bounds.width / rectangle.width;
@@ -188,19 +188,19 @@ public class SWFScrollArea : MovieClip
     private float calculateMaxProgress()
     {
         if (this.scrollType == SWFScrollArea.ScrollType.Vertical)
-            return this.prototypeBounds.height * (float) this.itemCount() - this.areaBounds.height;
-        return this.prototypeBounds.width * (float) this.itemCount() - this.areaBounds.width + this.prototypeBounds.width / 2f;
+            return this.prototypeBounds.height * this.itemCount() - this.areaBounds.height;
+        return this.prototypeBounds.width * this.itemCount() - this.areaBounds.width + this.prototypeBounds.width / 2f;
     }
 
     private MovieClip clonePrototype()
     {
         // Clones are created from the root clip's SWF so the prototype's class name resolves in
         // the same file.
-        string swf = this.getRootMovieClip((MovieClip) this).swfUri.swf;
+        string swf = this.getRootMovieClip(this).swfUri.swf;
         MovieClip movieClip = new MovieClip(swf, this.prototype.movieClipInfo.className);
         // The ScrollItem prefix is what Clear relies on to find and remove the clones.
-        movieClip.name = "ScrollItem" + (object) this.numChildren;
-        this.addChild((DisplayObject) movieClip);
+        movieClip.name = "ScrollItem" + this.numChildren;
+        this.addChild(movieClip);
         movieClip.visible = true;
         return movieClip;
     }
@@ -223,8 +223,8 @@ public class SWFScrollArea : MovieClip
         foreach (DisplayObject displayObject in displayObjectList)
             this.removeChild(displayObject);
         // Init adds these again.
-        this.removeEventListener(MouseEvent.MOUSE_DOWN, new EventDispatcher.EventCallback(this.touchedEnter));
-        this.removeEventListener(CEvent.ENTER_FRAME, new EventDispatcher.EventCallback(this.updateLoop));
+        this.removeEventListener(MouseEvent.MOUSE_DOWN, this.touchedEnter);
+        this.removeEventListener(CEvent.ENTER_FRAME, this.updateLoop);
         this.prototype.visible = true;
         this.isInitialized = false;
     }
@@ -240,7 +240,7 @@ public class SWFScrollArea : MovieClip
 
     private Vector2 getTouchPosition()
     {
-        return (Vector2)Input.mousePosition;
+        return Input.mousePosition;
     }
 
     private bool touchIsDown()
@@ -264,16 +264,16 @@ public class SWFScrollArea : MovieClip
         // maxProgress is negative the last clamp wins.
         if (this.scrollType == SWFScrollArea.ScrollType.Vertical)
         {
-            if ((double) this.scrollProgress < 0.0)
+            if (this.scrollProgress < 0.0)
                 this.scrollProgress = 0.0f;
-            if ((double) this.scrollProgress > (double) this.maxProgress)
+            if (this.scrollProgress > this.maxProgress)
                 this.scrollProgress = this.maxProgress;
         }
         else
         {
-            if ((double) this.scrollProgress > 0.0)
+            if (this.scrollProgress > 0.0)
                 this.scrollProgress = 0.0f;
-            if ((double) this.scrollProgress < -(double) this.maxProgress)
+            if (this.scrollProgress < -this.maxProgress)
                 this.scrollProgress = -this.maxProgress;
         }
     }
@@ -284,7 +284,7 @@ public class SWFScrollArea : MovieClip
             this.underTouchControl = false;
         // Scrolls only while a drag that began on this area is held and the pointer has moved
         // since the last frame.
-        if (!this.underTouchControl || !(this.lastTouchPosition != this.getTouchPosition()))
+        if (!this.underTouchControl || this.lastTouchPosition == this.getTouchPosition())
             return;
         this.applyTouchMovement();
         this.RefreshValues(false);
