@@ -72,8 +72,7 @@ public class SWFScrollArea : MovieClip
         // edge still has a clip. Example: area 500 high, item 120 high gives 4.16, so 6 clips.
         for (int index = 0; index < (int) this.visibleAreaInervalSize + 2; ++index)
         {
-            MovieClip movieClip = this.clonePrototype();
-            this.scrollableItemPool.Add(movieClip);
+            this.scrollableItemPool.Add(this.clonePrototype());
         }
         // The prototype only serves as the template and the anchor for positions; the pooled
         // clones are what is shown.
@@ -174,10 +173,10 @@ public class SWFScrollArea : MovieClip
     private float calculateVisibleAreaIntervalSize()
     {
         Rectangle bounds = this.getBounds(this);
-        Rectangle rectangle = this.prototype.getBounds(this);
+        Rectangle itemBounds = this.prototype.getBounds(this);
         if (this.scrollType == SWFScrollArea.ScrollType.Vertical)
-            return bounds.height / rectangle.height;
-        return bounds.width / rectangle.width;
+            return bounds.height / itemBounds.height;
+        return bounds.width / itemBounds.width;
     }
 
     /// <summary>
@@ -213,15 +212,15 @@ public class SWFScrollArea : MovieClip
     {
         if (!this.isInitialized)
             return;
-        List<DisplayObject> displayObjectList = new List<DisplayObject>();
+        List<DisplayObject> scrollItems = new List<DisplayObject>();
         for (int index = 0; index < this.numChildren; ++index)
         {
-            DisplayObject childAt = this.getChildAt(index);
-            if (childAt.name.Contains("ScrollItem"))
-                displayObjectList.Add(childAt);
+            DisplayObject child = this.getChildAt(index);
+            if (child.name.Contains("ScrollItem"))
+                scrollItems.Add(child);
         }
-        foreach (DisplayObject displayObject in displayObjectList)
-            this.removeChild(displayObject);
+        foreach (DisplayObject scrollItem in scrollItems)
+            this.removeChild(scrollItem);
         // Init adds these again.
         this.removeEventListener(MouseEvent.MOUSE_DOWN, this.touchedEnter);
         this.removeEventListener(CEvent.ENTER_FRAME, this.updateLoop);
