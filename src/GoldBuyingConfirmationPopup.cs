@@ -13,8 +13,7 @@ public class GoldBuyingConfirmationPopup : SwfPopup
 	protected override void Start ()
 	{
 		base.Start ();
-		string pParam =  param.ToString();
-		amoutOfPurchase = Int32.Parse(pParam);
+		amoutOfPurchase = Int32.Parse(param.ToString());
 
 		setGoldAmountText(amoutOfPurchase);
 	}

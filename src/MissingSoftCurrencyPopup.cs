@@ -65,9 +65,8 @@ public class MissingSoftCurrencyPopup : SwfPopup
 
     protected override void InitPopup()
     {
-        string temp = param.ToString();        
 		// param must be an object whose string form is a whole number; otherwise int.Parse throws.
-		extraSoftCurrencyNeeded =  int.Parse(temp);
+		extraSoftCurrencyNeeded =  int.Parse(param.ToString());
         setGoldAmountText(calculateGoldAmountNeeded(extraSoftCurrencyNeeded)); 
         setMissingAmountText(extraSoftCurrencyNeeded);
     }
