@@ -45,7 +45,7 @@ public class LoseScreenPopup : SwfPopup{
     {
         base.Start();
         //Play sound when buttonReplayAll wiggles
-        ((EventDispatcher)GetMovieClip("buttonReplayAllWiggle01")).addEventListener("startWiggle", new EventDispatcher.EventCallback(this.OnButtonWiggle));
+        GetMovieClip("buttonReplayAllWiggle01").addEventListener("startWiggle", this.OnButtonWiggle);
     }
     void OnButtonWiggle(CEvent e)
     {
@@ -86,7 +86,7 @@ public class LoseScreenPopup : SwfPopup{
 		loseParameter = (LoseParams)param;
         levelId = loseParameter.LevelNumber;
 		failureObjectiveNames = loseParameter.failureObjectiveNames;
-		levelData = (FCLevelData)LevelDataManager.GetLevelDataById(levelId);	
+		levelData = LevelDataManager.GetLevelDataById(levelId);	
 		// Both lists are filled by checkFailureAnimalObjective, which setObjective calls, so they
 		// must exist before setObjective runs.
 		animalIndex = new List<int>();

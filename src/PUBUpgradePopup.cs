@@ -146,7 +146,7 @@ public class PUBUpgradePopup : SwfPopup
         setBeanAmountText(FarmCubes.getInstance().SoftCurrencyController.GetSoftCurrencyCount());
 
         // Both subscriptions are removed in OnDestroy. Keep the two lists matching.
-        GoldStore.OnGoldChanged += new GoldStore.GoldChangeHandler(handleGoldChanged);
+        GoldStore.OnGoldChanged += handleGoldChanged;
         FarmCubes.getInstance().SoftCurrencyController.OnSoftCurrencyChanged += setBeanAmountText;
 
         // tryToGrowPUB and the grow button both read this field, so they rely on Start having run.
