@@ -15,8 +15,8 @@ public class GameSettingPopup : SwfPopup
 		this.facebookButtonSetup();
 		// A pressed toggle means muted, so both buttons start from the sound manager's current
 		// flags.
-		base.GetButton("buttonMusic01").IsToggleButton = ((!FarmSoundManager.Instance.IsBGMuted) ? false : true);
-		base.GetButton("buttonSound01").IsToggleButton = ((!FarmSoundManager.Instance.IsSFXMuted) ? false : true);
+		base.GetButton("buttonMusic01").IsToggleButton = FarmSoundManager.Instance.IsBGMuted;
+		base.GetButton("buttonSound01").IsToggleButton = FarmSoundManager.Instance.IsSFXMuted;
 	}
 
 	private void facebookButtonSetup()

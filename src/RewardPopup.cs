@@ -72,7 +72,7 @@ public class RewardPopup : SwfPopup
 	{
 		// Only the claim button does anything; the reward is claimed before the DID_CLAIM flag is
 		// set and the popup closes.
-		if (buttonName != null && buttonName == "buttonClaim01")
+		if (buttonName == "buttonClaim01")
 		{
 			FarmCubes.getInstance().SoftRewardController.ClaimLastRewardedAmount();
 			base.returnData.Add("DID_CLAIM", "true");
