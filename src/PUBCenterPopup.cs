@@ -212,9 +212,9 @@ public class PUBCenterPopup : SwfPopup
     {
         int currentIndex = (int)(e.currentTarget as DisplayObject).userData;
         // Frame label 0 serves as the building id for analytics.
-        String currentPub = allPUBs[currentIndex].GetFrameLabel(0);
+        String pubId = allPUBs[currentIndex].GetFrameLabel(0);
 
-        FarmCubeAnalytics.getInstance().LogEventWithPUBId(currentPub, FarmCubeAnalytics.PremiumPUBPurchaseAction.Select);
+        FarmCubeAnalytics.getInstance().LogEventWithPUBId(pubId, FarmCubeAnalytics.PremiumPUBPurchaseAction.Select);
         PopupManager.SpawnPopup(PopupType.BuyPUBPopup, allPUBs[currentIndex], null);
     }
 
