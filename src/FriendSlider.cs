@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Dinosaur;
 using pumpkin.events;
 using pumpkin.display;
 using pumpkin.text;
@@ -159,7 +158,7 @@ public class FriendSlider
 		}
 	}
 	
-	private void onInvitedFriends (bool success, string arg2, string[] arg3)
+	private void onInvitedFriends (bool success, string requestId, string[] friendIds)
 	{
 		
 	}
