@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using TorbeVo;
 
 /// <summary>
 /// Clickable level-map node; input runs through a small Normal, Down, Clicked state machine only
