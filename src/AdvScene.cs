@@ -58,13 +58,13 @@ public class AdvScene : M3BaseScene {
 		levelButtonList 			= new List<M3LevelButton>();
 
 		// setup levels
-		for(int chapterCount = 1; chapterCount <= LevelDataManager.ChapterCount; chapterCount++) {
-			Transform chapter = transform.FindChild("Chapter"+chapterCount);
+		for(int chapterId = 1; chapterId <= LevelDataManager.ChapterCount; chapterId++) {
+			Transform chapter = transform.FindChild("Chapter"+chapterId);
 			if(chapter != null) {
-				M3LevelButton[] levelButtons = transform.FindChild("Chapter"+chapterCount).GetComponentsInChildren<M3LevelButton>();
+				M3LevelButton[] levelButtons = transform.FindChild("Chapter"+chapterId).GetComponentsInChildren<M3LevelButton>();
 				// sort based on order of level id
 				Array.Sort<M3LevelButton>(levelButtons, 
-																 (b1, b2) => int.Parse(b1.name.Replace("Level", string.Empty))-int.Parse(b2.name.Replace("Level", string.Empty)));
+																 (first, second) => int.Parse(first.name.Replace("Level", string.Empty))-int.Parse(second.name.Replace("Level", string.Empty)));
 				foreach(M3LevelButton levelButton in levelButtons) {
 					int levelId = Convert.ToInt32(levelButton.name.Replace("Level", string.Empty));
 					bool isUnlocked = userDataController.IsNodeUnlocked(levelId);
@@ -333,12 +333,12 @@ public class AdvScene : M3BaseScene {
 	private IEnumerator moveObject(Transform obj, Vector3 targetPosition, float time) {
 		Vector3 startPosition 	= obj.position;
 		float t 				= 0f;
-		MathUtils.EaseEquation ee	= MathUtils.GetEaseEquation(MathUtils.EASE_QUAD | MathUtils.EASE_IN);
+		MathUtils.EaseEquation ease	= MathUtils.GetEaseEquation(MathUtils.EASE_QUAD | MathUtils.EASE_IN);
 		
 		while(t <= 1f) {
-			float X = ee(startPosition.x, targetPosition.x, t);
-			float Y = ee(startPosition.y, targetPosition.y, t);
-			float Z = ee(startPosition.z, targetPosition.z, t);
+			float X = ease(startPosition.x, targetPosition.x, t);
+			float Y = ease(startPosition.y, targetPosition.y, t);
+			float Z = ease(startPosition.z, targetPosition.z, t);
 			
 			obj.position = new Vector3(X, Y, Z);
 			focusToObject(obj);
