@@ -302,13 +302,13 @@ public class AnimalCube : TweenedCube
             position.z = combineTargetPosition.z;
             transform.position = position;
 
-            float originalDistance = Vector3.Distance(combineTargetPosition, transform.position);
+            float distanceToTarget = Vector3.Distance(combineTargetPosition, transform.position);
             // Because speed is three times the starting distance, the slide takes about a third of
             // a second at multiplier 1, whatever the gap.
-            float distanceLeft = slideToCombineSpeed * M3Time.deltaTime * CubeSpeedMultiplier;
+            float stepDistance = slideToCombineSpeed * M3Time.deltaTime * CubeSpeedMultiplier;
 
             // either reset our position or head towards the target
-            if (originalDistance <= distanceLeft)
+            if (distanceToTarget <= stepDistance)
             {
                 // Removing itself on arrival lets the target see an empty list and finish
                 // absorbing.
@@ -324,7 +324,7 @@ public class AnimalCube : TweenedCube
                 Vector3 travelDirection = combineTargetPosition - transform.position;
                 travelDirection.Normalize();
 
-                transform.Translate(travelDirection * distanceLeft);
+                transform.Translate(travelDirection * stepDistance);
 
                 position = transform.position;
                 // Kept 0.1 behind the target in z while moving.
