@@ -69,9 +69,7 @@ public class BombAnything : PUB
 		// Indexed by power-up level, so a level must be 0 to 15; levels 0 and 1 both give 3.
 		int[] xValues = new int[] {3, 3, 5, 6, 8, 9, 11, 12, 14, 15, 17, 18, 20, 21, 23, 25};
 
-		int x = xValues[level];
-
-		return x;
+		return xValues[level];
 	}
 
 	protected override string GetStringXForLevel(int level)

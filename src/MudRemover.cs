@@ -87,9 +87,7 @@ public class MudRemover : PUB
 		// because it is always chosen.
 		int[] xValues = new int[] {0, 3, 4, 5, 7, 8, 9, 11, 12, 13, 15, 16, 17, 19, 20, 21};
 
-		int x = xValues[level];
-
-		return x;
+		return xValues[level];
 	}
 
 	protected override string GetStringXForLevel(int level)
@@ -131,8 +129,7 @@ public class MudRemover : PUB
 	{
 		// Collects needed for a full charge start at 10 and double each use: usageCount 2 gives
 		// 100/40 = 2.5 per animal.
-		double values =  100.0 / (10.0 * Math.Pow(2, usageCount));
-		return (float)values;
+		return (float)(100.0 / (10.0 * Math.Pow(2, usageCount)));
 	}
 
 	public override bool ValidateTile(GameTile<Transform> gameTile, object param)
