@@ -162,8 +162,6 @@ public class BombAnything : PUB
 
 		gameScene.ActivePUB.StartApplyPUB();
 		
-		int animationState = 0;
-		
 		GameTile<Transform> firstGameTile = gameScene.GameBoard[x, y];
 		
 		List<GameTile<Transform>> chosenTiles = new List<GameTile<Transform>>(numberOfTilesToRemove + 1);

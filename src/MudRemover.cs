@@ -240,10 +240,6 @@ public class MudRemover : PUB
 
 	void startMudRemovingProcess(FarmGameScene gameScene, GameTile<Transform> pickedGameTile)
 	{
-		Cube tileCube = GameScene.GetCubeFromGameTile(pickedGameTile, 1);
-		
-		Tile tile = GameScene.GetTileFromObject(pickedGameTile.UserData);
-		
 		Blocker blocker = GameScene.GetCubeFromGameTile(pickedGameTile, 0) as Blocker;
 		
 		//remove combinable blocker when it is combinable
