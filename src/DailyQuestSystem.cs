@@ -139,7 +139,7 @@ public class DailyQuestSystem
 
         // The loop stops early when candidates run out. The shorter list is still saved, and
         // Refresh's count check redraws it on its next call.
-        for (var i = 0; i < 3 && filteredQuestList.Count > 0; i++)
+        for (var i = 0; i < DAILY_QUEST_COUNT && filteredQuestList.Count > 0; i++)
         {
             var questIndex = UnityEngine.Random.Range(0, filteredQuestList.Count);
             if (i == 2)
