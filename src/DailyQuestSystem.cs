@@ -23,10 +23,10 @@ public class DailyQuestSystem
         get { return questPoolList.Count; }
     }
 
-    public DailyQuestSystem(IFarmTasksInfo farmTime, ILocalStorage localStorage, ISoftCurrencyController softCurrency)
+    public DailyQuestSystem(IFarmTasksInfo farmTasksInfo, ILocalStorage localStorage, ISoftCurrencyController softCurrency)
     {
         this.softCurrency = softCurrency;
-        farmTasksInfo = farmTime;
+        this.farmTasksInfo = farmTasksInfo;
         this.localStorage = localStorage;
     }
 
