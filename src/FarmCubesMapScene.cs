@@ -927,7 +927,7 @@ public class FarmCubesMapScene : M3BaseScene
         
         for (int i = 0; i < this.mapPiecesList.Count; i++) { 
             float p = (mapProgress - this.mapPiecesList[i].Offset) / 1.5f;
-            float x = (float) System.Math.Max(System.Math.Min(1f, p), 0f);
+            float x = System.Math.Max(System.Math.Min(1f, p), 0f);
             Vector3 pos = this.SlicePath.GetPoint(x, false);
 			
             this.mapPiecesList[i].Piece.position = pos;

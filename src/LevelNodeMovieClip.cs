@@ -94,7 +94,7 @@ public class LevelNodeMovieClip : MovieClip
 				break;
 
 			case LevelNodeState.Complete_Pressed:
-				(((MovieClip)this.getChildAt(0)) as MovieClip).gotoAndStop("Normal");
+				((MovieClip)this.getChildAt(0)).gotoAndStop("Normal");
 				setState(LevelNodeState.Complete);
 				break;
 		}
@@ -111,7 +111,7 @@ public class LevelNodeMovieClip : MovieClip
 				break;
 
 			case LevelNodeState.Complete_Pressed:
-				(((MovieClip)this.getChildAt(0)) as MovieClip).gotoAndStop("Normal");
+				((MovieClip)this.getChildAt(0)).gotoAndStop("Normal");
 				setState(LevelNodeState.Complete);
 				break;
 		}
@@ -186,7 +186,7 @@ public class LevelNodeMovieClip : MovieClip
 			case LevelNodeState.Internal_UnlockAnim:
 				((this.getChildAt(0).getChildByName("oldLevelBox").getChildByName("levelNumber") as DisplayObjectContainer).getChildByName("levelNumberTxt") as TextField).text = levelNumber;
 				clip = ((this.getChildAt(0).getChildByName("levelBox").getChildByName("levelButton") as MovieClip));
-				tField = ((clip as MovieClip).getChildByName("levelNumber") as DisplayObjectContainer).getChildByName("levelNumberTxt") as TextField;
+				tField = (clip.getChildByName("levelNumber") as DisplayObjectContainer).getChildByName("levelNumberTxt") as TextField;
 				break;
 
 			case LevelNodeState.Internal_CompleteAnim:
@@ -226,7 +226,7 @@ public class LevelNodeMovieClip : MovieClip
 
 			case LevelNodeState.Unlocked:
 				clip = ((this.getChildAt(0).getChildAt(0).getChildByName("levelButton") as MovieClip));
-				tField = ((clip as MovieClip).getChildByName("levelNumber") as DisplayObjectContainer).getChildByName("levelNumberTxt") as TextField;
+				tField = (clip.getChildByName("levelNumber") as DisplayObjectContainer).getChildByName("levelNumberTxt") as TextField;
 				break;
 
 			case LevelNodeState.Complete:
@@ -236,7 +236,7 @@ public class LevelNodeMovieClip : MovieClip
 
 			case LevelNodeState.Internal_Pressed:
 				clip = ((this.getChildAt(0).getChildByName("levelButton") as MovieClip));
-				tField = ((clip as MovieClip).getChildByName("levelNumber") as DisplayObjectContainer).getChildByName("levelNumberTxt") as TextField;
+				tField = (clip.getChildByName("levelNumber") as DisplayObjectContainer).getChildByName("levelNumberTxt") as TextField;
 				break;
 
 			case LevelNodeState.Complete_Pressed:
