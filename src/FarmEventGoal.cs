@@ -19,8 +19,8 @@ public struct FarmEventGoal {
 	/// <summary>
 	/// Count is clamped at TargetCount, e.g. target 5, count 4, Track(3) gives 5.
 	/// </summary>
-	public void Track(int Count) {
-		this.Count += Count;
+	public void Track(int amount) {
+		this.Count += amount;
 		if(this.Count > TargetCount) {
 			this.Count = TargetCount;
 		}
