@@ -34,11 +34,11 @@ public class FilterCollectCorn : VirtualPlayer.MoveFilter
         }
 
         int nPriority = 0;
-        GameBoard<Transform> B = scene.GameBoard;
-        foreach (GameTile<Transform> Adj in B.AdjacentTiles((int)gt.X, (int)gt.Y))
+        GameBoard<Transform> board = scene.GameBoard;
+        foreach (GameTile<Transform> Adj in board.AdjacentTiles((int)gt.X, (int)gt.Y))
         {
-            Cube c = GameScene.GetCubeFromGameTile(Adj);
-            FarmBlocker blocker = c as FarmBlocker;
+            Cube cube = GameScene.GetCubeFromGameTile(Adj);
+            FarmBlocker blocker = cube as FarmBlocker;
             if (blocker != null)
             {
                 // A blocker counts when its name contains "StandardBlocker_B". Each such neighbour

@@ -34,11 +34,11 @@ public class FilterCollectWheat : VirtualPlayer.MoveFilter
         }
 
         int nPriority = 0;
-        GameBoard<Transform> B = scene.GameBoard;
-        foreach (GameTile<Transform> Adj in B.AdjacentTiles((int)gt.X, (int)gt.Y))
+        GameBoard<Transform> board = scene.GameBoard;
+        foreach (GameTile<Transform> Adj in board.AdjacentTiles((int)gt.X, (int)gt.Y))
         {
-            Cube c = GameScene.GetCubeFromGameTile(Adj);
-            FarmBlocker blocker = c as FarmBlocker;
+            Cube cube = GameScene.GetCubeFromGameTile(Adj);
+            FarmBlocker blocker = cube as FarmBlocker;
             if (blocker != null)
             {
                 nPriority += blocker.name.Contains("StandardBlocker_A") ? 1 : 0;

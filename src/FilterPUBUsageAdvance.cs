@@ -65,11 +65,11 @@ public class FilterPUBUsageAdvance : VirtualPlayer.MoveFilter
         GameTile<UnityEngine.Transform> tile = null;
         foreach (GameTile<UnityEngine.Transform> t in ValidTiles)
         {
-            Tile t2;
+            Tile boardTile;
 
-            Cube cube = GameScene.GetCubeFromGameTile(t, 1, out t2);
+            Cube cube = GameScene.GetCubeFromGameTile(t, 1, out boardTile);
             AnimalCube animal = cube as AnimalCube;
-            ObjectiveTile ot = t2 as ObjectiveTile;
+            ObjectiveTile ot = boardTile as ObjectiveTile;
             // && binds tighter than ||, so either of the two conditions on its own is enough to
             // pick the tile.
             if (animal != null && scene.farmLevelData.collectAnimalObjectives.Any(x => x.Completed == false && x.Type == animal.Type) ||

@@ -61,11 +61,11 @@ public class FilterPUBUsageAimObjective : VirtualPlayer.MoveFilter
         GameTile<UnityEngine.Transform> tile = null;
         foreach (GameTile<UnityEngine.Transform> t in ValidTiles)
         {
-            Tile t2;
+            Tile boardTile;
 
-            Cube cube = GameScene.GetCubeFromGameTile(t, 1, out t2);
+            Cube cube = GameScene.GetCubeFromGameTile(t, 1, out boardTile);
             AnimalCube animal = cube as AnimalCube;
-            ObjectiveTile ot = t2 as ObjectiveTile;
+            ObjectiveTile ot = boardTile as ObjectiveTile;
             // A tile is chosen if it holds an animal whose collect objective is not completed, or
             // if it is an objective tile with level above zero while objective tiles remain.
             if (animal != null && scene.farmLevelData.collectAnimalObjectives.Any(x => x.Completed == false && x.Type == animal.Type) ||

@@ -80,12 +80,12 @@ public class FilterPUBUsageAvoidObjective : MoveFilter
 
         foreach (GameTile<Transform> t in ValidTiles)
         {
-            Cube Core = GameScene.GetCubeFromGameTile(t);
-            AnimalCube AP = Core as AnimalCube;
+            Cube cube = GameScene.GetCubeFromGameTile(t);
+            AnimalCube animal = cube as AnimalCube;
 
             // Qualifies only an animal cube whose type has no unfinished collect objective; with
             // no objectives, any animal tile qualifies.
-            if (AP != null && !scene.farmLevelData.collectAnimalObjectives.Any(x => !x.Completed && x.Type == AP.Type))
+            if (animal != null && !scene.farmLevelData.collectAnimalObjectives.Any(x => !x.Completed && x.Type == animal.Type))
             {
                 SelectedTile = t;
                 break;
