@@ -248,12 +248,12 @@ public class PUBCenterController
 		return this.pubList.Data.GetPUBByType( pubType );
     }
 	
-	public IPUB UnlockPUBForLevelAndReturn(int i)
+	public IPUB UnlockPUBForLevelAndReturn(int level)
 	{
 		foreach(PUB pub in this.pubList.Data.getAllPUBs())
 		{
 			// Only the first locked power-up tied to this level is unlocked per call.
-			if(pub.Locked && pub.UnlockedAtLevel == i)
+			if(pub.Locked && pub.UnlockedAtLevel == level)
 			{
 				return this.unlockAndSavePUBList(pub);
 			}
