@@ -238,8 +238,7 @@ public class PUBCenterController
 
 	public virtual void ActivatePUB(PUBType pubType)
     {
-		PUB clone = this.pubList.Data.GetPUBByType( pubType );
-		this.pubList.Data.ActivePUB = clone;
+		this.pubList.Data.ActivePUB = this.pubList.Data.GetPUBByType( pubType );
 		this.pubList.Save();
     }
 	
@@ -326,8 +325,7 @@ public class PUBCenterControllerStandAlone : PUBCenterController
 	
 	public override void ActivatePUB(PUBType pubType)
 	{
-		PUB clone = this.pubListStandAlone.GetPUBByType( pubType );
-		this.pubListStandAlone.ActivePUB = clone;
+		this.pubListStandAlone.ActivePUB = this.pubListStandAlone.GetPUBByType( pubType );
 	}
 	
 	public override IPUB GetPUBByType(PUBType pubType)
