@@ -238,8 +238,7 @@ public class PUBCenterController
 
 	public virtual void ActivatePUB(PUBType pubType)
     {
-		PUB clone = this.pubList.Data.GetPUBByType( pubType );
-		this.pubList.Data.ActivePUB = clone;
+		this.pubList.Data.ActivePUB = this.pubList.Data.GetPUBByType( pubType );
 		this.pubList.Save();
     }
 	
@@ -248,12 +247,12 @@ public class PUBCenterController
 		return this.pubList.Data.GetPUBByType( pubType );
     }
 	
-	public IPUB UnlockPUBForLevelAndReturn(int i)
+	public IPUB UnlockPUBForLevelAndReturn(int level)
 	{
 		foreach(PUB pub in this.pubList.Data.getAllPUBs())
 		{
 			// Only the first locked power-up tied to this level is unlocked per call.
-			if(pub.Locked && pub.UnlockedAtLevel == i)
+			if(pub.Locked && pub.UnlockedAtLevel == level)
 			{
 				return this.unlockAndSavePUBList(pub);
 			}
@@ -326,8 +325,7 @@ public class PUBCenterControllerStandAlone : PUBCenterController
 	
 	public override void ActivatePUB(PUBType pubType)
 	{
-		PUB clone = this.pubListStandAlone.GetPUBByType( pubType );
-		this.pubListStandAlone.ActivePUB = clone;
+		this.pubListStandAlone.ActivePUB = this.pubListStandAlone.GetPUBByType( pubType );
 	}
 	
 	public override IPUB GetPUBByType(PUBType pubType)
