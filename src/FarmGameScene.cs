@@ -269,14 +269,12 @@ public class FarmGameScene : GameScene
         animalsBeingEatenByWolf = new List<GameTile<Transform>>();
         upgradeProjectiles = new List<FarmGameScene.Projectile>();
         breakObstacleFxLookup = new Dictionary<string, int>();
-        FarmGameScene.BreakObstacleFx[] array = BreakObstacleFxPrefabs;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < BreakObstacleFxPrefabs.Length; i++)
         {
-            FarmGameScene.BreakObstacleFx breakObstacleFx = array[i];
-            Transform[] array2 = obstaclePrefabs;
-            for (int j = 0; j < array2.Length; j++)
+            FarmGameScene.BreakObstacleFx breakObstacleFx = BreakObstacleFxPrefabs[i];
+            for (int j = 0; j < obstaclePrefabs.Length; j++)
             {
-                Transform transform = array2[j];
+                Transform transform = obstaclePrefabs[j];
                 if (transform.name.StartsWith(breakObstacleFx.name))
                 {
                     // Pooled instances carry Unity's "(Clone)" suffix. The lookup is keyed by that
@@ -375,25 +373,22 @@ public class FarmGameScene : GameScene
 
     protected override void initializeObjectPool()
     {
-        Transform[] array = cubePrefabs;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < cubePrefabs.Length; i++)
         {
-            Transform transform = array[i];
+            Transform transform = cubePrefabs[i];
             objectPool.CreatePool(transform, false);
             objectPool.PrecreateInstances(transform, 3);
         }
 
-        Transform[] array2 = obstaclePrefabs;
-        for (int j = 0; j < array2.Length; j++)
+        for (int j = 0; j < obstaclePrefabs.Length; j++)
         {
-            Transform transform2 = array2[j];
+            Transform transform2 = obstaclePrefabs[j];
             objectPool.CreatePool(transform2, false);
         }
 
-        Transform[] array3 = fxPrefabs;
-        for (int k = 0; k < array3.Length; k++)
+        for (int k = 0; k < fxPrefabs.Length; k++)
         {
-            Transform transform3 = array3[k];
+            Transform transform3 = fxPrefabs[k];
             objectPool.CreatePool(transform3, false);
             SWFEffect component = transform3.gameObject.GetComponent<SWFEffect>();
             if (component != null && component.ShouldBeInEffectPool)
@@ -476,9 +471,7 @@ public class FarmGameScene : GameScene
         // they auto-despawn.
         if (prefab.gameObject.GetComponent<SWFEffect>().IsEffectInPool())
         {
-            GameObject gameObject = transform.gameObject;
-            SWFEffect component = gameObject.GetComponent<SWFEffect>();
-            component.PlayEffect(new Action<SWFEffect>(OnEffectCompleted));
+            transform.gameObject.GetComponent<SWFEffect>().PlayEffect(new Action<SWFEffect>(OnEffectCompleted));
         }
 
         return transform;
@@ -1766,8 +1759,7 @@ public class FarmGameScene : GameScene
     {
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
-            Cube cubeFromGameTile = GameScene.GetCubeFromGameTile(current, 1);
-            WolfCube wolfCube = cubeFromGameTile as WolfCube;
+            WolfCube wolfCube = GameScene.GetCubeFromGameTile(current, 1) as WolfCube;
             if (!(wolfCube == null))
             {
                 wolfEatRandomAnimal(current);
@@ -2220,8 +2212,7 @@ public class FarmGameScene : GameScene
 
     private void spawnBombAfterCombination(AnimalCube cube)
     {
-        GameTile<Transform> gameTile = cubeExplosionLookup[cube];
-        createBomb(cube.afterCombineExplosionType, gameTile, 0f);
+        createBomb(cube.afterCombineExplosionType, cubeExplosionLookup[cube], 0f);
     }
 
     private void breakBlockerByBlastUpgradeRadius(GameTile<Transform> upgradingTile, float delay = 0f)
@@ -2248,8 +2239,7 @@ public class FarmGameScene : GameScene
         if (combination.IsLorT)
         {
             // For L and T shapes, the bomb sits at the corner where the two lines cross.
-            GameTile<Transform> gameTile = combination.findIntersectionTile();
-            return gameTile;
+            return combination.findIntersectionTile();
         }
 
         // Otherwise the bomb goes on the highest-level cube above level 1. When all cubes are
@@ -2858,8 +2848,7 @@ public class FarmGameScene : GameScene
             {
                 int num2 = Math.Abs(Convert.ToInt32(cube.X) - Convert.ToInt32(origin.X));
                 int num3 = Math.Abs(Convert.ToInt32(cube.Y) - Convert.ToInt32(origin.Y));
-                float f = (float)(num2 * num2 + num3 * num3);
-                float distance = (float)Math.Sqrt((double)f);
+                float distance = (float)Math.Sqrt(num2 * num2 + num3 * num3);
                 vector = this.scaleBouncingForceVector(vector, (float)num2, (float)num3);
                 this.applyBouncingAnimation(animalCube, vector, num, duration, delay, distance);
             }
@@ -3098,8 +3087,7 @@ public class FarmGameScene : GameScene
         int num = 0;
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
-            Cube cubeFromGameTile = GameScene.GetCubeFromGameTile(current, 1);
-            if (cubeFromGameTile is WolfCube)
+            if (GameScene.GetCubeFromGameTile(current, 1) is WolfCube)
             {
                 num++;
             }
@@ -3111,10 +3099,9 @@ public class FarmGameScene : GameScene
     public int CountCollectedCorn()
     {
         int num = 0;
-        Transform[] array = obstaclePrefabs;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < obstaclePrefabs.Length; i++)
         {
-            Transform transform = array[i];
+            Transform transform = obstaclePrefabs[i];
             if (transform.name.StartsWith(cornPrefabsNamePrefix))
             {
                 Blocker blocker = GameScene.GetCubeFromObject(transform) as Blocker;
@@ -3145,10 +3132,9 @@ public class FarmGameScene : GameScene
     public int CountCollectedWheat()
     {
         int num = 0;
-        Transform[] array = obstaclePrefabs;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < obstaclePrefabs.Length; i++)
         {
-            Transform transform = array[i];
+            Transform transform = obstaclePrefabs[i];
             if (transform.name.StartsWith(wheatPrefabsNamePrefix))
             {
                 Blocker blocker = GameScene.GetCubeFromObject(transform) as Blocker;
@@ -3860,10 +3846,9 @@ public class FarmGameScene : GameScene
     private void calculateScoreForNumberOfStars(int stars)
     {
         FCLevelData fCLevelData = LevelDataManager.GetSelectedLevelData() as FCLevelData;
-        int num = gameStats.Score;
         // The score is topped up to exactly the target for the requested star count. Stars must be
         // 1 or more.
-        gameStats.TrackScore(fCLevelData.scoreTarget[stars - 1] - num);
+        gameStats.TrackScore(fCLevelData.scoreTarget[stars - 1] - gameStats.Score);
     }
 
     public override void AboutToDestroy()
