@@ -274,13 +274,13 @@ public class FarmGameScene : GameScene
             FarmGameScene.BreakObstacleFx breakObstacleFx = BreakObstacleFxPrefabs[i];
             for (int j = 0; j < obstaclePrefabs.Length; j++)
             {
-                Transform transform = obstaclePrefabs[j];
-                if (transform.name.StartsWith(breakObstacleFx.name))
+                Transform obstaclePrefab = obstaclePrefabs[j];
+                if (obstaclePrefab.name.StartsWith(breakObstacleFx.name))
                 {
                     // Pooled instances carry Unity's "(Clone)" suffix. The lookup is keyed by that
                     // name so playBreakFx can match blocker.name directly. Two obstacle prefabs
                     // matching one effect entry with the same name would make Add throw.
-                    breakObstacleFxLookup.Add(transform.name + "(Clone)", breakObstacleFx.prefabIndex);
+                    breakObstacleFxLookup.Add(obstaclePrefab.name + "(Clone)", breakObstacleFx.prefabIndex);
                 }
             }
         }
@@ -298,9 +298,9 @@ public class FarmGameScene : GameScene
         setupStartUpValues();
         if (!StandAlone)
         {
-            string text = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
-            int level = (text != null) ? gamePUB.ActivePUB.Level : 0;
-            FarmCubeAnalytics.getInstance().PlayLevel(int.Parse(levelNumber), text, level, false, 0, 0, 0);
+            string pubId = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
+            int level = (pubId != null) ? gamePUB.ActivePUB.Level : 0;
+            FarmCubeAnalytics.getInstance().PlayLevel(int.Parse(levelNumber), pubId, level, false, 0, 0, 0);
         }
     }
 
@@ -375,25 +375,25 @@ public class FarmGameScene : GameScene
     {
         for (int i = 0; i < cubePrefabs.Length; i++)
         {
-            Transform transform = cubePrefabs[i];
-            objectPool.CreatePool(transform, false);
-            objectPool.PrecreateInstances(transform, 3);
+            Transform cubePrefab = cubePrefabs[i];
+            objectPool.CreatePool(cubePrefab, false);
+            objectPool.PrecreateInstances(cubePrefab, 3);
         }
 
         for (int j = 0; j < obstaclePrefabs.Length; j++)
         {
-            Transform transform2 = obstaclePrefabs[j];
-            objectPool.CreatePool(transform2, false);
+            Transform obstaclePrefab = obstaclePrefabs[j];
+            objectPool.CreatePool(obstaclePrefab, false);
         }
 
         for (int k = 0; k < fxPrefabs.Length; k++)
         {
-            Transform transform3 = fxPrefabs[k];
-            objectPool.CreatePool(transform3, false);
-            SWFEffect component = transform3.gameObject.GetComponent<SWFEffect>();
-            if (component != null && component.ShouldBeInEffectPool)
+            Transform fxPrefab = fxPrefabs[k];
+            objectPool.CreatePool(fxPrefab, false);
+            SWFEffect effect = fxPrefab.gameObject.GetComponent<SWFEffect>();
+            if (effect != null && effect.ShouldBeInEffectPool)
             {
-                objectPool.PrecreateInstances(transform3, component.poolSize);
+                objectPool.PrecreateInstances(fxPrefab, effect.poolSize);
             }
         }
     }
@@ -416,23 +416,23 @@ public class FarmGameScene : GameScene
 
     protected override Transform spawnFx(int prefabIndex, Vector3 spawnPos, float delay = 0f)
     {
-        Transform transform = fxPrefabs[prefabIndex];
+        Transform prefab = fxPrefabs[prefabIndex];
         // Callers pass board coordinates with positive y; the scene draws rows downward, so y is
         // negated. The other overload flips only when flipY is set.
         spawnPos.y = -spawnPos.y;
         // A delayed spawn returns null. Callers must not use the result when delay > 0.
         if (delay <= 0f)
         {
-            if (transform.gameObject.GetComponent<SWFEffect>() == null)
+            if (prefab.gameObject.GetComponent<SWFEffect>() == null)
             {
-                return UnityEngine.Object.Instantiate(transform, spawnPos, Quaternion.identity) as Transform;
+                return UnityEngine.Object.Instantiate(prefab, spawnPos, Quaternion.identity) as Transform;
             }
 
-            return spawnSwfFx(transform, spawnPos, Quaternion.identity);
+            return spawnSwfFx(prefab, spawnPos, Quaternion.identity);
         }
         else
         {
-            delaySpawn(transform, spawnPos, Quaternion.identity, delay);
+            delaySpawn(prefab, spawnPos, Quaternion.identity, delay);
         }
 
         return null;
@@ -440,7 +440,7 @@ public class FarmGameScene : GameScene
 
     protected override Transform spawnFx(int prefabIndex, Vector3 spawnPos, Quaternion rotation, bool flipY, float delay = 0f)
     {
-        Transform transform = fxPrefabs[prefabIndex];
+        Transform prefab = fxPrefabs[prefabIndex];
         if (flipY)
         {
             spawnPos.y = -spawnPos.y;
@@ -448,16 +448,16 @@ public class FarmGameScene : GameScene
 
         if (delay <= 0f)
         {
-            if (transform.gameObject.GetComponent<SWFEffect>() == null)
+            if (prefab.gameObject.GetComponent<SWFEffect>() == null)
             {
-                return UnityEngine.Object.Instantiate(transform, spawnPos, rotation) as Transform;
+                return UnityEngine.Object.Instantiate(prefab, spawnPos, rotation) as Transform;
             }
 
-            return spawnSwfFx(transform, spawnPos, rotation);
+            return spawnSwfFx(prefab, spawnPos, rotation);
         }
         else
         {
-            delaySpawn(transform, spawnPos, rotation, delay);
+            delaySpawn(prefab, spawnPos, rotation, delay);
         }
 
         return null;
@@ -465,16 +465,16 @@ public class FarmGameScene : GameScene
 
     private Transform spawnSwfFx(Transform prefab, Vector3 position, Quaternion rotation)
     {
-        Transform transform = objectPool.Spawn(prefab, position, rotation);
-        transform.parent = base.transform;
+        Transform instance = objectPool.Spawn(prefab, position, rotation);
+        instance.parent = base.transform;
         // Pooled effects play on spawn and hand themselves back through OnEffectCompleted when
         // they auto-despawn.
         if (prefab.gameObject.GetComponent<SWFEffect>().IsEffectInPool())
         {
-            transform.gameObject.GetComponent<SWFEffect>().PlayEffect(new Action<SWFEffect>(OnEffectCompleted));
+            instance.gameObject.GetComponent<SWFEffect>().PlayEffect(new Action<SWFEffect>(OnEffectCompleted));
         }
 
-        return transform;
+        return instance;
     }
 
     protected override void onExecuteDelayedSpawnEvent(int id, GameScene.SpawnDelayData data)
@@ -512,11 +512,11 @@ public class FarmGameScene : GameScene
         {
             // Entries that do not parse as integers leave the cell at 0. Each row string must hold
             // at least BoardWidth entries or indexing throws.
-            string[] array = farmLevelData.boardCubesLevelData[i].Split(GameScene.DataSeparator, StringSplitOptions.RemoveEmptyEntries);
+            string[] rowEntries = farmLevelData.boardCubesLevelData[i].Split(GameScene.DataSeparator, StringSplitOptions.RemoveEmptyEntries);
             for (int j = 0; j < base.BoardWidth; j++)
             {
                 int value;
-                if (!int.TryParse(array[j], out value))
+                if (!int.TryParse(rowEntries[j], out value))
                 {
                     continue;
                 }
@@ -638,16 +638,16 @@ public class FarmGameScene : GameScene
         // The interval between bonus shots shrinks as more moves remain. With 8 moves left each
         // star fires 0.4 s apart; with 15 left, 0.3 s; with 25 left, 0.2 s. Large bonus phases
         // therefore do not drag on.
-        int num = moveAvailableForCurrentLevel - moveUsedBeforeBonusTime;
-        if (num <= 10)
+        int movesLeft = moveAvailableForCurrentLevel - moveUsedBeforeBonusTime;
+        if (movesLeft <= 10)
         {
             shootingInterval = DEFAULT_SHOOTING_INTERVAL;
         }
-        else if (num > 10 && num <= 20)
+        else if (movesLeft > 10 && movesLeft <= 20)
         {
             shootingInterval = 0.3f;
         }
-        else if (num > 20)
+        else if (movesLeft > 20)
         {
             shootingInterval = 0.2f;
         }
@@ -656,17 +656,17 @@ public class FarmGameScene : GameScene
     private GameFlow.State moveCompUpdateUpgradeRandomCubes()
     {
         updateProjectiles();
-        int num = levelData.movesAvailable - gameStats.MoveUsed;
+        int movesLeft = levelData.movesAvailable - gameStats.MoveUsed;
         // Bonus moves are used up one per compensated cube, because compensateCube calls
         // TrackMove. When the count reaches zero and nothing is still combining, every max-level
         // cube is detonated.
-        if (num == 0 && !isCubesCombining())
+        if (movesLeft == 0 && !isCubesCombining())
         {
             explodeCompensatedCubes();
             return moveCompFlow.GetState(MoveCompensationFlow.MoveCompState.ResolveCombination);
         }
 
-        if (Time.time > timeToNextFire && num > 0)
+        if (Time.time > timeToNextFire && movesLeft > 0)
         {
             int i = 0;
             // The first 20 tries pick random tiles so bonus upgrades land scattered around the
@@ -674,9 +674,9 @@ public class FarmGameScene : GameScene
             // eligible cube. Only when that scan also fails does the phase move on to exploding.
             while (i < 20)
             {
-                int num2 = UnityEngine.Random.Range(0, base.BoardWidth);
-                int num3 = UnityEngine.Random.Range(0, base.BoardHeight);
-                if (compensateCube(gameBoard[num2, num3]))
+                int x = UnityEngine.Random.Range(0, base.BoardWidth);
+                int y = UnityEngine.Random.Range(0, base.BoardHeight);
+                if (compensateCube(gameBoard[x, y]))
                 {
                     timeToNextFire = Time.time + shootingInterval;
                     return moveCompFlow.GetState(MoveCompensationFlow.MoveCompState.UpgradeRandomCubes);
@@ -710,7 +710,7 @@ public class FarmGameScene : GameScene
 
     private void explodeCompensatedCubes()
     {
-        int num = 0;
+        int bombCount = 0;
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
             Tile tile;
@@ -720,7 +720,7 @@ public class FarmGameScene : GameScene
                 // Each detonation is staggered by 0.08 s more than the previous one. The fifth
                 // cube found in row order waits 0.32 s, so the bonus bombs go off in sequence
                 // rather than all at once.
-                float combineDelay = 0.08f * num;
+                float combineDelay = 0.08f * bombCount;
                 tryBreakCombinableCage(current);
                 CombineCube(tile, animalCube, false, false, combineDelay, false);
                 int prefabIndex = this.VerticalBombPrefab;
@@ -731,7 +731,7 @@ public class FarmGameScene : GameScene
                 }
 
                 createBomb(prefabIndex, current, combineDelay);
-                num++;
+                bombCount++;
             }
         }
     }
@@ -770,8 +770,8 @@ public class FarmGameScene : GameScene
 
         if (state.Id == 2)
         {
-            int num = levelData.movesAvailable - gameStats.MoveUsed;
-            if (num > 0)
+            int movesLeft = levelData.movesAvailable - gameStats.MoveUsed;
+            if (movesLeft > 0)
             {
                 return moveCompFlow.GetState(MoveCompensationFlow.MoveCompState.BonusSequencePopup);
             }
@@ -842,9 +842,9 @@ public class FarmGameScene : GameScene
     {
         if (!StandAlone)
         {
-            string text = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
-            int level = (text != null) ? gamePUB.ActivePUB.Level : 0;
-            FarmCubeAnalytics.getInstance().PlayLevel(int.Parse(levelNumber), text, level, true, gameStats.Score, getMoveused(), levelData.movesAvailable);
+            string pubId = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
+            int level = (pubId != null) ? gamePUB.ActivePUB.Level : 0;
+            FarmCubeAnalytics.getInstance().PlayLevel(int.Parse(levelNumber), pubId, level, true, gameStats.Score, getMoveused(), levelData.movesAvailable);
         }
 
         resetObjectiveProgress();
@@ -3701,9 +3701,9 @@ public class FarmGameScene : GameScene
         {
             PopupManager.SpawnPopup(PopupType.LosePopUp, this.generateLoseParams(), new Action<SwfPopup, Dictionary<string, string>>(this.OnWinOrLoseDismissed));
             FarmCubeAnalytics.getInstance().LevelFailed(gameStats.Score, calculateTotalPercentageOfCompletion(checkFailObjectives().Count), CalculateAnimalPercentageOfCompletion(), CalculateEggcellentPercentageOfCompletion(), CalculateOtherObjectivePercentageOfCompletion());
-            string text = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
-            int level = (text != null) ? gamePUB.ActivePUB.Level : 0;
-            FarmCubeAnalytics.getInstance().PUBActionUsage(levelNumber, text, level, pubActivationCounter, "Lose");
+            string pubId = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
+            int level = (pubId != null) ? gamePUB.ActivePUB.Level : 0;
+            FarmCubeAnalytics.getInstance().PUBActionUsage(levelNumber, pubId, level, pubActivationCounter, "Lose");
         }
     }
 
@@ -3728,12 +3728,12 @@ public class FarmGameScene : GameScene
 
     private void displayWinPopup()
     {
-        string text = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
-        int level = (text != null) ? gamePUB.ActivePUB.Level : 0;
+        string pubId = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
+        int level = (pubId != null) ? gamePUB.ActivePUB.Level : 0;
         // Levels 1 to 3 use the first-time win popup.
         PopupManager.SpawnPopup((int.Parse(levelNumber) <= 3) ? PopupType.WinPopUpFirst : PopupType.WinPopUp, levelNumber + ";" + CalculateScore(), new Action<SwfPopup, Dictionary<string, string>>(OnWinOrLoseDismissed));
-        FarmCubeAnalytics.getInstance().LevelSuccess(gameStats.Score, getMoveused(), levelData.movesAvailable.ToString(), text, UserProgressHandler.GetInstance().Controller.GetLevelPlayCount(LevelDataManager.GetSelectedLevelData().id));
-        FarmCubeAnalytics.getInstance().PUBActionUsage(levelNumber, text, level, pubActivationCounter, "Win");
+        FarmCubeAnalytics.getInstance().LevelSuccess(gameStats.Score, getMoveused(), levelData.movesAvailable.ToString(), pubId, UserProgressHandler.GetInstance().Controller.GetLevelPlayCount(LevelDataManager.GetSelectedLevelData().id));
+        FarmCubeAnalytics.getInstance().PUBActionUsage(levelNumber, pubId, level, pubActivationCounter, "Win");
         sendAllUpgradedCubeAnalyticInfo();
     }
 
