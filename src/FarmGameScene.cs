@@ -894,14 +894,14 @@ public class FarmGameScene : GameScene
     private void resetObjectiveProgress()
     {
         gameStats.Reset();
-        foreach (FarmGameScene.AnimalCollectionData current in farmLevelData.collectAnimalObjectives)
+        foreach (FarmGameScene.AnimalCollectionData animalObjective in farmLevelData.collectAnimalObjectives)
         {
-            current.Collected = 0;
+            animalObjective.Collected = 0;
         }
 
-        foreach (FarmGameScene.EggcellentCollectionData current2 in farmLevelData.collectEggcellentObjectives)
+        foreach (FarmGameScene.EggcellentCollectionData eggcellentObjective in farmLevelData.collectEggcellentObjectives)
         {
-            current2.Collected = 0;
+            eggcellentObjective.Collected = 0;
         }
 
         gameboardUI.ResetObjectiveUI();
@@ -988,36 +988,36 @@ public class FarmGameScene : GameScene
     {
         Tile tile;
         Cube cube = GameScene.GetCubeFromGameTile(gameTile, 1, out tile);
-        Cube cube2 = GameScene.GetCubeFromGameTile(gameTile, 0);
-        Vector3 zero = Vector3.zero;
-        float num = 1f;
+        Cube blocker = GameScene.GetCubeFromGameTile(gameTile, 0);
+        Vector3 position = Vector3.zero;
+        float zDirection = 1f;
         if (highlight)
         {
-            num = -1f;
+            zDirection = -1f;
         }
 
         if (cube != null)
         {
-            zero = cube.transform.position;
+            position = cube.transform.position;
             // Highlighted cubes move 5 units toward the camera to sit in front of the black mask.
             // Unhighlighting moves them back by the same amount.
-            cube.transform.position = new Vector3(zero.x, zero.y, zero.z + 5f * num);
+            cube.transform.position = new Vector3(position.x, position.y, position.z + 5f * zDirection);
         }
 
-        if (cube2 != null)
+        if (blocker != null)
         {
-            zero = cube2.transform.position;
-            cube2.transform.position = new Vector3(zero.x, zero.y, zero.z + 5f * num);
+            position = blocker.transform.position;
+            blocker.transform.position = new Vector3(position.x, position.y, position.z + 5f * zDirection);
         }
 
         // The glow uses the position of the last cube or blocker found. Empty tiles get no glow.
-        if (zero != Vector3.zero)
+        if (position != Vector3.zero)
         {
-            zero.z = -3f;
+            position.z = -3f;
             if (highlight)
             {
-                Transform transform = UnityEngine.Object.Instantiate(fxPrefabs[HighlightBackGlow], zero, Quaternion.identity) as Transform;
-                transform.parent = highlightHolder;
+                Transform glow = UnityEngine.Object.Instantiate(fxPrefabs[HighlightBackGlow], position, Quaternion.identity) as Transform;
+                glow.parent = highlightHolder;
             }
         }
 
@@ -1027,17 +1027,17 @@ public class FarmGameScene : GameScene
             return;
         }
 
-        zero = farmObjectiveTile.transform.position;
-        farmObjectiveTile.transform.position = new Vector3(zero.x, zero.y, zero.z + 5f * num);
+        position = farmObjectiveTile.transform.position;
+        farmObjectiveTile.transform.position = new Vector3(position.x, position.y, position.z + 5f * zDirection);
     }
 
     public void SetTilesForHighlighting(bool highlight, Func<GameTile<Transform>, object, bool> tileValidationDelegate = null)
     {
         if (!highlight)
         {
-            foreach (GameTile<Transform> current in tilesToHighlight)
+            foreach (GameTile<Transform> highlightedTile in tilesToHighlight)
             {
-                highlightTile(current, false);
+                highlightTile(highlightedTile, false);
             }
 
             tilesToHighlight.Clear();
@@ -1048,29 +1048,29 @@ public class FarmGameScene : GameScene
             return;
         }
 
-        foreach (GameTile<Transform> current2 in gameBoard.AllTilesByRow())
+        foreach (GameTile<Transform> gameTile in gameBoard.AllTilesByRow())
         {
             // The validation delegate is required when highlighting; a null delegate throws here.
-            if (tileValidationDelegate(current2, null))
+            if (tileValidationDelegate(gameTile, null))
             {
-                tilesToHighlight.Add(current2);
-                highlightTile(current2, true);
+                tilesToHighlight.Add(gameTile);
+                highlightTile(gameTile, true);
             }
         }
 
         // Subtracting Vector3.back adds +1 to z, so the mask sits just behind the holder's origin
         // and behind the raised cubes.
-        Transform transform = UnityEngine.Object.Instantiate(fxPrefabs[blackMaskWhileHighlighting], highlightHolder.transform.position - Vector3.back, Quaternion.identity) as Transform;
-        transform.parent = highlightHolder;
+        Transform mask = UnityEngine.Object.Instantiate(fxPrefabs[blackMaskWhileHighlighting], highlightHolder.transform.position - Vector3.back, Quaternion.identity) as Transform;
+        mask.parent = highlightHolder;
     }
 
     protected override void OnGUI()
     {
         if (Debug.isDebugBuild)
         {
-            float num = Screen.height / 1024f;
-            float num2 = Screen.width / 768f;
-            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(num2, num, 1f));
+            float scaleY = Screen.height / 1024f;
+            float scaleX = Screen.width / 768f;
+            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scaleX, scaleY, 1f));
             if (GUI.Button(new Rect(40f, 940f, 70f, 70f), "God Mode"))
             {
                 godMode = true;
@@ -1133,17 +1133,17 @@ public class FarmGameScene : GameScene
         statsTextStyle.fontSize = 15;
         statsTextStyle.alignment = TextAnchor.UpperLeft;
         GUI.Label(new Rect(20f, 80f, 100f, 50f), new GUIContent("Corn Collected: " + CountCollectedCorn() + "/" + farmLevelData.collectCornObjective + "\nWheat Collected: " + CountCollectedWheat() + "/" + farmLevelData.collectWheatObjective), statsTextStyle);
-        int num3 = 120;
-        foreach (FarmGameScene.AnimalCollectionData current in farmLevelData.collectAnimalObjectives)
+        int labelY = 120;
+        foreach (FarmGameScene.AnimalCollectionData animalObjective in farmLevelData.collectAnimalObjectives)
         {
-            GUI.Label(new Rect(20f, num3, 100f, 50f), new GUIContent(current.Name + " Lvl " + current.Level + ": " + current.Collected + "/" + current.Required), statsTextStyle);
-            num3 += 18;
+            GUI.Label(new Rect(20f, labelY, 100f, 50f), new GUIContent(animalObjective.Name + " Lvl " + animalObjective.Level + ": " + animalObjective.Collected + "/" + animalObjective.Required), statsTextStyle);
+            labelY += 18;
         }
 
-        foreach (FarmGameScene.EggcellentCollectionData current2 in farmLevelData.collectEggcellentObjectives)
+        foreach (FarmGameScene.EggcellentCollectionData eggcellentObjective in farmLevelData.collectEggcellentObjectives)
         {
-            GUI.Label(new Rect(20f, num3, 100f, 50f), new GUIContent(current2.Name + " Eggcellent x " + current2.EggcellentCount + ": " + current2.Collected + "/" + current2.Required), statsTextStyle);
-            num3 += 18;
+            GUI.Label(new Rect(20f, labelY, 100f, 50f), new GUIContent(eggcellentObjective.Name + " Eggcellent x " + eggcellentObjective.EggcellentCount + ": " + eggcellentObjective.Collected + "/" + eggcellentObjective.Required), statsTextStyle);
+            labelY += 18;
         }
     }
 
@@ -1199,12 +1199,12 @@ public class FarmGameScene : GameScene
         {
             // Older level data with fewer obstacle objectives is padded with zeros to one entry
             // per obstacle prefab.
-            int num = obstaclePrefabs.Length - fCLevelData.breakObstaclesObjectives.Length;
-            if (num > 0)
+            int missingCount = obstaclePrefabs.Length - fCLevelData.breakObstaclesObjectives.Length;
+            if (missingCount > 0)
             {
-                List<int> list = new List<int>(fCLevelData.breakObstaclesObjectives);
-                list.AddRange(new List<int>(new int[num]));
-                fCLevelData.breakObstaclesObjectives = list.ToArray();
+                List<int> paddedObjectives = new List<int>(fCLevelData.breakObstaclesObjectives);
+                paddedObjectives.AddRange(new List<int>(new int[missingCount]));
+                fCLevelData.breakObstaclesObjectives = paddedObjectives.ToArray();
             }
         }
 
@@ -1405,53 +1405,53 @@ public class FarmGameScene : GameScene
 
     public override void FillObjectivesStats(List<GameScene.ObjectiveData> Objectives)
     {
-        int num = CountCollectedCorn();
+        int collectedCorn = CountCollectedCorn();
         int collectCornObjective = farmLevelData.collectCornObjective;
         if (collectCornObjective > 0)
         {
-            GameScene.ObjectiveData objectiveData = new GameScene.ObjectiveData();
-            objectiveData.iCollected = num;
-            objectiveData.iRequired = collectCornObjective;
-            objectiveData.sName = "Corn collected";
-            Objectives.Add(objectiveData);
+            GameScene.ObjectiveData cornStats = new GameScene.ObjectiveData();
+            cornStats.iCollected = collectedCorn;
+            cornStats.iRequired = collectCornObjective;
+            cornStats.sName = "Corn collected";
+            Objectives.Add(cornStats);
         }
 
-        int num2 = CountCollectedWheat();
+        int collectedWheat = CountCollectedWheat();
         int collectWheatObjective = farmLevelData.collectWheatObjective;
         if (collectWheatObjective > 0)
         {
-            GameScene.ObjectiveData objectiveData2 = new GameScene.ObjectiveData();
-            objectiveData2.iCollected = num2;
-            objectiveData2.iRequired = collectWheatObjective;
-            objectiveData2.sName = "Wheat collected";
-            Objectives.Add(objectiveData2);
+            GameScene.ObjectiveData wheatStats = new GameScene.ObjectiveData();
+            wheatStats.iCollected = collectedWheat;
+            wheatStats.iRequired = collectWheatObjective;
+            wheatStats.sName = "Wheat collected";
+            Objectives.Add(wheatStats);
         }
 
-        foreach (FarmGameScene.AnimalCollectionData current in farmLevelData.collectAnimalObjectives)
+        foreach (FarmGameScene.AnimalCollectionData animalObjective in farmLevelData.collectAnimalObjectives)
         {
-            int iCollected = current.Collected;
-            int required = current.Required;
+            int iCollected = animalObjective.Collected;
+            int required = animalObjective.Required;
             if (required > 0)
             {
-                GameScene.ObjectiveData objectiveData3 = new GameScene.ObjectiveData();
-                objectiveData3.iCollected = iCollected;
-                objectiveData3.iRequired = required;
-                objectiveData3.sName = current.Name + " collected";
-                Objectives.Add(objectiveData3);
+                GameScene.ObjectiveData animalStats = new GameScene.ObjectiveData();
+                animalStats.iCollected = iCollected;
+                animalStats.iRequired = required;
+                animalStats.sName = animalObjective.Name + " collected";
+                Objectives.Add(animalStats);
             }
         }
 
-        foreach (FarmGameScene.EggcellentCollectionData current2 in farmLevelData.collectEggcellentObjectives)
+        foreach (FarmGameScene.EggcellentCollectionData eggcellentObjective in farmLevelData.collectEggcellentObjectives)
         {
-            int iCollected2 = current2.Collected;
-            int required2 = current2.Required;
-            if (required2 > 0)
+            int iCollected = eggcellentObjective.Collected;
+            int required = eggcellentObjective.Required;
+            if (required > 0)
             {
-                GameScene.ObjectiveData objectiveData4 = new GameScene.ObjectiveData();
-                objectiveData4.iCollected = iCollected2;
-                objectiveData4.iRequired = required2;
-                objectiveData4.sName = current2.Name + " collected";
-                Objectives.Add(objectiveData4);
+                GameScene.ObjectiveData eggcellentStats = new GameScene.ObjectiveData();
+                eggcellentStats.iCollected = iCollected;
+                eggcellentStats.iRequired = required;
+                eggcellentStats.sName = eggcellentObjective.Name + " collected";
+                Objectives.Add(eggcellentStats);
             }
         }
 
@@ -1589,12 +1589,12 @@ public class FarmGameScene : GameScene
                 {
                     // Input coordinates are truncated to tile indices. Out-of-board picks are
                     // ignored and the booster keeps waiting.
-                    int num = (int)inputPosition.x;
-                    int num2 = (int)inputPosition.y;
+                    int x = (int)inputPosition.x;
+                    int y = (int)inputPosition.y;
                     pickedGameTile = null;
-                    if (gameBoard.IsPositionValid(num, num2))
+                    if (gameBoard.IsPositionValid(x, y))
                     {
-                        gamePUB.PickTarget(num, num2);
+                        gamePUB.PickTarget(x, y);
                     }
                 }
             }
@@ -1717,21 +1717,21 @@ public class FarmGameScene : GameScene
             int y = (int)current.Y;
             // The level grid is indexed [row, column], that is [y, x]. A value of 1 means "leave
             // as spawned".
-            int num = cubesLevelIndexData[y, x];
+            int presetLevel = cubesLevelIndexData[y, x];
             // This returns false while any preset cube is still moving, upgrading or at the wrong
             // level. initializeBoardUpdateCallback then stays in InitializeBoard and calls this
             // again on the next frame.
-            if (num != 1)
+            if (presetLevel != 1)
             {
                 AnimalCube animalCube = GameScene.GetCubeFromGameTile(current, 1) as AnimalCube;
                 if (animalCube.IsMoving || animalCube.IsUpgrading)
                 {
                     result = false;
                 }
-                else if (animalCube.Level != num)
+                else if (animalCube.Level != presetLevel)
                 {
                     result = false;
-                    animalCube.Upgrade(num, null, 0f);
+                    animalCube.Upgrade(presetLevel, null, 0f);
                 }
             }
         }
@@ -1741,16 +1741,16 @@ public class FarmGameScene : GameScene
 
     private void setupCollectionData()
     {
-        foreach (FarmGameScene.AnimalCollectionData current in farmLevelData.collectAnimalObjectives)
+        foreach (FarmGameScene.AnimalCollectionData animalObjective in farmLevelData.collectAnimalObjectives)
         {
-            current.Type = getCubeTypeFromName(current.Name);
+            animalObjective.Type = getCubeTypeFromName(animalObjective.Name);
         }
 
-        foreach (FarmGameScene.EggcellentCollectionData current2 in farmLevelData.collectEggcellentObjectives)
+        foreach (FarmGameScene.EggcellentCollectionData eggcellentObjective in farmLevelData.collectEggcellentObjectives)
         {
-            if (!current2.AnyType)
+            if (!eggcellentObjective.AnyType)
             {
-                current2.Type = getCubeTypeFromName(current2.Name);
+                eggcellentObjective.Type = getCubeTypeFromName(eggcellentObjective.Name);
             }
         }
     }
@@ -1791,50 +1791,50 @@ public class FarmGameScene : GameScene
     {
         int x = (int)wolfGameTile.X;
         int y = (int)wolfGameTile.Y;
-        int num = 0;
-        int num2 = 0;
-        foreach (GameTile<Transform> current in gameBoard.AdjacentTiles(x, y))
+        int topLevel = 0;
+        int topLevelCount = 0;
+        foreach (GameTile<Transform> neighbour in gameBoard.AdjacentTiles(x, y))
         {
-            if (!isEdibleByWolf(wolfGameTile, current))
+            if (!isEdibleByWolf(wolfGameTile, neighbour))
             {
                 continue;
             }
 
-            AnimalCube animalCube = GameScene.GetCubeFromGameTile(current, 1) as AnimalCube;
-            if (animalCube.Level > num)
+            AnimalCube animalCube = GameScene.GetCubeFromGameTile(neighbour, 1) as AnimalCube;
+            if (animalCube.Level > topLevel)
             {
-                num = animalCube.Level;
-                num2 = 1;
+                topLevel = animalCube.Level;
+                topLevelCount = 1;
             }
-            else if (animalCube.Level == num)
+            else if (animalCube.Level == topLevel)
             {
-                num2++;
+                topLevelCount++;
             }
         }
 
         // A victim is picked uniformly among the edible neighbours that share the highest level.
-        // With two level‑3 neighbours, each has a 50% chance. With no edible neighbour, num2 is 0,
-        // Range(0, 0) gives 0, the second loop finds nothing, and nothing is eaten.
-        int num3 = UnityEngine.Random.Range(0, num2);
-        int num4 = 0;
-        foreach (GameTile<Transform> current2 in gameBoard.AdjacentTiles(x, y))
+        // With two level‑3 neighbours, each has a 50% chance. With no edible neighbour,
+        // topLevelCount is 0, Range(0, 0) gives 0, the second loop finds nothing, and nothing is eaten.
+        int chosenIndex = UnityEngine.Random.Range(0, topLevelCount);
+        int candidateIndex = 0;
+        foreach (GameTile<Transform> neighbour in gameBoard.AdjacentTiles(x, y))
         {
-            if (!isEdibleByWolf(wolfGameTile, current2))
+            if (!isEdibleByWolf(wolfGameTile, neighbour))
             {
                 continue;
             }
 
-            AnimalCube animalCube2 = GameScene.GetCubeFromGameTile(current2, 1) as AnimalCube;
-            // Only neighbours at the top level counted above are candidates. num4 counts them
-            // until the randomly chosen one is reached.
-            if (animalCube2.Level < num)
+            AnimalCube animalCube = GameScene.GetCubeFromGameTile(neighbour, 1) as AnimalCube;
+            // Only neighbours at the top level counted above are candidates. candidateIndex counts
+            // them until the randomly chosen one is reached.
+            if (animalCube.Level < topLevel)
             {
                 continue;
             }
 
-            if (num3 != num4)
+            if (chosenIndex != candidateIndex)
             {
-                num4++;
+                candidateIndex++;
             }
             else
             {
@@ -1842,9 +1842,9 @@ public class FarmGameScene : GameScene
                 // The wolf and its victim are pulled toward the camera so the eating animation
                 // draws over the surrounding cubes. The kill callback resets both offsets to 0.
                 offsetZOrder(wolfGameTile, 1, -1f);
-                offsetZOrder(current2, 1, -2f);
-                wolfCube.EatAnimal(wolfGameTile, current2, new WolfCube.SwallowVictimDelegate(wolfSwallowAnimalCallback), new WolfCube.KillVictimDelegate(killAnimalByWolfCallback));
-                animalsBeingEatenByWolf.Add(current2);
+                offsetZOrder(neighbour, 1, -2f);
+                wolfCube.EatAnimal(wolfGameTile, neighbour, new WolfCube.SwallowVictimDelegate(wolfSwallowAnimalCallback), new WolfCube.KillVictimDelegate(killAnimalByWolfCallback));
+                animalsBeingEatenByWolf.Add(neighbour);
                 return;
             }
         }
