@@ -2002,13 +2002,13 @@ public class FarmGameScene : GameScene
     {
         if (level > 0)
         {
-            MovieClipBehaviour component;
-            if ((component = newCollectItem.GetComponent<MovieClipBehaviour>()) != null)
+            MovieClipBehaviour clip;
+            if ((clip = newCollectItem.GetComponent<MovieClipBehaviour>()) != null)
             {
                 // The icon's label has its last character replaced by the level number. This
                 // assumes the stored label ends in a single level digit.
-                string text = component.gotoAndStopLabel.Substring(0, component.gotoAndStopLabel.Length - 1);
-                component.movieClip.gotoAndStop(text + level);
+                string baseLabel = clip.gotoAndStopLabel.Substring(0, clip.gotoAndStopLabel.Length - 1);
+                clip.movieClip.gotoAndStop(baseLabel + level);
             }
         }
     }
@@ -2073,9 +2073,9 @@ public class FarmGameScene : GameScene
             StartCoroutine(animateToObjective(farmObjectiveTile.CollectPrefab, "Grass", farmObjectiveTile.transform.position, 0, delay));
         }
 
-        bool flag = fromBomb && farmObjectiveTile.CollectOnBlast;
-        bool flag2 = fromCombine && farmObjectiveTile.CollectOnCombine;
-        if (!flag && !flag2)
+        bool collectByBlast = fromBomb && farmObjectiveTile.CollectOnBlast;
+        bool collectByCombine = fromCombine && farmObjectiveTile.CollectOnCombine;
+        if (!collectByBlast && !collectByCombine)
         {
             return;
         }
@@ -2096,35 +2096,35 @@ public class FarmGameScene : GameScene
         // When nothing was swapped, as in cascades, the bomb tile chosen for each combination
         // takes the swapped-cube slot. The cube there becomes the upgrade target.
         bool swappedCubesEmpty = lastSwappedCubes[0] == null;
-        GameTile<Transform> gameTile = null;
-        foreach (Combination<Transform> current in combinationManager.Combinations)
+        GameTile<Transform> bombTile = null;
+        foreach (Combination<Transform> combination in combinationManager.Combinations)
         {
-            int num = calculateUpgradeLevel(current);
+            int upgradeLevel = calculateUpgradeLevel(combination);
             if (swappedCubesEmpty)
             {
-                lastSwappedCubes[0] = getBombTile(current);
+                lastSwappedCubes[0] = getBombTile(combination);
             }
 
-            foreach (LineMatch<Transform> current2 in current.Matches)
+            foreach (LineMatch<Transform> match in combination.Matches)
             {
-                foreach (Transform current3 in wallGrid.WallsInBetween(current2.Tiles))
+                foreach (Transform wallObject in wallGrid.WallsInBetween(match.Tiles))
                 {
-                    Wall wallFromObject = GameScene.GetWallFromObject(current3);
+                    Wall wallFromObject = GameScene.GetWallFromObject(wallObject);
                     if (!wallFromObject.IsBreaking)
                     {
                         wallFromObject.Break();
                     }
                 }
 
-                foreach (GameTile<Transform> current4 in current2.Tiles)
+                foreach (GameTile<Transform> matchedTile in match.Tiles)
                 {
                     Tile tileFromGameTile;
-                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(current4, 1, out tileFromGameTile) as AnimalCube;
-                    if (tryBreakCombinableCage(current4))
+                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(matchedTile, 1, out tileFromGameTile) as AnimalCube;
+                    if (tryBreakCombinableCage(matchedTile))
                     {
-                        if (lastSwappedCubes[0] == current4)
+                        if (lastSwappedCubes[0] == matchedTile)
                         {
-                            upgradeCube(tileFromGameTile, animalCube, num, false, null, 0f);
+                            upgradeCube(tileFromGameTile, animalCube, upgradeLevel, false, null, 0f);
                         }
                     }
                     else
@@ -2134,33 +2134,33 @@ public class FarmGameScene : GameScene
                             continue;
                         }
 
-                        if (lastSwappedCubes[0] == current4 || lastSwappedCubes[1] == current4)
+                        if (lastSwappedCubes[0] == matchedTile || lastSwappedCubes[1] == matchedTile)
                         {
-                            upgradeCube(tileFromGameTile, animalCube, num, false, null, 0f);
+                            upgradeCube(tileFromGameTile, animalCube, upgradeLevel, false, null, 0f);
                             // Only combinations of 4 or more cubes leave a bomb. A plain 3‑match
                             // just upgrades the swapped cube.
-                            if (current.Count < 4)
+                            if (combination.Count < 4)
                             {
                                 continue;
                             }
 
-                            gameTile = current4;
+                            bombTile = matchedTile;
                             // L and T shapes make a cross bomb and 5+ in a line make a super bomb.
                             // A 4‑in‑a‑row makes a line bomb perpendicular to the match: a
                             // vertical match clears a row.
-                            if (current.IsLorT)
+                            if (combination.IsLorT)
                             {
                                 animalCube.afterCombineExplosionType = CrossBombPrefab;
                             }
-                            else if (current.Count > 4)
+                            else if (combination.Count > 4)
                             {
                                 animalCube.afterCombineExplosionType = SuperBombPrefab;
                             }
-                            else if (current2.IsVertical())
+                            else if (match.IsVertical())
                             {
                                 animalCube.afterCombineExplosionType = HorizontalBombPrefab;
                             }
-                            else if (current2.IsHorizontal())
+                            else if (match.IsHorizontal())
                             {
                                 animalCube.afterCombineExplosionType = VerticalBombPrefab;
                             }
@@ -2169,24 +2169,24 @@ public class FarmGameScene : GameScene
                             // cube never queues two bombs.
                             if (cubeExplosionLookup.ContainsKey(animalCube))
                             {
-                                cubeExplosionLookup[animalCube] = gameTile;
+                                cubeExplosionLookup[animalCube] = bombTile;
                                 continue;
                             }
 
-                            cubeExplosionLookup.Add(animalCube, gameTile);
+                            cubeExplosionLookup.Add(animalCube, bombTile);
                         }
                         else
                         {
                             // Other matched cubes merge into whichever swapped cube shares their
                             // type. If the first swapped cube is a different animal, the second
                             // one is used.
-                            AnimalCube animalCube2 = GameScene.GetCubeFromGameTile(lastSwappedCubes[0], 1) as AnimalCube;
-                            if (animalCube2.Type != animalCube.Type)
+                            AnimalCube swappedCube = GameScene.GetCubeFromGameTile(lastSwappedCubes[0], 1) as AnimalCube;
+                            if (swappedCube.Type != animalCube.Type)
                             {
-                                animalCube2 = (GameScene.GetCubeFromGameTile(lastSwappedCubes[1], 1) as AnimalCube);
+                                swappedCube = (GameScene.GetCubeFromGameTile(lastSwappedCubes[1], 1) as AnimalCube);
                             }
 
-                            animalCube.CombineWithOtherAnimal(animalCube2, EscalationLevel);
+                            animalCube.CombineWithOtherAnimal(swappedCube, EscalationLevel);
                             CombineCube(tileFromGameTile, animalCube, false, false, 0.5f, false);
                         }
                     }
@@ -2222,9 +2222,9 @@ public class FarmGameScene : GameScene
             FarmBlocker farmBlocker = GameScene.GetCubeFromGameTile(current, 1) as FarmBlocker;
             if (!(farmBlocker == null) && farmBlocker.IsBreakableByBlastUpgradeRadius)
             {
-                foreach (GameTile<Transform> current2 in gameBoard.AdjacentTiles((int)current.X, (int)current.Y))
+                foreach (GameTile<Transform> neighbour in gameBoard.AdjacentTiles((int)current.X, (int)current.Y))
                 {
-                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(current2, 1) as AnimalCube;
+                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(neighbour, 1) as AnimalCube;
                     if (!(animalCube == null) && animalCube.IsUpgrading && !farmBlocker.IsBreaking)
                     {
                         breakBlocker(farmBlocker, delay);
@@ -2244,17 +2244,17 @@ public class FarmGameScene : GameScene
 
         // Otherwise the bomb goes on the highest-level cube above level 1. When all cubes are
         // level 1, it goes on a random tile of the first line.
-        int i = 1;
+        int highestLevel = 1;
         GameTile<Transform> result = null;
         foreach (GameTile<Transform> current in combination.AllTiles())
         {
             AnimalCube animalCube = GameScene.GetCubeFromGameTile(current, 1) as AnimalCube;
-            if (animalCube.Level <= i)
+            if (animalCube.Level <= highestLevel)
             {
                 continue;
             }
 
-            i = animalCube.Level;
+            highestLevel = animalCube.Level;
             result = current;
         }
 
@@ -2269,13 +2269,13 @@ public class FarmGameScene : GameScene
 
     private void playChainReactionSound()
     {
-        string text = "ChainStep";
+        string soundName = "ChainStep";
         // Only chain steps 0 to 9 have sound clips, named with a two-digit suffix. Step 10 and
         // above play nothing.
         if (chainCount < 10)
         {
-            text += "0";
-            FarmSoundManager.Instance.Play((text + chainCount.ToString()).GetHashCode());
+            soundName += "0";
+            FarmSoundManager.Instance.Play((soundName + chainCount.ToString()).GetHashCode());
         }
     }
 
@@ -2309,16 +2309,16 @@ public class FarmGameScene : GameScene
 
             // Line bombs hit every tile in the column. Unless FastPlay is set, cubes on both sides
             // of each hit tile also bounce away from the line.
-            foreach (GameTile<Transform> current in gameBoard.TilesInColumn((int)gameTile.X))
+            foreach (GameTile<Transform> columnTile in gameBoard.TilesInColumn((int)gameTile.X))
             {
-                blastCubeWithBomb(current, gameTile, prefabIndex, false);
+                blastCubeWithBomb(columnTile, gameTile, prefabIndex, false);
                 if (FastPlay)
                 {
                     continue;
                 }
 
-                int x = (int)current.X;
-                int y = (int)current.Y;
+                int x = (int)columnTile.X;
+                int y = (int)columnTile.Y;
                 applyLineBombBouncingForce(gameBoard.TilesToLeft(x, y), Vector3.left);
                 applyLineBombBouncingForce(gameBoard.TilesToRight(x, y), Vector3.right);
             }
@@ -2331,18 +2331,18 @@ public class FarmGameScene : GameScene
                 FarmCubeAnalytics.getInstance().FarmGameBoardAction(FarmCubeAnalytics.GameBoardActionType.HorLineBlastCreated);
             }
 
-            foreach (GameTile<Transform> current2 in gameBoard.TilesInRow((int)gameTile.Y))
+            foreach (GameTile<Transform> rowTile in gameBoard.TilesInRow((int)gameTile.Y))
             {
-                blastCubeWithBomb(current2, gameTile, prefabIndex, false);
+                blastCubeWithBomb(rowTile, gameTile, prefabIndex, false);
                 if (FastPlay)
                 {
                     continue;
                 }
 
-                int x2 = (int)current2.X;
-                int y2 = (int)current2.Y;
-                applyLineBombBouncingForce(gameBoard.TilesAbove(x2, y2), Vector3.up);
-                applyLineBombBouncingForce(gameBoard.TilesBelow(x2, y2), Vector3.down);
+                int x = (int)rowTile.X;
+                int y = (int)rowTile.Y;
+                applyLineBombBouncingForce(gameBoard.TilesAbove(x, y), Vector3.up);
+                applyLineBombBouncingForce(gameBoard.TilesBelow(x, y), Vector3.down);
             }
         }
         else if (prefabIndex == CrossBombPrefab)
@@ -2355,20 +2355,20 @@ public class FarmGameScene : GameScene
 
             if (!FastPlay)
             {
-                foreach (GameTile<Transform> current3 in gameBoard.AllTilesByRow())
+                foreach (GameTile<Transform> boardTile in gameBoard.AllTilesByRow())
                 {
-                    applySuperBombBouncingForce(current3, gameTile);
+                    applySuperBombBouncingForce(boardTile, gameTile);
                 }
             }
 
-            foreach (GameTile<Transform> current4 in gameBoard.TilesInColumn((int)gameTile.X))
+            foreach (GameTile<Transform> columnTile in gameBoard.TilesInColumn((int)gameTile.X))
             {
-                blastCubeWithBomb(current4, gameTile, prefabIndex, false);
+                blastCubeWithBomb(columnTile, gameTile, prefabIndex, false);
             }
 
-            foreach (GameTile<Transform> current5 in gameBoard.TilesInRow((int)gameTile.Y))
+            foreach (GameTile<Transform> rowTile in gameBoard.TilesInRow((int)gameTile.Y))
             {
-                blastCubeWithBomb(current5, gameTile, prefabIndex, false);
+                blastCubeWithBomb(rowTile, gameTile, prefabIndex, false);
             }
         }
         else if (prefabIndex == SuperBombPrefab)
@@ -2379,47 +2379,47 @@ public class FarmGameScene : GameScene
                 FarmCubeAnalytics.getInstance().FarmGameBoardAction(FarmCubeAnalytics.GameBoardActionType.SuperBlasCreated);
             }
 
-            foreach (GameTile<Transform> current6 in gameBoard.AllTilesByRow())
+            foreach (GameTile<Transform> boardTile in gameBoard.AllTilesByRow())
             {
                 if (!FastPlay)
                 {
-                    applySuperBombBouncingForce(current6, gameTile);
+                    applySuperBombBouncingForce(boardTile, gameTile);
                 }
 
                 // Only normal tiles take part in the super bomb's type-wide upgrade. Every cube of
                 // the bomb cube's type gets a projectile from the bomb tile, except the bomb's own
                 // tile.
-                if (!GameScene.GetTileFromObject(current6.UserData).IsNormal)
+                if (!GameScene.GetTileFromObject(boardTile.UserData).IsNormal)
                 {
                     continue;
                 }
 
-                Tile tile;
-                Cube sourceCube = GameScene.GetCubeFromGameTile(gameTile, 1, out tile);
-                Tile tile2;
-                Cube cube = GameScene.GetCubeFromGameTile(current6, 1, out tile2);
+                Tile sourceTile;
+                Cube sourceCube = GameScene.GetCubeFromGameTile(gameTile, 1, out sourceTile);
+                Tile targetTile;
+                Cube cube = GameScene.GetCubeFromGameTile(boardTile, 1, out targetTile);
                 // The bomb cube may have been blasted away before its bomb came; the bomb then
                 // upgrades no type.
                 if (cube != null && sourceCube != null && cube.Type == sourceCube.Type)
                 {
                     Transform projectile = null;
-                    if (tile != tile2)
+                    if (sourceTile != targetTile)
                     {
-                        projectile = shootProjectile(upgradeProjectilePrefab, tile, tile2, 3f);
+                        projectile = shootProjectile(upgradeProjectilePrefab, sourceTile, targetTile, 3f);
                     }
 
-                    upgradeCubeFromBomb(current6, gameTile, true, projectile);
+                    upgradeCubeFromBomb(boardTile, gameTile, true, projectile);
                 }
             }
 
-            foreach (GameTile<Transform> current7 in gameBoard.TilesInColumn((int)gameTile.X))
+            foreach (GameTile<Transform> columnTile in gameBoard.TilesInColumn((int)gameTile.X))
             {
-                blastCubeWithBomb(current7, gameTile, prefabIndex, false);
+                blastCubeWithBomb(columnTile, gameTile, prefabIndex, false);
             }
 
-            foreach (GameTile<Transform> current8 in gameBoard.TilesInRow((int)gameTile.Y))
+            foreach (GameTile<Transform> rowTile in gameBoard.TilesInRow((int)gameTile.Y))
             {
-                blastCubeWithBomb(current8, gameTile, prefabIndex, false);
+                blastCubeWithBomb(rowTile, gameTile, prefabIndex, false);
             }
         }
     }
@@ -2602,41 +2602,41 @@ public class FarmGameScene : GameScene
 
     private AnimalCube getExplodableAnimalCubeWithPreferredType(int lastExplodedType, out GameTile<Transform> pGameTile, out Tile pTile)
     {
-        AnimalCube animalCube = null;
+        AnimalCube firstFound = null;
         pTile = null;
         pGameTile = null;
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
             Tile tile;
-            AnimalCube animalCube2 = GameScene.GetCubeFromGameTile(current, 1, out tile) as AnimalCube;
-            if (!(animalCube2 == null) && animalCube2.Level >= MaxCubeLevel && !animalCube2.IsCombining && !animalCube2.IsDestroyed)
+            AnimalCube animalCube = GameScene.GetCubeFromGameTile(current, 1, out tile) as AnimalCube;
+            if (!(animalCube == null) && animalCube.Level >= MaxCubeLevel && !animalCube.IsCombining && !animalCube.IsDestroyed)
             {
-                if (animalCube == null)
+                if (firstFound == null)
                 {
-                    animalCube = animalCube2;
+                    firstFound = animalCube;
                     pGameTile = current;
                     pTile = tile;
                 }
 
                 // A max-level cube of the type that exploded last is preferred, so a same-type
                 // chain keeps growing. Otherwise the first one in row order is used.
-                if (animalCube2.Type == lastExplodedType)
+                if (animalCube.Type == lastExplodedType)
                 {
                     pGameTile = current;
                     pTile = tile;
-                    return animalCube2;
+                    return animalCube;
                 }
             }
         }
 
-        return animalCube;
+        return firstFound;
     }
 
     private bool explodeAnimalCubesAtMaxLevel()
     {
         GameTile<Transform> pGameTile = null;
         Tile pTile = null;
-        bool flag = false;
+        bool chainStarted = false;
         AnimalCube explodableAnimalCubeWithPreferredType = getExplodableAnimalCubeWithPreferredType(lastExplodedCubeType, out pGameTile, out pTile);
         if (explodableAnimalCubeWithPreferredType == null)
         {
@@ -2673,7 +2673,7 @@ public class FarmGameScene : GameScene
         if (chainCount == 2)
         {
             chainType = explodableAnimalCubeWithPreferredType.Type;
-            flag = true;
+            chainStarted = true;
             if (FarmFrenzyBegan != null && !farmLevelData.disableChains)
             {
                 FarmFrenzyBegan(chainType);
@@ -2690,10 +2690,10 @@ public class FarmGameScene : GameScene
                 FarmFrenzyChain(chainCount, (float)pGameTile.X, (float)pGameTile.Y);
             }
 
-            if (flag && !LevelCleared())
+            if (chainStarted && !LevelCleared())
             {
                 FarmCubeAnalytics.getInstance().FarmGameBoardAction(FarmCubeAnalytics.GameBoardActionType.ChainCreated);
-                flag = false;
+                chainStarted = false;
             }
         }
 
@@ -2793,35 +2793,35 @@ public class FarmGameScene : GameScene
 
     private void applyLineBombBouncingForce(IEnumerable tileList, Vector3 direction)
     {
-        float num = 0f;
-        float num2 = this.factorInitLine;
-        float num3 = this.durationInit;
+        float delay = 0f;
+        float factor = this.factorInitLine;
+        float duration = this.durationInit;
         foreach (GameTile<Transform> gameTile in tileList)
         {
             AnimalCube animalCube = GameScene.GetCubeFromGameTile(gameTile, 1) as AnimalCube;
             if (animalCube != null)
             {
                 Sequence s = DOTween.Sequence();
-                s.Append(animalCube.transform.DOBlendableMoveBy(direction * num2, num3 / 2f).SetEase(Ease.OutBack));
-                s.Append(animalCube.transform.DOBlendableMoveBy(direction * num2 * -1f, num3 / 2f).SetEase(Ease.OutCirc));
-                s.PrependInterval(num);
+                s.Append(animalCube.transform.DOBlendableMoveBy(direction * factor, duration / 2f).SetEase(Ease.OutBack));
+                s.Append(animalCube.transform.DOBlendableMoveBy(direction * factor * -1f, duration / 2f).SetEase(Ease.OutCirc));
+                s.PrependInterval(delay);
             }
 
             // Each step away from the bomb weakens the bounce. With the defaults, the push factor
             // goes 0.4, 0.14, 0.049; the duration goes 0.3, 0.18, 0.108 s. The start delay grows
             // by 0.1 × 0.95 = 0.095 s per tile.
-            num2 *= this.factorDecayRate;
-            num += this.delayPerStep * this.delayDecay;
-            num3 *= this.durationDecay;
+            factor *= this.factorDecayRate;
+            delay += this.delayPerStep * this.delayDecay;
+            duration *= this.durationDecay;
         }
     }
 
     private void applySuperBombBouncingForce(GameTile<Transform> cube, GameTile<Transform> origin)
     {
         float delay = 0f;
-        float num = this.factorInitSuper;
+        float factor = this.factorInitSuper;
         float duration = this.durationInit;
-        Vector3 vector = Vector3.zero;
+        Vector3 direction = Vector3.zero;
         AnimalCube animalCube = GameScene.GetCubeFromGameTile(cube, 1) as AnimalCube;
         if (animalCube != null)
         {
@@ -2829,28 +2829,28 @@ public class FarmGameScene : GameScene
             // keep a zero vector and are not bounced here, since the blast itself hits them.
             if (cube.X < origin.X && cube.Y < origin.Y)
             {
-                vector = new Vector3(-1f, 1f, 0f);
+                direction = new Vector3(-1f, 1f, 0f);
             }
             else if (cube.X > origin.X && cube.Y < origin.Y)
             {
-                vector = new Vector3(1f, 1f, 0f);
+                direction = new Vector3(1f, 1f, 0f);
             }
             else if (cube.X < origin.X && cube.Y > origin.Y)
             {
-                vector = new Vector3(-1f, -1f, 0f);
+                direction = new Vector3(-1f, -1f, 0f);
             }
             else if (cube.X > origin.X && cube.Y > origin.Y)
             {
-                vector = new Vector3(1f, -1f, 0f);
+                direction = new Vector3(1f, -1f, 0f);
             }
 
-            if (vector != Vector3.zero)
+            if (direction != Vector3.zero)
             {
-                int num2 = Math.Abs(Convert.ToInt32(cube.X) - Convert.ToInt32(origin.X));
-                int num3 = Math.Abs(Convert.ToInt32(cube.Y) - Convert.ToInt32(origin.Y));
-                float distance = (float)Math.Sqrt(num2 * num2 + num3 * num3);
-                vector = this.scaleBouncingForceVector(vector, (float)num2, (float)num3);
-                this.applyBouncingAnimation(animalCube, vector, num, duration, delay, distance);
+                int diffX = Math.Abs(Convert.ToInt32(cube.X) - Convert.ToInt32(origin.X));
+                int diffY = Math.Abs(Convert.ToInt32(cube.Y) - Convert.ToInt32(origin.Y));
+                float distance = (float)Math.Sqrt(diffX * diffX + diffY * diffY);
+                direction = this.scaleBouncingForceVector(direction, (float)diffX, (float)diffY);
+                this.applyBouncingAnimation(animalCube, direction, factor, duration, delay, distance);
             }
         }
     }
@@ -2860,18 +2860,18 @@ public class FarmGameScene : GameScene
         if (!DOTween.IsTweening(cube.transform))
         {
             Vector3 position = cube.transform.position;
-            int num = (int)position.x;
-            int num2 = (int)position.y;
-            for (int num3 = Math.Max(num - 1, 0); num3 <= Math.Min(num + 1, base.BoardWidth - 1); num3++)
+            int x = (int)position.x;
+            int y = (int)position.y;
+            for (int neighbourX = Math.Max(x - 1, 0); neighbourX <= Math.Min(x + 1, base.BoardWidth - 1); neighbourX++)
             {
-                for (int num4 = Math.Max(num2 - 1, 0); num4 <= Math.Min(num2 + 1, base.BoardHeight - 1); num4++)
+                for (int neighbourY = Math.Max(y - 1, 0); neighbourY <= Math.Min(y + 1, base.BoardHeight - 1); neighbourY++)
                 {
-                    if (num3 == num && num4 == num2)
+                    if (neighbourX == x && neighbourY == y)
                     {
                         continue;
                     }
 
-                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(gameBoard[num3, num4], 1) as AnimalCube;
+                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(gameBoard[neighbourX, neighbourY], 1) as AnimalCube;
                     if (animalCube == null)
                     {
                         continue;
@@ -2881,7 +2881,7 @@ public class FarmGameScene : GameScene
                     {
                         // The punch pushes the neighbour away from the exploding cube by 1/40 of a
                         // tile per axis. The y term is reversed to match the board's flipped y.
-                        animalCube.transform.DOPunchPosition(new Vector3((float)(num3 - num), (float)(num2 - num4), 0f) / 40f, 0.2f, 10, 0.1f, false);
+                        animalCube.transform.DOPunchPosition(new Vector3((float)(neighbourX - x), (float)(y - neighbourY), 0f) / 40f, 0.2f, 10, 0.1f, false);
                     }
                 }
             }
@@ -3057,19 +3057,19 @@ public class FarmGameScene : GameScene
 
     private int calculateUpgradeLevel(Combination<Transform> combination)
     {
-        int num = 0;
-        int num2 = 0;
-        foreach (LineMatch<Transform> current in combination.Matches)
+        int levelSum = 0;
+        int highestLevel = 0;
+        foreach (LineMatch<Transform> match in combination.Matches)
         {
-            foreach (GameTile<Transform> current2 in current.Tiles)
+            foreach (GameTile<Transform> matchedTile in match.Tiles)
             {
-                AnimalCube animalCube = GameScene.GetCubeFromGameTile(current2, 1) as AnimalCube;
+                AnimalCube animalCube = GameScene.GetCubeFromGameTile(matchedTile, 1) as AnimalCube;
                 if (animalCube)
                 {
-                    num += animalCube.Level;
-                    if (animalCube.Level > num2)
+                    levelSum += animalCube.Level;
+                    if (animalCube.Level > highestLevel)
                     {
-                        num2 = animalCube.Level;
+                        highestLevel = animalCube.Level;
                     }
                 }
             }
@@ -3079,7 +3079,7 @@ public class FarmGameScene : GameScene
         // Three level‑1 cubes give 3 − 1 = 2. Three level‑2 cubes give 6 − 1 = 5, which is capped
         // to 4 with the default MaxCubeLevel. The highest single level is tracked in the loop but
         // is not part of the result.
-        return Math.Min(MaxCubeLevel, num - 1);
+        return Math.Min(MaxCubeLevel, levelSum - 1);
     }
 
     private int getWolfCount()
