@@ -2945,22 +2945,22 @@ public class FarmGameScene : GameScene
     private Transform shootProjectile(int projectilePrefab, Vector3 startPos, Tile sourceTile, Tile targetTile, float speed = 3f)
     {
         startPos.z = -2f;
-        Transform transform = spawnFx(projectilePrefab, startPos, Quaternion.identity, false, 0f);
+        Transform instance = spawnFx(projectilePrefab, startPos, Quaternion.identity, false, 0f);
         Vector3 position = targetTile.transform.position;
         position.z = -2f;
         Vector3 normalized = (position - startPos).normalized;
         // Atan2 takes (x, y) here, so the angle is measured from the +y axis. The added 180° turns
         // the sprite to face along its flight direction.
-        float z = Mathf.Atan2(normalized.x, normalized.y) * 57.29578f + 180f;
-        if (z > 360f)
+        float angle = Mathf.Atan2(normalized.x, normalized.y) * 57.29578f + 180f;
+        if (angle > 360f)
         {
-            z = -(360f - z);
+            angle = -(360f - angle);
         }
 
-        transform.rotation = Quaternion.AngleAxis(z, Vector3.forward);
+        instance.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
         FarmGameScene.Projectile projectile = new FarmGameScene.Projectile
         {
-            xform = transform,
+            xform = instance,
             startPos = startPos,
             source = sourceTile,
             target = targetTile,
@@ -2973,11 +2973,11 @@ public class FarmGameScene : GameScene
 
     private void DespawnProjectile(Transform projectile)
     {
-        SWFEffect component = projectile.gameObject.GetComponent<SWFEffect>();
+        SWFEffect effect = projectile.gameObject.GetComponent<SWFEffect>();
         // Pooled effects go back to the pool, and anything else is destroyed.
-        if (null != component)
+        if (null != effect)
         {
-            objectPool.Despawn(component.transform);
+            objectPool.Despawn(effect.transform);
         }
         else
         {
@@ -3015,11 +3015,11 @@ public class FarmGameScene : GameScene
                 // The step length is proportional to the full start‑to‑target distance. Every
                 // projectile therefore takes roughly 1 / speed seconds regardless of distance. At
                 // speed 3 that is about a third of a second.
-                float num = Vector3.Distance(startPos, position) * M3Time.deltaTime * current.speed;
-                float num2 = Vector3.Distance(current.xform.position, position);
+                float step = Vector3.Distance(startPos, position) * M3Time.deltaTime * current.speed;
+                float remainingDistance = Vector3.Distance(current.xform.position, position);
                 // A projectile snaps onto the target once less than one step remains. It then
                 // fires onHit and is marked for removal with a negative timeSinceSpawned.
-                if (num2 < num)
+                if (remainingDistance < step)
                 {
                     current.xform.position = position;
                     if (current.onHit != null)
@@ -3033,7 +3033,7 @@ public class FarmGameScene : GameScene
                 {
                     Vector3 normalized = (position - current.xform.position).normalized;
                     Vector3 newPosition = current.xform.position;
-                    newPosition += normalized * num;
+                    newPosition += normalized * step;
                     current.xform.position = newPosition;
                 }
             }
@@ -3084,38 +3084,38 @@ public class FarmGameScene : GameScene
 
     private int getWolfCount()
     {
-        int num = 0;
+        int wolfCount = 0;
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
             if (GameScene.GetCubeFromGameTile(current, 1) is WolfCube)
             {
-                num++;
+                wolfCount++;
             }
         }
 
-        return num;
+        return wolfCount;
     }
 
     public int CountCollectedCorn()
     {
-        int num = 0;
+        int collected = 0;
         for (int i = 0; i < obstaclePrefabs.Length; i++)
         {
-            Transform transform = obstaclePrefabs[i];
-            if (transform.name.StartsWith(cornPrefabsNamePrefix))
+            Transform obstaclePrefab = obstaclePrefabs[i];
+            if (obstaclePrefab.name.StartsWith(cornPrefabsNamePrefix))
             {
-                Blocker blocker = GameScene.GetCubeFromObject(transform) as Blocker;
+                Blocker blocker = GameScene.GetCubeFromObject(obstaclePrefab) as Blocker;
                 int stat = gameStats.GetStat(getStatIndex(blocker));
                 // Each corn blocker level is worth 2 collected corn. A fully broken corn obstacle
                 // with MaxBlockerLevel 3 adds 6. Wheat below counts 1 per level.
-                num += stat * blocker.MaxBlockerLevel * 2;
+                collected += stat * blocker.MaxBlockerLevel * 2;
             }
         }
 
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
-            Blocker blocker2 = GameScene.GetCubeFromGameTile(current, 1) as Blocker;
-            if (!(blocker2) || !blocker2.name.StartsWith(cornPrefabsNamePrefix) || blocker2.Level == 0)
+            Blocker blocker = GameScene.GetCubeFromGameTile(current, 1) as Blocker;
+            if (!(blocker) || !blocker.name.StartsWith(cornPrefabsNamePrefix) || blocker.Level == 0)
             {
                 continue;
             }
@@ -3123,40 +3123,40 @@ public class FarmGameScene : GameScene
             // Corn blockers still on the board add the levels already knocked off. One at Level 1
             // of max 3 adds (3 − 1) × 2 = 4. Level 0 blockers are skipped because the finished
             // ones are already counted through the stat above.
-            num += (blocker2.MaxBlockerLevel - blocker2.Level) * 2;
+            collected += (blocker.MaxBlockerLevel - blocker.Level) * 2;
         }
 
-        return num;
+        return collected;
     }
 
     public int CountCollectedWheat()
     {
-        int num = 0;
+        int collected = 0;
         for (int i = 0; i < obstaclePrefabs.Length; i++)
         {
-            Transform transform = obstaclePrefabs[i];
-            if (transform.name.StartsWith(wheatPrefabsNamePrefix))
+            Transform obstaclePrefab = obstaclePrefabs[i];
+            if (obstaclePrefab.name.StartsWith(wheatPrefabsNamePrefix))
             {
-                Blocker blocker = GameScene.GetCubeFromObject(transform) as Blocker;
+                Blocker blocker = GameScene.GetCubeFromObject(obstaclePrefab) as Blocker;
                 int stat = gameStats.GetStat(getStatIndex(blocker));
-                num += stat * blocker.MaxBlockerLevel;
+                collected += stat * blocker.MaxBlockerLevel;
             }
         }
 
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
-            Blocker blocker2 = GameScene.GetCubeFromGameTile(current, 1) as Blocker;
-            if (!(blocker2) || !blocker2.name.StartsWith(wheatPrefabsNamePrefix) || blocker2.Level == 0)
+            Blocker blocker = GameScene.GetCubeFromGameTile(current, 1) as Blocker;
+            if (!(blocker) || !blocker.name.StartsWith(wheatPrefabsNamePrefix) || blocker.Level == 0)
             {
                 continue;
             }
 
             // Same as corn but one unit per level: a wheat blocker at level 1 of max 3 contributes
             // 2.
-            num += blocker2.MaxBlockerLevel - blocker2.Level;
+            collected += blocker.MaxBlockerLevel - blocker.Level;
         }
 
-        return num;
+        return collected;
     }
 
     public override bool LevelCleared()
@@ -3207,11 +3207,11 @@ public class FarmGameScene : GameScene
 
     public Color GetColorPattern(float posX, float posY)
     {
-        int num = (int)posX;
-        int number = (int)posY;
+        int column = (int)posX;
+        int row = (int)posY;
         // Colours are picked per column, alternating palettes on even and odd rows. Each list must
         // have at least BoardWidth entries.
-        return IsEven(number) ? EvenRowColorList[num] : OddRowColorList[num];
+        return IsEven(row) ? EvenRowColorList[column] : OddRowColorList[column];
     }
 
     private bool IsEven(int number)
@@ -3325,7 +3325,7 @@ public class FarmGameScene : GameScene
 
     protected void CalculateHint()
     {
-        int[] array = new int[]
+        int[] preferredRows = new int[]
         {
             3,
             4,
@@ -3347,15 +3347,15 @@ public class FarmGameScene : GameScene
         NormalizePossibleMoves();
         // Hints prefer moves landing in the middle rows, in the order 3, 4, 2, 5, 1, 6, 0, 7.
         // Moves on rows outside this list are never hinted.
-        List<kk<List<IGameBoard.Move>>> list = array
-            .Select((int m, int index) => new kk<List<IGameBoard.Move>>((from val in possibleMoves
-                where m == (long)val.To.Y
-                select val).ToList<IGameBoard.Move>()))
+        List<kk<List<IGameBoard.Move>>> movesByRow = preferredRows
+            .Select((int row, int index) => new kk<List<IGameBoard.Move>>((from candidate in possibleMoves
+                where row == (long)candidate.To.Y
+                select candidate).ToList<IGameBoard.Move>()))
             .ToList<kk<List<IGameBoard.Move>>>();
-        if (list.Count > 0)
+        if (movesByRow.Count > 0)
         {
             // At least one preferred row must hold a move, or First throws.
-            kk<List<IGameBoard.Move>> rowMoves = list.First((kk<List<IGameBoard.Move>> m) => m.Moves.Count != 0);
+            kk<List<IGameBoard.Move>> rowMoves = movesByRow.First((kk<List<IGameBoard.Move>> row) => row.Moves.Count != 0);
             IGameBoard.Move move = rowMoves.Moves[UnityEngine.Random.Range(0, rowMoves.Moves.Count)];
             hintTiles.Clear();
             move.Tiles.ForEach(delegate (IGameTile t)
@@ -3370,13 +3370,13 @@ public class FarmGameScene : GameScene
 
     protected override bool hasValidMoves()
     {
-        bool flag = base.hasValidMoves();
-        if (flag && ImprovedHints)
+        bool hasMoves = base.hasValidMoves();
+        if (hasMoves && ImprovedHints)
         {
             CalculateHint();
         }
 
-        return flag;
+        return hasMoves;
     }
 
     protected override bool isCubesShuffling()
@@ -3400,25 +3400,25 @@ public class FarmGameScene : GameScene
     private float calculateTotalPercentageOfCompletion(int numberOfFailureObjectives)
     {
         List<string> levelObjectives = GetLevelObjectives();
-        int num = GetLevelObjectives().Count;
-        int num2 = 0;
-        for (int i = 0; i < num; i++)
+        int objectiveCount = GetLevelObjectives().Count;
+        int animalObjectiveCount = 0;
+        for (int i = 0; i < objectiveCount; i++)
         {
             if (levelObjectives[i] == "AnimalObjective")
             {
-                num2 = farmLevelData.collectAnimalObjectives.Count;
+                animalObjectiveCount = farmLevelData.collectAnimalObjectives.Count;
             }
         }
 
-        if (num2 != 0)
+        if (animalObjectiveCount != 0)
         {
-            num--;
+            objectiveCount--;
         }
 
         // Example with Corn, Wheat and Animal objectives, three animal entries and one failure:
-        // num = 3 − 1 = 2, num2 = 3. The result is (2 + 3 − 1) × 100 / 5 = 80. Animal entries
-        // count individually instead of as one objective.
-        return (float)((num + num2 - numberOfFailureObjectives) * 100) / (float)(num + num2);
+        // objectiveCount = 3 − 1 = 2, animalObjectiveCount = 3. The result is (2 + 3 − 1) × 100 / 5
+        // = 80. Animal entries count individually instead of as one objective.
+        return (float)((objectiveCount + animalObjectiveCount - numberOfFailureObjectives) * 100) / (float)(objectiveCount + animalObjectiveCount);
     }
 
     private List<string> checkFailObjectives()
@@ -3432,7 +3432,7 @@ public class FarmGameScene : GameScene
         bool scoreCleared = scoreObjectiveCleared();
         failObjectives.Clear();
         failureObjectiveNames.Clear();
-        Dictionary<string, bool> dictionary = new Dictionary<string, bool>
+        Dictionary<string, bool> objectiveCleared = new Dictionary<string, bool>
         {
             {
                 "AnimalObjective",
@@ -3463,7 +3463,7 @@ public class FarmGameScene : GameScene
                 scoreCleared
             }
         };
-        foreach (KeyValuePair<string, bool> item in dictionary)
+        foreach (KeyValuePair<string, bool> item in objectiveCleared)
         {
             if (!item.Value)
             {
@@ -3513,52 +3513,52 @@ public class FarmGameScene : GameScene
 
     public List<string> GetLevelObjectives()
     {
-        bool flag = false;
-        bool flag2 = false;
-        bool flag3 = false;
-        bool flag4 = false;
-        bool flag5 = false;
-        bool flag6 = false;
-        bool flag7 = false;
+        bool hasAnimalObjective = false;
+        bool hasCollectObjective = false;
+        bool hasEggcellentObjective = false;
+        bool hasCornObjective = false;
+        bool hasWheatObjective = false;
+        bool hasScoreObjective = false;
+        bool hasBreakObjective = false;
         levelObjectives.Clear();
-        flag = ((farmLevelData.collectAnimalObjectives.Count == 0) ? false : true);
-        flag2 = ((levelData.collectObjectiveTile <= 0) ? false : true);
-        flag3 = ((farmLevelData.collectEggcellentObjectives.Count == 0) ? false : true);
-        flag4 = ((farmLevelData.collectCornObjective <= 0) ? false : true);
-        flag5 = ((farmLevelData.collectWheatObjective <= 0) ? false : true);
-        flag6 = ((levelData.scoreObjective <= 0) ? false : true);
-        Dictionary<string, bool> dictionary = new Dictionary<string, bool>
+        hasAnimalObjective = ((farmLevelData.collectAnimalObjectives.Count == 0) ? false : true);
+        hasCollectObjective = ((levelData.collectObjectiveTile <= 0) ? false : true);
+        hasEggcellentObjective = ((farmLevelData.collectEggcellentObjectives.Count == 0) ? false : true);
+        hasCornObjective = ((farmLevelData.collectCornObjective <= 0) ? false : true);
+        hasWheatObjective = ((farmLevelData.collectWheatObjective <= 0) ? false : true);
+        hasScoreObjective = ((levelData.scoreObjective <= 0) ? false : true);
+        Dictionary<string, bool> levelHasObjective = new Dictionary<string, bool>
         {
             {
                 "AnimalObjective",
-                flag
+                hasAnimalObjective
             },
             {
                 "CollectObjective",
-                flag2
+                hasCollectObjective
             },
             {
                 "EggcellentObjective",
-                flag3
+                hasEggcellentObjective
             },
             {
                 "CornObjective",
-                flag4
+                hasCornObjective
             },
             {
                 "WheatObjective",
-                flag5
+                hasWheatObjective
             },
             {
                 "BreakObjective",
-                flag7
+                hasBreakObjective
             },
             {
                 "ScoreObjective",
-                flag6
+                hasScoreObjective
             }
         };
-        foreach (KeyValuePair<string, bool> current in dictionary)
+        foreach (KeyValuePair<string, bool> current in levelHasObjective)
         {
             if (current.Value)
             {
@@ -3571,77 +3571,77 @@ public class FarmGameScene : GameScene
 
     public Dictionary<string, float> CalculateAnimalPercentageOfCompletion()
     {
-        Dictionary<string, float> dictionary = new Dictionary<string, float>();
-        Dictionary<string, float> dictionary2 = new Dictionary<string, float>();
+        Dictionary<string, float> animalCompletion = new Dictionary<string, float>();
+        Dictionary<string, float> unfinishedAnimals = new Dictionary<string, float>();
         foreach (FarmGameScene.AnimalCollectionData current in farmLevelData.collectAnimalObjectives)
         {
-            dictionary.Add(current.Name + current.Level.ToString(), (float)current.Collected / (float)current.Required);
+            animalCompletion.Add(current.Name + current.Level.ToString(), (float)current.Collected / (float)current.Required);
         }
 
-        foreach (KeyValuePair<string, float> current2 in dictionary)
+        foreach (KeyValuePair<string, float> entry in animalCompletion)
         {
-            if (current2.Value < 1f)
+            if (entry.Value < 1f)
             {
-                dictionary2.Add(current2.Key, current2.Value);
+                unfinishedAnimals.Add(entry.Key, entry.Value);
             }
         }
 
-        return dictionary2;
+        return unfinishedAnimals;
     }
 
     public Dictionary<string, float> CalculateEggcellentPercentageOfCompletion()
     {
-        int num = 0;
-        Dictionary<string, float> dictionary = new Dictionary<string, float>();
+        int completedCount = 0;
+        Dictionary<string, float> completion = new Dictionary<string, float>();
         foreach (FarmGameScene.EggcellentCollectionData current in farmLevelData.collectEggcellentObjectives)
         {
             if (current.Completed)
             {
-                num++;
+                completedCount++;
             }
         }
 
-        float value = (float)num / (float)farmLevelData.collectEggcellentObjectives.Count;
+        float completedShare = (float)completedCount / (float)farmLevelData.collectEggcellentObjectives.Count;
         for (int i = 0; i < levelObjectives.Count; i++)
         {
             if (levelObjectives[i] == "EggcellentObjective")
             {
-                dictionary.Add(levelObjectives[i], value);
+                completion.Add(levelObjectives[i], completedShare);
             }
         }
 
-        return dictionary;
+        return completion;
     }
 
     public Dictionary<string, float> CalculateOtherObjectivePercentageOfCompletion()
     {
-        Dictionary<string, float> dictionary = new Dictionary<string, float>();
-        float value = 0f;
-        float value2 = 0f;
-        float value3 = 0f;
-        float value4 = 0f;
+        Dictionary<string, float> completion = new Dictionary<string, float>();
+        float collectShare = 0f;
+        float cornShare = 0f;
+        float wheatShare = 0f;
+        float scoreShare = 0f;
         for (int i = 0; i < levelObjectives.Count; i++)
         {
-            string text = levelObjectives[i];
-            switch (text)
+            string objective = levelObjectives[i];
+            switch (objective)
             {
                 case "ScoreObjective":
-                    value4 = (float)gameStats.Score / (float)levelData.scoreObjective;
-                    dictionary.Add("ScoreObjective", value4);
+                    scoreShare = (float)gameStats.Score / (float)levelData.scoreObjective;
+                    completion.Add("ScoreObjective", scoreShare);
                     break;
                 case "BreakObjective":
                     break;
                 case "CollectObjective":
-                    value = (float)(totalObjectiveTiles() - remainingObjectiveTiles()) / (float)totalObjectiveTiles();
-                    dictionary.Add("CollectObjective", value);
+                    collectShare = (float)(totalObjectiveTiles() - remainingObjectiveTiles()) / (float)totalObjectiveTiles();
+                    completion.Add("CollectObjective", collectShare);
                     break;
                 case "CornObjective":
-                    value2 = (float)CountCollectedCorn() / (float)farmLevelData.collectCornObjective;
-                    dictionary.Add("CornObjective", value2);
+                    cornShare = (float)CountCollectedCorn() / (float)farmLevelData.collectCornObjective;
+                    completion.Add("CornObjective", cornShare);
                     break;
                 case "WheatObjective":
-                    value3 = (float)CountCollectedWheat() / (float)farmLevelData.collectWheatObjective;
-                    dictionary.Add("WheatObjective", value3);
+                    wheatShare = (float)CountCollectedWheat() / (float)farmLevelData.collectWheatObjective;
+                    completion.Add("WheatObjective", wheatShare);
                     break;
                 case "AnimalObjective":
                     break;
@@ -3650,7 +3650,7 @@ public class FarmGameScene : GameScene
             }
         }
 
-        return dictionary;
+        return completion;
     }
 
     public override void DisableGUI()
