@@ -763,12 +763,12 @@ public class FarmGameScene : GameScene
     private GameFlow.State moveCompUpdateResolveCombination()
     {
         GameFlow.State state = updateResolveCombinationCallback();
-        if (state.Id == 6)
+        if (state.Id == (int)Match3Flow.GameState.RefillBoard)
         {
             return moveCompFlow.GetState(MoveCompensationFlow.MoveCompState.RefillBoard);
         }
 
-        if (state.Id == 2)
+        if (state.Id == (int)Match3Flow.GameState.WaitForUserInput)
         {
             int movesLeft = levelData.movesAvailable - gameStats.MoveUsed;
             if (movesLeft > 0)
@@ -815,7 +815,7 @@ public class FarmGameScene : GameScene
         }
 
         GameFlow.State state = updateRefillBoardCallback();
-        if (state.Id == 5)
+        if (state.Id == (int)Match3Flow.GameState.ResolveCombination)
         {
             return moveCompFlow.GetState(MoveCompensationFlow.MoveCompState.ResolveCombination);
         }
@@ -1230,7 +1230,7 @@ public class FarmGameScene : GameScene
         base.resolveCombinationTransitionCallback(fromState);
         // A fresh player move resets escalation to 0. Each refill-driven resolution raises it by
         // one, and it is passed to merges as EscalationLevel.
-        if (fromState.Id == 3)
+        if (fromState.Id == (int)Match3Flow.GameState.ProcessInput)
         {
             if (MoveComplete != null)
             {
@@ -1240,7 +1240,7 @@ public class FarmGameScene : GameScene
             EscalationLevel = 0;
             adjustCubeSpeed();
         }
-        else if (fromState.Id == 6)
+        else if (fromState.Id == (int)Match3Flow.GameState.RefillBoard)
         {
             EscalationLevel++;
         }
@@ -1257,9 +1257,9 @@ public class FarmGameScene : GameScene
 
     private void waitForUserInputExitTransitionCallback(GameFlow.State toState)
     {
-        // Leaving input wait for state 4 keeps the booster activation available. Any other target
+        // Leaving input wait for ResolveBooster keeps the booster activation available. Any other target
         // state revokes it.
-        if (toState.Id != 4 && EndWaitForUserAction != null)
+        if (toState.Id != (int)Match3Flow.GameState.ResolveBooster && EndWaitForUserAction != null)
         {
             EndWaitForUserAction();
         }
@@ -1267,7 +1267,7 @@ public class FarmGameScene : GameScene
 
     protected override void waitForUserInputTransitionCallback(GameFlow.State fromState)
     {
-        if (fromState.Id == 3)
+        if (fromState.Id == (int)Match3Flow.GameState.ProcessInput)
         {
             FarmSoundManager.Instance.Play("CubeDeselect".GetHashCode());
         }
@@ -1373,7 +1373,7 @@ public class FarmGameScene : GameScene
         // Briefing starts only once every preset cube has reached its configured level.
         if (preUpgradeCubes())
         {
-            if (state.Id == 5)
+            if (state.Id == (int)Match3Flow.GameState.ResolveCombination)
             {
                 return gameFlow.GetState(Match3Flow.GameState.Briefing);
             }
@@ -1654,9 +1654,9 @@ public class FarmGameScene : GameScene
             return;
         }
 
-        // The goal reminder is shown once, on entering briefing from state 0, and the level-start
+        // The goal reminder is shown once, on entering briefing from InitializeBoard, and the level-start
         // analytics go with it.
-        if (fromState.Id == 0 && !StandAlone && goalReminderPopup == null)
+        if (fromState.Id == (int)Match3Flow.GameState.InitializeBoard && !StandAlone && goalReminderPopup == null)
         {
             goalReminderPopup = PopupManager.SpawnPopup(PopupType.GoalReminderPopup, levelNumber, null);
             FarmCubeAnalytics.getInstance().FinishLoading();
