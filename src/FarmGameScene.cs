@@ -377,7 +377,7 @@ public class FarmGameScene : GameScene
         {
             Transform cubePrefab = cubePrefabs[i];
             objectPool.CreatePool(cubePrefab, false);
-            objectPool.PrecreateInstances(cubePrefab, 3);
+            objectPool.PrecreateInstances(cubePrefab, DEFAULT_POOL_SIZE);
         }
 
         for (int j = 0; j < obstaclePrefabs.Length; j++)
@@ -720,7 +720,7 @@ public class FarmGameScene : GameScene
                 // Each detonation is staggered by 0.08 s more than the previous one. The fifth
                 // cube found in row order waits 0.32 s, so the bonus bombs go off in sequence
                 // rather than all at once.
-                float combineDelay = 0.08f * bombCount;
+                float combineDelay = BOMB_DELAY_INCREMENT * bombCount;
                 tryBreakCombinableCage(current);
                 CombineCube(tile, animalCube, false, false, combineDelay, false);
                 int prefabIndex = this.VerticalBombPrefab;
@@ -972,7 +972,7 @@ public class FarmGameScene : GameScene
         if (eggcellentDelay <= 0f && eggcellentDelay + M3Time.deltaTime > 0f)
         {
             AnimalCube chainCube = cubePrefabs.First(p => p.GetComponent<Cube>().Type == lastExplodedCubeType).GetComponent<AnimalCube>();
-            spawnCollectIcon(chainCube.CollectPrefab, new Vector3((base.BoardWidth - 1) / 2f, -(base.BoardHeight - 2) / 2f, -2f));
+            spawnCollectIcon(chainCube.CollectPrefab, new Vector3((base.BoardWidth - 1) / 2f, -(base.BoardHeight - 2) / 2f, zForCollectIcon));
         }
         if (Input.GetKeyDown(KeyCode.Escape) && !PopupManager.PopupsArePresent && !LevelCleared())
         {
@@ -1001,19 +1001,19 @@ public class FarmGameScene : GameScene
             position = cube.transform.position;
             // Highlighted cubes move 5 units toward the camera to sit in front of the black mask.
             // Unhighlighting moves them back by the same amount.
-            cube.transform.position = new Vector3(position.x, position.y, position.z + 5f * zDirection);
+            cube.transform.position = new Vector3(position.x, position.y, position.z + Z_FOR_HIGHLIGHT_OFFSET * zDirection);
         }
 
         if (blocker != null)
         {
             position = blocker.transform.position;
-            blocker.transform.position = new Vector3(position.x, position.y, position.z + 5f * zDirection);
+            blocker.transform.position = new Vector3(position.x, position.y, position.z + Z_FOR_HIGHLIGHT_OFFSET * zDirection);
         }
 
         // The glow uses the position of the last cube or blocker found. Empty tiles get no glow.
         if (position != Vector3.zero)
         {
-            position.z = -3f;
+            position.z = Z_FOR_HIGHLIGHT_GLOW;
             if (highlight)
             {
                 Transform glow = UnityEngine.Object.Instantiate(fxPrefabs[HighlightBackGlow], position, Quaternion.identity) as Transform;
@@ -1028,7 +1028,7 @@ public class FarmGameScene : GameScene
         }
 
         position = farmObjectiveTile.transform.position;
-        farmObjectiveTile.transform.position = new Vector3(position.x, position.y, position.z + 5f * zDirection);
+        farmObjectiveTile.transform.position = new Vector3(position.x, position.y, position.z + Z_FOR_HIGHLIGHT_OFFSET * zDirection);
     }
 
     public void SetTilesForHighlighting(bool highlight, Func<GameTile<Transform>, object, bool> tileValidationDelegate = null)
@@ -1911,7 +1911,7 @@ public class FarmGameScene : GameScene
                 // Tile positions are stored with positive y while the board draws with negative y.
                 // This forces the spawn point to the drawn side.
                 position.y = ((position.y >= 0f) ? (-position.y) : position.y);
-                position.z = -2f;
+                position.z = zForCollectIcon;
                 current.Collected++;
                 StartCoroutine(animateToObjective(cube.CollectPrefab, current, position, cube.Level));
             }
@@ -1971,7 +1971,7 @@ public class FarmGameScene : GameScene
         }
 
         GameObject newCollectItem = UnityEngine.Object.Instantiate(prefab) as GameObject;
-        newCollectItem.transform.position = new Vector3(originPos.x, originPos.y, -2f);
+        newCollectItem.transform.position = new Vector3(originPos.x, originPos.y, zForCollectIcon);
         yield return null;
 
         setupIconObjForCollectIcon(newCollectItem, level);
@@ -2296,7 +2296,7 @@ public class FarmGameScene : GameScene
             return;
         }
 
-        Vector3 blastPosition = new Vector3((float)gameTile.X, (float)gameTile.Y, -1f);
+        Vector3 blastPosition = new Vector3((float)gameTile.X, (float)gameTile.Y, Z_FOR_EXPLOSION_FX);
         spawnFx(prefabIndex, blastPosition, compDelay);
         spawnBlastAll(blastPosition);
         if (prefabIndex == VerticalBombPrefab)
@@ -2597,7 +2597,7 @@ public class FarmGameScene : GameScene
         // Delay grows by 0.08 s per tile of distance, and an adjacent tile gets none. At distance
         // 1 the delay is 0 s; at distance 4 it is (4 − 1) × 0.08 = 0.24 s. The blast therefore
         // appears to ripple outward from the bomb tile.
-        return (float)(GameTile<Transform>.Distance(cubeTile, bombTile) - 1) * 0.08f;
+        return (float)(GameTile<Transform>.Distance(cubeTile, bombTile) - 1) * BOMB_DELAY_INCREMENT;
     }
 
     private AnimalCube getExplodableAnimalCubeWithPreferredType(int lastExplodedType, out GameTile<Transform> pGameTile, out Tile pTile)
@@ -2760,14 +2760,14 @@ public class FarmGameScene : GameScene
         }
 
         chainCount = 0;
-        // eggcellentDelay is set to the same 1.5 s as EGGCELLENT_TIME, and Update counts it down.
-        eggcellentDelay = 1.5f;
+        // eggcellentDelay is set to EGGCELLENT_TIME (1.5 s), and Update counts it down.
+        eggcellentDelay = EGGCELLENT_TIME;
     }
 
     private void spawnAnimalExplosionFx(AnimalCube cube, float delay = 0f)
     {
         Vector3 position = cube.transform.position;
-        position.z = -1f;
+        position.z = Z_FOR_EXPLOSION_FX;
         this.spawnFx(AnimalExplosionPrefabs[cube.Type], position, delay);
     }
 
@@ -2908,7 +2908,7 @@ public class FarmGameScene : GameScene
     private void upgradeCubesFromAnimalExplosion(int typeToUpgrade, Tile sourceTile)
     {
         Vector3 position = sourceTile.transform.position;
-        position.z = -1f;
+        position.z = Z_FOR_EXPLOSION_FX;
         spawnBlastAll(position);
         // The explosion effect plays even when chains are disabled, but same-type cubes are not
         // upgraded then.
@@ -2944,10 +2944,10 @@ public class FarmGameScene : GameScene
 
     private Transform shootProjectile(int projectilePrefab, Vector3 startPos, Tile sourceTile, Tile targetTile, float speed = 3f)
     {
-        startPos.z = -2f;
+        startPos.z = Projectile.Z_POS;
         Transform instance = spawnFx(projectilePrefab, startPos, Quaternion.identity, false, 0f);
         Vector3 position = targetTile.transform.position;
-        position.z = -2f;
+        position.z = Projectile.Z_POS;
         Vector3 normalized = (position - startPos).normalized;
         // Atan2 takes (x, y) here, so the angle is measured from the +y axis. The added 180° turns
         // the sprite to face along its flight direction.
@@ -3009,9 +3009,9 @@ public class FarmGameScene : GameScene
             {
                 current.timeSinceSpawned += M3Time.deltaTime;
                 Vector3 startPos = current.startPos;
-                startPos.z = -2f;
+                startPos.z = Projectile.Z_POS;
                 Vector3 position = current.target.transform.position;
-                position.z = -2f;
+                position.z = Projectile.Z_POS;
                 // The step length is proportional to the full start‑to‑target distance. Every
                 // projectile therefore takes roughly 1 / speed seconds regardless of distance. At
                 // speed 3 that is about a third of a second.
@@ -3731,7 +3731,7 @@ public class FarmGameScene : GameScene
         string pubId = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
         int level = (pubId != null) ? gamePUB.ActivePUB.Level : 0;
         // Levels 1 to 3 use the first-time win popup.
-        PopupManager.SpawnPopup((int.Parse(levelNumber) <= 3) ? PopupType.WinPopUpFirst : PopupType.WinPopUp, levelNumber + ";" + CalculateScore(), new Action<SwfPopup, Dictionary<string, string>>(OnWinOrLoseDismissed));
+        PopupManager.SpawnPopup((int.Parse(levelNumber) <= LEVELS_WITHOUT_REPLAYBTN) ? PopupType.WinPopUpFirst : PopupType.WinPopUp, levelNumber + ";" + CalculateScore(), new Action<SwfPopup, Dictionary<string, string>>(OnWinOrLoseDismissed));
         FarmCubeAnalytics.getInstance().LevelSuccess(gameStats.Score, getMoveused(), levelData.movesAvailable.ToString(), pubId, UserProgressHandler.GetInstance().Controller.GetLevelPlayCount(LevelDataManager.GetSelectedLevelData().id));
         FarmCubeAnalytics.getInstance().PUBActionUsage(levelNumber, pubId, level, pubActivationCounter, "Win");
         sendAllUpgradedCubeAnalyticInfo();
