@@ -3252,7 +3252,7 @@ public class FarmGameScene : GameScene
 
     protected override void CubeSpawnComplete(Cube pcube, bool isHorizontal)
     {
-        pcube.PlayAnimation(0);
+        pcube.PlayAnimation(Cube.STATE.DROP);
     }
 
     protected override void swapCubes(GameTile<Transform> gameTileA, GameTile<Transform> gameTileB)
@@ -3268,12 +3268,12 @@ public class FarmGameScene : GameScene
 
     protected override void CubeFallComplete(Cube pcube, bool isHorizontal)
     {
-        pcube.PlayAnimation(0);
+        pcube.PlayAnimation(Cube.STATE.DROP);
     }
 
     protected override void CubeSwapComplete(Cube pcube, bool isHorizontal)
     {
-        pcube.PlayAnimation((!isHorizontal) ? 2 : 1);
+        pcube.PlayAnimation((!isHorizontal) ? Cube.STATE.SNAPBACK_V : Cube.STATE.SNAPBACK_H);
     }
 
     protected override void moveCubeForShuffle(Cube cube, int targetX, int targetY)
