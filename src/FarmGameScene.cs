@@ -3347,15 +3347,15 @@ public class FarmGameScene : GameScene
         NormalizePossibleMoves();
         // Hints prefer moves landing in the middle rows, in the order 3, 4, 2, 5, 1, 6, 0, 7.
         // Moves on rows outside this list are never hinted.
-        List<kk<List<IGameBoard.Move>>> movesByRow = preferredRows
-            .Select((int row, int index) => new kk<List<IGameBoard.Move>>((from candidate in possibleMoves
+        List<HintRowMoves<List<IGameBoard.Move>>> movesByRow = preferredRows
+            .Select((int row, int index) => new HintRowMoves<List<IGameBoard.Move>>((from candidate in possibleMoves
                 where row == (long)candidate.To.Y
                 select candidate).ToList<IGameBoard.Move>()))
-            .ToList<kk<List<IGameBoard.Move>>>();
+            .ToList<HintRowMoves<List<IGameBoard.Move>>>();
         if (movesByRow.Count > 0)
         {
             // At least one preferred row must hold a move, or First throws.
-            kk<List<IGameBoard.Move>> rowMoves = movesByRow.First((kk<List<IGameBoard.Move>> row) => row.Moves.Count != 0);
+            HintRowMoves<List<IGameBoard.Move>> rowMoves = movesByRow.First((HintRowMoves<List<IGameBoard.Move>> row) => row.Moves.Count != 0);
             IGameBoard.Move move = rowMoves.Moves[UnityEngine.Random.Range(0, rowMoves.Moves.Count)];
             hintTiles.Clear();
             move.Tiles.ForEach(delegate (IGameTile t)

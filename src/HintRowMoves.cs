@@ -1,11 +1,11 @@
 /// <summary>
 /// Holds the list of moves of one preferred hint row.
 /// </summary>
-public class kk<T>
+public class HintRowMoves<T>
 {
     public T Moves;
 
-    public kk(T moves)
+    public HintRowMoves(T moves)
     {
         Moves = moves;
     }
