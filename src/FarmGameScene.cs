@@ -269,20 +269,18 @@ public class FarmGameScene : GameScene
         animalsBeingEatenByWolf = new List<GameTile<Transform>>();
         upgradeProjectiles = new List<FarmGameScene.Projectile>();
         breakObstacleFxLookup = new Dictionary<string, int>();
-        FarmGameScene.BreakObstacleFx[] array = BreakObstacleFxPrefabs;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < BreakObstacleFxPrefabs.Length; i++)
         {
-            FarmGameScene.BreakObstacleFx breakObstacleFx = array[i];
-            Transform[] array2 = obstaclePrefabs;
-            for (int j = 0; j < array2.Length; j++)
+            FarmGameScene.BreakObstacleFx breakObstacleFx = BreakObstacleFxPrefabs[i];
+            for (int j = 0; j < obstaclePrefabs.Length; j++)
             {
-                Transform transform = array2[j];
-                if (transform.name.StartsWith(breakObstacleFx.name))
+                Transform obstaclePrefab = obstaclePrefabs[j];
+                if (obstaclePrefab.name.StartsWith(breakObstacleFx.name))
                 {
                     // Pooled instances carry Unity's "(Clone)" suffix. The lookup is keyed by that
                     // name so playBreakFx can match blocker.name directly. Two obstacle prefabs
                     // matching one effect entry with the same name would make Add throw.
-                    breakObstacleFxLookup.Add(transform.name + "(Clone)", breakObstacleFx.prefabIndex);
+                    breakObstacleFxLookup.Add(obstaclePrefab.name + "(Clone)", breakObstacleFx.prefabIndex);
                 }
             }
         }
@@ -300,9 +298,9 @@ public class FarmGameScene : GameScene
         setupStartUpValues();
         if (!StandAlone)
         {
-            string text = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
-            int level = (text != null) ? gamePUB.ActivePUB.Level : 0;
-            FarmCubeAnalytics.getInstance().PlayLevel(int.Parse(levelNumber), text, level, false, 0, 0, 0);
+            string pubId = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
+            int level = (pubId != null) ? gamePUB.ActivePUB.Level : 0;
+            FarmCubeAnalytics.getInstance().PlayLevel(int.Parse(levelNumber), pubId, level, false, 0, 0, 0);
         }
     }
 
@@ -375,30 +373,27 @@ public class FarmGameScene : GameScene
 
     protected override void initializeObjectPool()
     {
-        Transform[] array = cubePrefabs;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < cubePrefabs.Length; i++)
         {
-            Transform transform = array[i];
-            objectPool.CreatePool(transform, false);
-            objectPool.PrecreateInstances(transform, 3);
+            Transform cubePrefab = cubePrefabs[i];
+            objectPool.CreatePool(cubePrefab, false);
+            objectPool.PrecreateInstances(cubePrefab, DEFAULT_POOL_SIZE);
         }
 
-        Transform[] array2 = obstaclePrefabs;
-        for (int j = 0; j < array2.Length; j++)
+        for (int j = 0; j < obstaclePrefabs.Length; j++)
         {
-            Transform transform2 = array2[j];
-            objectPool.CreatePool(transform2, false);
+            Transform obstaclePrefab = obstaclePrefabs[j];
+            objectPool.CreatePool(obstaclePrefab, false);
         }
 
-        Transform[] array3 = fxPrefabs;
-        for (int k = 0; k < array3.Length; k++)
+        for (int k = 0; k < fxPrefabs.Length; k++)
         {
-            Transform transform3 = array3[k];
-            objectPool.CreatePool(transform3, false);
-            SWFEffect component = transform3.gameObject.GetComponent<SWFEffect>();
-            if (component != null && component.ShouldBeInEffectPool)
+            Transform fxPrefab = fxPrefabs[k];
+            objectPool.CreatePool(fxPrefab, false);
+            SWFEffect effect = fxPrefab.gameObject.GetComponent<SWFEffect>();
+            if (effect != null && effect.ShouldBeInEffectPool)
             {
-                objectPool.PrecreateInstances(transform3, component.poolSize);
+                objectPool.PrecreateInstances(fxPrefab, effect.poolSize);
             }
         }
     }
@@ -421,23 +416,23 @@ public class FarmGameScene : GameScene
 
     protected override Transform spawnFx(int prefabIndex, Vector3 spawnPos, float delay = 0f)
     {
-        Transform transform = fxPrefabs[prefabIndex];
+        Transform prefab = fxPrefabs[prefabIndex];
         // Callers pass board coordinates with positive y; the scene draws rows downward, so y is
         // negated. The other overload flips only when flipY is set.
         spawnPos.y = -spawnPos.y;
         // A delayed spawn returns null. Callers must not use the result when delay > 0.
         if (delay <= 0f)
         {
-            if (transform.gameObject.GetComponent<SWFEffect>() == null)
+            if (prefab.gameObject.GetComponent<SWFEffect>() == null)
             {
-                return UnityEngine.Object.Instantiate(transform, spawnPos, Quaternion.identity) as Transform;
+                return UnityEngine.Object.Instantiate(prefab, spawnPos, Quaternion.identity) as Transform;
             }
 
-            return spawnSwfFx(transform, spawnPos, Quaternion.identity);
+            return spawnSwfFx(prefab, spawnPos, Quaternion.identity);
         }
         else
         {
-            delaySpawn(transform, spawnPos, Quaternion.identity, delay);
+            delaySpawn(prefab, spawnPos, Quaternion.identity, delay);
         }
 
         return null;
@@ -445,7 +440,7 @@ public class FarmGameScene : GameScene
 
     protected override Transform spawnFx(int prefabIndex, Vector3 spawnPos, Quaternion rotation, bool flipY, float delay = 0f)
     {
-        Transform transform = fxPrefabs[prefabIndex];
+        Transform prefab = fxPrefabs[prefabIndex];
         if (flipY)
         {
             spawnPos.y = -spawnPos.y;
@@ -453,16 +448,16 @@ public class FarmGameScene : GameScene
 
         if (delay <= 0f)
         {
-            if (transform.gameObject.GetComponent<SWFEffect>() == null)
+            if (prefab.gameObject.GetComponent<SWFEffect>() == null)
             {
-                return UnityEngine.Object.Instantiate(transform, spawnPos, rotation) as Transform;
+                return UnityEngine.Object.Instantiate(prefab, spawnPos, rotation) as Transform;
             }
 
-            return spawnSwfFx(transform, spawnPos, rotation);
+            return spawnSwfFx(prefab, spawnPos, rotation);
         }
         else
         {
-            delaySpawn(transform, spawnPos, rotation, delay);
+            delaySpawn(prefab, spawnPos, rotation, delay);
         }
 
         return null;
@@ -470,18 +465,16 @@ public class FarmGameScene : GameScene
 
     private Transform spawnSwfFx(Transform prefab, Vector3 position, Quaternion rotation)
     {
-        Transform transform = objectPool.Spawn(prefab, position, rotation);
-        transform.parent = base.transform;
+        Transform instance = objectPool.Spawn(prefab, position, rotation);
+        instance.parent = base.transform;
         // Pooled effects play on spawn and hand themselves back through OnEffectCompleted when
         // they auto-despawn.
         if (prefab.gameObject.GetComponent<SWFEffect>().IsEffectInPool())
         {
-            GameObject gameObject = transform.gameObject;
-            SWFEffect component = gameObject.GetComponent<SWFEffect>();
-            component.PlayEffect(new Action<SWFEffect>(OnEffectCompleted));
+            instance.gameObject.GetComponent<SWFEffect>().PlayEffect(new Action<SWFEffect>(OnEffectCompleted));
         }
 
-        return transform;
+        return instance;
     }
 
     protected override void onExecuteDelayedSpawnEvent(int id, GameScene.SpawnDelayData data)
@@ -519,11 +512,11 @@ public class FarmGameScene : GameScene
         {
             // Entries that do not parse as integers leave the cell at 0. Each row string must hold
             // at least BoardWidth entries or indexing throws.
-            string[] array = farmLevelData.boardCubesLevelData[i].Split(GameScene.DataSeparator, StringSplitOptions.RemoveEmptyEntries);
+            string[] rowEntries = farmLevelData.boardCubesLevelData[i].Split(GameScene.DataSeparator, StringSplitOptions.RemoveEmptyEntries);
             for (int j = 0; j < base.BoardWidth; j++)
             {
                 int value;
-                if (!int.TryParse(array[j], out value))
+                if (!int.TryParse(rowEntries[j], out value))
                 {
                     continue;
                 }
@@ -645,16 +638,16 @@ public class FarmGameScene : GameScene
         // The interval between bonus shots shrinks as more moves remain. With 8 moves left each
         // star fires 0.4 s apart; with 15 left, 0.3 s; with 25 left, 0.2 s. Large bonus phases
         // therefore do not drag on.
-        int num = moveAvailableForCurrentLevel - moveUsedBeforeBonusTime;
-        if (num <= 10)
+        int movesLeft = moveAvailableForCurrentLevel - moveUsedBeforeBonusTime;
+        if (movesLeft <= 10)
         {
             shootingInterval = DEFAULT_SHOOTING_INTERVAL;
         }
-        else if (num > 10 && num <= 20)
+        else if (movesLeft > 10 && movesLeft <= 20)
         {
             shootingInterval = 0.3f;
         }
-        else if (num > 20)
+        else if (movesLeft > 20)
         {
             shootingInterval = 0.2f;
         }
@@ -663,17 +656,17 @@ public class FarmGameScene : GameScene
     private GameFlow.State moveCompUpdateUpgradeRandomCubes()
     {
         updateProjectiles();
-        int num = levelData.movesAvailable - gameStats.MoveUsed;
+        int movesLeft = levelData.movesAvailable - gameStats.MoveUsed;
         // Bonus moves are used up one per compensated cube, because compensateCube calls
         // TrackMove. When the count reaches zero and nothing is still combining, every max-level
         // cube is detonated.
-        if (num == 0 && !isCubesCombining())
+        if (movesLeft == 0 && !isCubesCombining())
         {
             explodeCompensatedCubes();
             return moveCompFlow.GetState(MoveCompensationFlow.MoveCompState.ResolveCombination);
         }
 
-        if (Time.time > timeToNextFire && num > 0)
+        if (Time.time > timeToNextFire && movesLeft > 0)
         {
             int i = 0;
             // The first 20 tries pick random tiles so bonus upgrades land scattered around the
@@ -681,9 +674,9 @@ public class FarmGameScene : GameScene
             // eligible cube. Only when that scan also fails does the phase move on to exploding.
             while (i < 20)
             {
-                int num2 = UnityEngine.Random.Range(0, base.BoardWidth);
-                int num3 = UnityEngine.Random.Range(0, base.BoardHeight);
-                if (compensateCube(gameBoard[num2, num3]))
+                int x = UnityEngine.Random.Range(0, base.BoardWidth);
+                int y = UnityEngine.Random.Range(0, base.BoardHeight);
+                if (compensateCube(gameBoard[x, y]))
                 {
                     timeToNextFire = Time.time + shootingInterval;
                     return moveCompFlow.GetState(MoveCompensationFlow.MoveCompState.UpgradeRandomCubes);
@@ -717,7 +710,7 @@ public class FarmGameScene : GameScene
 
     private void explodeCompensatedCubes()
     {
-        int num = 0;
+        int bombCount = 0;
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
             Tile tile;
@@ -727,7 +720,7 @@ public class FarmGameScene : GameScene
                 // Each detonation is staggered by 0.08 s more than the previous one. The fifth
                 // cube found in row order waits 0.32 s, so the bonus bombs go off in sequence
                 // rather than all at once.
-                float combineDelay = 0.08f * num;
+                float combineDelay = BOMB_DELAY_INCREMENT * bombCount;
                 tryBreakCombinableCage(current);
                 CombineCube(tile, animalCube, false, false, combineDelay, false);
                 int prefabIndex = this.VerticalBombPrefab;
@@ -738,7 +731,7 @@ public class FarmGameScene : GameScene
                 }
 
                 createBomb(prefabIndex, current, combineDelay);
-                num++;
+                bombCount++;
             }
         }
     }
@@ -770,15 +763,15 @@ public class FarmGameScene : GameScene
     private GameFlow.State moveCompUpdateResolveCombination()
     {
         GameFlow.State state = updateResolveCombinationCallback();
-        if (state.Id == 6)
+        if (state.Id == (int)Match3Flow.GameState.RefillBoard)
         {
             return moveCompFlow.GetState(MoveCompensationFlow.MoveCompState.RefillBoard);
         }
 
-        if (state.Id == 2)
+        if (state.Id == (int)Match3Flow.GameState.WaitForUserInput)
         {
-            int num = levelData.movesAvailable - gameStats.MoveUsed;
-            if (num > 0)
+            int movesLeft = levelData.movesAvailable - gameStats.MoveUsed;
+            if (movesLeft > 0)
             {
                 return moveCompFlow.GetState(MoveCompensationFlow.MoveCompState.BonusSequencePopup);
             }
@@ -822,7 +815,7 @@ public class FarmGameScene : GameScene
         }
 
         GameFlow.State state = updateRefillBoardCallback();
-        if (state.Id == 5)
+        if (state.Id == (int)Match3Flow.GameState.ResolveCombination)
         {
             return moveCompFlow.GetState(MoveCompensationFlow.MoveCompState.ResolveCombination);
         }
@@ -849,9 +842,9 @@ public class FarmGameScene : GameScene
     {
         if (!StandAlone)
         {
-            string text = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
-            int level = (text != null) ? gamePUB.ActivePUB.Level : 0;
-            FarmCubeAnalytics.getInstance().PlayLevel(int.Parse(levelNumber), text, level, true, gameStats.Score, getMoveused(), levelData.movesAvailable);
+            string pubId = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
+            int level = (pubId != null) ? gamePUB.ActivePUB.Level : 0;
+            FarmCubeAnalytics.getInstance().PlayLevel(int.Parse(levelNumber), pubId, level, true, gameStats.Score, getMoveused(), levelData.movesAvailable);
         }
 
         resetObjectiveProgress();
@@ -901,14 +894,14 @@ public class FarmGameScene : GameScene
     private void resetObjectiveProgress()
     {
         gameStats.Reset();
-        foreach (FarmGameScene.AnimalCollectionData current in farmLevelData.collectAnimalObjectives)
+        foreach (FarmGameScene.AnimalCollectionData animalObjective in farmLevelData.collectAnimalObjectives)
         {
-            current.Collected = 0;
+            animalObjective.Collected = 0;
         }
 
-        foreach (FarmGameScene.EggcellentCollectionData current2 in farmLevelData.collectEggcellentObjectives)
+        foreach (FarmGameScene.EggcellentCollectionData eggcellentObjective in farmLevelData.collectEggcellentObjectives)
         {
-            current2.Collected = 0;
+            eggcellentObjective.Collected = 0;
         }
 
         gameboardUI.ResetObjectiveUI();
@@ -979,7 +972,7 @@ public class FarmGameScene : GameScene
         if (eggcellentDelay <= 0f && eggcellentDelay + M3Time.deltaTime > 0f)
         {
             AnimalCube chainCube = cubePrefabs.First(p => p.GetComponent<Cube>().Type == lastExplodedCubeType).GetComponent<AnimalCube>();
-            spawnCollectIcon(chainCube.CollectPrefab, new Vector3((base.BoardWidth - 1) / 2f, -(base.BoardHeight - 2) / 2f, -2f));
+            spawnCollectIcon(chainCube.CollectPrefab, new Vector3((base.BoardWidth - 1) / 2f, -(base.BoardHeight - 2) / 2f, zForCollectIcon));
         }
         if (Input.GetKeyDown(KeyCode.Escape) && !PopupManager.PopupsArePresent && !LevelCleared())
         {
@@ -995,36 +988,36 @@ public class FarmGameScene : GameScene
     {
         Tile tile;
         Cube cube = GameScene.GetCubeFromGameTile(gameTile, 1, out tile);
-        Cube cube2 = GameScene.GetCubeFromGameTile(gameTile, 0);
-        Vector3 zero = Vector3.zero;
-        float num = 1f;
+        Cube blocker = GameScene.GetCubeFromGameTile(gameTile, 0);
+        Vector3 position = Vector3.zero;
+        float zDirection = 1f;
         if (highlight)
         {
-            num = -1f;
+            zDirection = -1f;
         }
 
         if (cube != null)
         {
-            zero = cube.transform.position;
+            position = cube.transform.position;
             // Highlighted cubes move 5 units toward the camera to sit in front of the black mask.
             // Unhighlighting moves them back by the same amount.
-            cube.transform.position = new Vector3(zero.x, zero.y, zero.z + 5f * num);
+            cube.transform.position = new Vector3(position.x, position.y, position.z + Z_FOR_HIGHLIGHT_OFFSET * zDirection);
         }
 
-        if (cube2 != null)
+        if (blocker != null)
         {
-            zero = cube2.transform.position;
-            cube2.transform.position = new Vector3(zero.x, zero.y, zero.z + 5f * num);
+            position = blocker.transform.position;
+            blocker.transform.position = new Vector3(position.x, position.y, position.z + Z_FOR_HIGHLIGHT_OFFSET * zDirection);
         }
 
         // The glow uses the position of the last cube or blocker found. Empty tiles get no glow.
-        if (zero != Vector3.zero)
+        if (position != Vector3.zero)
         {
-            zero.z = -3f;
+            position.z = Z_FOR_HIGHLIGHT_GLOW;
             if (highlight)
             {
-                Transform transform = UnityEngine.Object.Instantiate(fxPrefabs[HighlightBackGlow], zero, Quaternion.identity) as Transform;
-                transform.parent = highlightHolder;
+                Transform glow = UnityEngine.Object.Instantiate(fxPrefabs[HighlightBackGlow], position, Quaternion.identity) as Transform;
+                glow.parent = highlightHolder;
             }
         }
 
@@ -1034,17 +1027,17 @@ public class FarmGameScene : GameScene
             return;
         }
 
-        zero = farmObjectiveTile.transform.position;
-        farmObjectiveTile.transform.position = new Vector3(zero.x, zero.y, zero.z + 5f * num);
+        position = farmObjectiveTile.transform.position;
+        farmObjectiveTile.transform.position = new Vector3(position.x, position.y, position.z + Z_FOR_HIGHLIGHT_OFFSET * zDirection);
     }
 
     public void SetTilesForHighlighting(bool highlight, Func<GameTile<Transform>, object, bool> tileValidationDelegate = null)
     {
         if (!highlight)
         {
-            foreach (GameTile<Transform> current in tilesToHighlight)
+            foreach (GameTile<Transform> highlightedTile in tilesToHighlight)
             {
-                highlightTile(current, false);
+                highlightTile(highlightedTile, false);
             }
 
             tilesToHighlight.Clear();
@@ -1055,29 +1048,29 @@ public class FarmGameScene : GameScene
             return;
         }
 
-        foreach (GameTile<Transform> current2 in gameBoard.AllTilesByRow())
+        foreach (GameTile<Transform> gameTile in gameBoard.AllTilesByRow())
         {
             // The validation delegate is required when highlighting; a null delegate throws here.
-            if (tileValidationDelegate(current2, null))
+            if (tileValidationDelegate(gameTile, null))
             {
-                tilesToHighlight.Add(current2);
-                highlightTile(current2, true);
+                tilesToHighlight.Add(gameTile);
+                highlightTile(gameTile, true);
             }
         }
 
         // Subtracting Vector3.back adds +1 to z, so the mask sits just behind the holder's origin
         // and behind the raised cubes.
-        Transform transform = UnityEngine.Object.Instantiate(fxPrefabs[blackMaskWhileHighlighting], highlightHolder.transform.position - Vector3.back, Quaternion.identity) as Transform;
-        transform.parent = highlightHolder;
+        Transform mask = UnityEngine.Object.Instantiate(fxPrefabs[blackMaskWhileHighlighting], highlightHolder.transform.position - Vector3.back, Quaternion.identity) as Transform;
+        mask.parent = highlightHolder;
     }
 
     protected override void OnGUI()
     {
         if (Debug.isDebugBuild)
         {
-            float num = Screen.height / 1024f;
-            float num2 = Screen.width / 768f;
-            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(num2, num, 1f));
+            float scaleY = Screen.height / 1024f;
+            float scaleX = Screen.width / 768f;
+            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scaleX, scaleY, 1f));
             if (GUI.Button(new Rect(40f, 940f, 70f, 70f), "God Mode"))
             {
                 godMode = true;
@@ -1140,17 +1133,17 @@ public class FarmGameScene : GameScene
         statsTextStyle.fontSize = 15;
         statsTextStyle.alignment = TextAnchor.UpperLeft;
         GUI.Label(new Rect(20f, 80f, 100f, 50f), new GUIContent("Corn Collected: " + CountCollectedCorn() + "/" + farmLevelData.collectCornObjective + "\nWheat Collected: " + CountCollectedWheat() + "/" + farmLevelData.collectWheatObjective), statsTextStyle);
-        int num3 = 120;
-        foreach (FarmGameScene.AnimalCollectionData current in farmLevelData.collectAnimalObjectives)
+        int labelY = 120;
+        foreach (FarmGameScene.AnimalCollectionData animalObjective in farmLevelData.collectAnimalObjectives)
         {
-            GUI.Label(new Rect(20f, num3, 100f, 50f), new GUIContent(current.Name + " Lvl " + current.Level + ": " + current.Collected + "/" + current.Required), statsTextStyle);
-            num3 += 18;
+            GUI.Label(new Rect(20f, labelY, 100f, 50f), new GUIContent(animalObjective.Name + " Lvl " + animalObjective.Level + ": " + animalObjective.Collected + "/" + animalObjective.Required), statsTextStyle);
+            labelY += 18;
         }
 
-        foreach (FarmGameScene.EggcellentCollectionData current2 in farmLevelData.collectEggcellentObjectives)
+        foreach (FarmGameScene.EggcellentCollectionData eggcellentObjective in farmLevelData.collectEggcellentObjectives)
         {
-            GUI.Label(new Rect(20f, num3, 100f, 50f), new GUIContent(current2.Name + " Eggcellent x " + current2.EggcellentCount + ": " + current2.Collected + "/" + current2.Required), statsTextStyle);
-            num3 += 18;
+            GUI.Label(new Rect(20f, labelY, 100f, 50f), new GUIContent(eggcellentObjective.Name + " Eggcellent x " + eggcellentObjective.EggcellentCount + ": " + eggcellentObjective.Collected + "/" + eggcellentObjective.Required), statsTextStyle);
+            labelY += 18;
         }
     }
 
@@ -1206,12 +1199,12 @@ public class FarmGameScene : GameScene
         {
             // Older level data with fewer obstacle objectives is padded with zeros to one entry
             // per obstacle prefab.
-            int num = obstaclePrefabs.Length - fCLevelData.breakObstaclesObjectives.Length;
-            if (num > 0)
+            int missingCount = obstaclePrefabs.Length - fCLevelData.breakObstaclesObjectives.Length;
+            if (missingCount > 0)
             {
-                List<int> list = new List<int>(fCLevelData.breakObstaclesObjectives);
-                list.AddRange(new List<int>(new int[num]));
-                fCLevelData.breakObstaclesObjectives = list.ToArray();
+                List<int> paddedObjectives = new List<int>(fCLevelData.breakObstaclesObjectives);
+                paddedObjectives.AddRange(new List<int>(new int[missingCount]));
+                fCLevelData.breakObstaclesObjectives = paddedObjectives.ToArray();
             }
         }
 
@@ -1237,7 +1230,7 @@ public class FarmGameScene : GameScene
         base.resolveCombinationTransitionCallback(fromState);
         // A fresh player move resets escalation to 0. Each refill-driven resolution raises it by
         // one, and it is passed to merges as EscalationLevel.
-        if (fromState.Id == 3)
+        if (fromState.Id == (int)Match3Flow.GameState.ProcessInput)
         {
             if (MoveComplete != null)
             {
@@ -1247,7 +1240,7 @@ public class FarmGameScene : GameScene
             EscalationLevel = 0;
             adjustCubeSpeed();
         }
-        else if (fromState.Id == 6)
+        else if (fromState.Id == (int)Match3Flow.GameState.RefillBoard)
         {
             EscalationLevel++;
         }
@@ -1264,9 +1257,9 @@ public class FarmGameScene : GameScene
 
     private void waitForUserInputExitTransitionCallback(GameFlow.State toState)
     {
-        // Leaving input wait for state 4 keeps the booster activation available. Any other target
+        // Leaving input wait for ResolveBooster keeps the booster activation available. Any other target
         // state revokes it.
-        if (toState.Id != 4 && EndWaitForUserAction != null)
+        if (toState.Id != (int)Match3Flow.GameState.ResolveBooster && EndWaitForUserAction != null)
         {
             EndWaitForUserAction();
         }
@@ -1274,7 +1267,7 @@ public class FarmGameScene : GameScene
 
     protected override void waitForUserInputTransitionCallback(GameFlow.State fromState)
     {
-        if (fromState.Id == 3)
+        if (fromState.Id == (int)Match3Flow.GameState.ProcessInput)
         {
             FarmSoundManager.Instance.Play("CubeDeselect".GetHashCode());
         }
@@ -1380,7 +1373,7 @@ public class FarmGameScene : GameScene
         // Briefing starts only once every preset cube has reached its configured level.
         if (preUpgradeCubes())
         {
-            if (state.Id == 5)
+            if (state.Id == (int)Match3Flow.GameState.ResolveCombination)
             {
                 return gameFlow.GetState(Match3Flow.GameState.Briefing);
             }
@@ -1412,53 +1405,53 @@ public class FarmGameScene : GameScene
 
     public override void FillObjectivesStats(List<GameScene.ObjectiveData> Objectives)
     {
-        int num = CountCollectedCorn();
+        int collectedCorn = CountCollectedCorn();
         int collectCornObjective = farmLevelData.collectCornObjective;
         if (collectCornObjective > 0)
         {
-            GameScene.ObjectiveData objectiveData = new GameScene.ObjectiveData();
-            objectiveData.iCollected = num;
-            objectiveData.iRequired = collectCornObjective;
-            objectiveData.sName = "Corn collected";
-            Objectives.Add(objectiveData);
+            GameScene.ObjectiveData cornStats = new GameScene.ObjectiveData();
+            cornStats.iCollected = collectedCorn;
+            cornStats.iRequired = collectCornObjective;
+            cornStats.sName = "Corn collected";
+            Objectives.Add(cornStats);
         }
 
-        int num2 = CountCollectedWheat();
+        int collectedWheat = CountCollectedWheat();
         int collectWheatObjective = farmLevelData.collectWheatObjective;
         if (collectWheatObjective > 0)
         {
-            GameScene.ObjectiveData objectiveData2 = new GameScene.ObjectiveData();
-            objectiveData2.iCollected = num2;
-            objectiveData2.iRequired = collectWheatObjective;
-            objectiveData2.sName = "Wheat collected";
-            Objectives.Add(objectiveData2);
+            GameScene.ObjectiveData wheatStats = new GameScene.ObjectiveData();
+            wheatStats.iCollected = collectedWheat;
+            wheatStats.iRequired = collectWheatObjective;
+            wheatStats.sName = "Wheat collected";
+            Objectives.Add(wheatStats);
         }
 
-        foreach (FarmGameScene.AnimalCollectionData current in farmLevelData.collectAnimalObjectives)
+        foreach (FarmGameScene.AnimalCollectionData animalObjective in farmLevelData.collectAnimalObjectives)
         {
-            int iCollected = current.Collected;
-            int required = current.Required;
+            int iCollected = animalObjective.Collected;
+            int required = animalObjective.Required;
             if (required > 0)
             {
-                GameScene.ObjectiveData objectiveData3 = new GameScene.ObjectiveData();
-                objectiveData3.iCollected = iCollected;
-                objectiveData3.iRequired = required;
-                objectiveData3.sName = current.Name + " collected";
-                Objectives.Add(objectiveData3);
+                GameScene.ObjectiveData animalStats = new GameScene.ObjectiveData();
+                animalStats.iCollected = iCollected;
+                animalStats.iRequired = required;
+                animalStats.sName = animalObjective.Name + " collected";
+                Objectives.Add(animalStats);
             }
         }
 
-        foreach (FarmGameScene.EggcellentCollectionData current2 in farmLevelData.collectEggcellentObjectives)
+        foreach (FarmGameScene.EggcellentCollectionData eggcellentObjective in farmLevelData.collectEggcellentObjectives)
         {
-            int iCollected2 = current2.Collected;
-            int required2 = current2.Required;
-            if (required2 > 0)
+            int iCollected = eggcellentObjective.Collected;
+            int required = eggcellentObjective.Required;
+            if (required > 0)
             {
-                GameScene.ObjectiveData objectiveData4 = new GameScene.ObjectiveData();
-                objectiveData4.iCollected = iCollected2;
-                objectiveData4.iRequired = required2;
-                objectiveData4.sName = current2.Name + " collected";
-                Objectives.Add(objectiveData4);
+                GameScene.ObjectiveData eggcellentStats = new GameScene.ObjectiveData();
+                eggcellentStats.iCollected = iCollected;
+                eggcellentStats.iRequired = required;
+                eggcellentStats.sName = eggcellentObjective.Name + " collected";
+                Objectives.Add(eggcellentStats);
             }
         }
 
@@ -1596,12 +1589,12 @@ public class FarmGameScene : GameScene
                 {
                     // Input coordinates are truncated to tile indices. Out-of-board picks are
                     // ignored and the booster keeps waiting.
-                    int num = (int)inputPosition.x;
-                    int num2 = (int)inputPosition.y;
+                    int x = (int)inputPosition.x;
+                    int y = (int)inputPosition.y;
                     pickedGameTile = null;
-                    if (gameBoard.IsPositionValid(num, num2))
+                    if (gameBoard.IsPositionValid(x, y))
                     {
-                        gamePUB.PickTarget(num, num2);
+                        gamePUB.PickTarget(x, y);
                     }
                 }
             }
@@ -1661,9 +1654,9 @@ public class FarmGameScene : GameScene
             return;
         }
 
-        // The goal reminder is shown once, on entering briefing from state 0, and the level-start
+        // The goal reminder is shown once, on entering briefing from InitializeBoard, and the level-start
         // analytics go with it.
-        if (fromState.Id == 0 && !StandAlone && goalReminderPopup == null)
+        if (fromState.Id == (int)Match3Flow.GameState.InitializeBoard && !StandAlone && goalReminderPopup == null)
         {
             goalReminderPopup = PopupManager.SpawnPopup(PopupType.GoalReminderPopup, levelNumber, null);
             FarmCubeAnalytics.getInstance().FinishLoading();
@@ -1724,21 +1717,21 @@ public class FarmGameScene : GameScene
             int y = (int)current.Y;
             // The level grid is indexed [row, column], that is [y, x]. A value of 1 means "leave
             // as spawned".
-            int num = cubesLevelIndexData[y, x];
+            int presetLevel = cubesLevelIndexData[y, x];
             // This returns false while any preset cube is still moving, upgrading or at the wrong
             // level. initializeBoardUpdateCallback then stays in InitializeBoard and calls this
             // again on the next frame.
-            if (num != 1)
+            if (presetLevel != 1)
             {
                 AnimalCube animalCube = GameScene.GetCubeFromGameTile(current, 1) as AnimalCube;
                 if (animalCube.IsMoving || animalCube.IsUpgrading)
                 {
                     result = false;
                 }
-                else if (animalCube.Level != num)
+                else if (animalCube.Level != presetLevel)
                 {
                     result = false;
-                    animalCube.Upgrade(num, null, 0f);
+                    animalCube.Upgrade(presetLevel, null, 0f);
                 }
             }
         }
@@ -1748,16 +1741,16 @@ public class FarmGameScene : GameScene
 
     private void setupCollectionData()
     {
-        foreach (FarmGameScene.AnimalCollectionData current in farmLevelData.collectAnimalObjectives)
+        foreach (FarmGameScene.AnimalCollectionData animalObjective in farmLevelData.collectAnimalObjectives)
         {
-            current.Type = getCubeTypeFromName(current.Name);
+            animalObjective.Type = getCubeTypeFromName(animalObjective.Name);
         }
 
-        foreach (FarmGameScene.EggcellentCollectionData current2 in farmLevelData.collectEggcellentObjectives)
+        foreach (FarmGameScene.EggcellentCollectionData eggcellentObjective in farmLevelData.collectEggcellentObjectives)
         {
-            if (!current2.AnyType)
+            if (!eggcellentObjective.AnyType)
             {
-                current2.Type = getCubeTypeFromName(current2.Name);
+                eggcellentObjective.Type = getCubeTypeFromName(eggcellentObjective.Name);
             }
         }
     }
@@ -1766,8 +1759,7 @@ public class FarmGameScene : GameScene
     {
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
-            Cube cubeFromGameTile = GameScene.GetCubeFromGameTile(current, 1);
-            WolfCube wolfCube = cubeFromGameTile as WolfCube;
+            WolfCube wolfCube = GameScene.GetCubeFromGameTile(current, 1) as WolfCube;
             if (!(wolfCube == null))
             {
                 wolfEatRandomAnimal(current);
@@ -1799,50 +1791,50 @@ public class FarmGameScene : GameScene
     {
         int x = (int)wolfGameTile.X;
         int y = (int)wolfGameTile.Y;
-        int num = 0;
-        int num2 = 0;
-        foreach (GameTile<Transform> current in gameBoard.AdjacentTiles(x, y))
+        int topLevel = 0;
+        int topLevelCount = 0;
+        foreach (GameTile<Transform> neighbour in gameBoard.AdjacentTiles(x, y))
         {
-            if (!isEdibleByWolf(wolfGameTile, current))
+            if (!isEdibleByWolf(wolfGameTile, neighbour))
             {
                 continue;
             }
 
-            AnimalCube animalCube = GameScene.GetCubeFromGameTile(current, 1) as AnimalCube;
-            if (animalCube.Level > num)
+            AnimalCube animalCube = GameScene.GetCubeFromGameTile(neighbour, 1) as AnimalCube;
+            if (animalCube.Level > topLevel)
             {
-                num = animalCube.Level;
-                num2 = 1;
+                topLevel = animalCube.Level;
+                topLevelCount = 1;
             }
-            else if (animalCube.Level == num)
+            else if (animalCube.Level == topLevel)
             {
-                num2++;
+                topLevelCount++;
             }
         }
 
         // A victim is picked uniformly among the edible neighbours that share the highest level.
-        // With two level‑3 neighbours, each has a 50% chance. With no edible neighbour, num2 is 0,
-        // Range(0, 0) gives 0, the second loop finds nothing, and nothing is eaten.
-        int num3 = UnityEngine.Random.Range(0, num2);
-        int num4 = 0;
-        foreach (GameTile<Transform> current2 in gameBoard.AdjacentTiles(x, y))
+        // With two level‑3 neighbours, each has a 50% chance. With no edible neighbour,
+        // topLevelCount is 0, Range(0, 0) gives 0, the second loop finds nothing, and nothing is eaten.
+        int chosenIndex = UnityEngine.Random.Range(0, topLevelCount);
+        int candidateIndex = 0;
+        foreach (GameTile<Transform> neighbour in gameBoard.AdjacentTiles(x, y))
         {
-            if (!isEdibleByWolf(wolfGameTile, current2))
+            if (!isEdibleByWolf(wolfGameTile, neighbour))
             {
                 continue;
             }
 
-            AnimalCube animalCube2 = GameScene.GetCubeFromGameTile(current2, 1) as AnimalCube;
-            // Only neighbours at the top level counted above are candidates. num4 counts them
-            // until the randomly chosen one is reached.
-            if (animalCube2.Level < num)
+            AnimalCube animalCube = GameScene.GetCubeFromGameTile(neighbour, 1) as AnimalCube;
+            // Only neighbours at the top level counted above are candidates. candidateIndex counts
+            // them until the randomly chosen one is reached.
+            if (animalCube.Level < topLevel)
             {
                 continue;
             }
 
-            if (num3 != num4)
+            if (chosenIndex != candidateIndex)
             {
-                num4++;
+                candidateIndex++;
             }
             else
             {
@@ -1850,9 +1842,9 @@ public class FarmGameScene : GameScene
                 // The wolf and its victim are pulled toward the camera so the eating animation
                 // draws over the surrounding cubes. The kill callback resets both offsets to 0.
                 offsetZOrder(wolfGameTile, 1, -1f);
-                offsetZOrder(current2, 1, -2f);
-                wolfCube.EatAnimal(wolfGameTile, current2, new WolfCube.SwallowVictimDelegate(wolfSwallowAnimalCallback), new WolfCube.KillVictimDelegate(killAnimalByWolfCallback));
-                animalsBeingEatenByWolf.Add(current2);
+                offsetZOrder(neighbour, 1, -2f);
+                wolfCube.EatAnimal(wolfGameTile, neighbour, new WolfCube.SwallowVictimDelegate(wolfSwallowAnimalCallback), new WolfCube.KillVictimDelegate(killAnimalByWolfCallback));
+                animalsBeingEatenByWolf.Add(neighbour);
                 return;
             }
         }
@@ -1919,7 +1911,7 @@ public class FarmGameScene : GameScene
                 // Tile positions are stored with positive y while the board draws with negative y.
                 // This forces the spawn point to the drawn side.
                 position.y = ((position.y >= 0f) ? (-position.y) : position.y);
-                position.z = -2f;
+                position.z = zForCollectIcon;
                 current.Collected++;
                 StartCoroutine(animateToObjective(cube.CollectPrefab, current, position, cube.Level));
             }
@@ -1979,7 +1971,7 @@ public class FarmGameScene : GameScene
         }
 
         GameObject newCollectItem = UnityEngine.Object.Instantiate(prefab) as GameObject;
-        newCollectItem.transform.position = new Vector3(originPos.x, originPos.y, -2f);
+        newCollectItem.transform.position = new Vector3(originPos.x, originPos.y, zForCollectIcon);
         yield return null;
 
         setupIconObjForCollectIcon(newCollectItem, level);
@@ -2010,13 +2002,13 @@ public class FarmGameScene : GameScene
     {
         if (level > 0)
         {
-            MovieClipBehaviour component;
-            if ((component = newCollectItem.GetComponent<MovieClipBehaviour>()) != null)
+            MovieClipBehaviour clip;
+            if ((clip = newCollectItem.GetComponent<MovieClipBehaviour>()) != null)
             {
                 // The icon's label has its last character replaced by the level number. This
                 // assumes the stored label ends in a single level digit.
-                string text = component.gotoAndStopLabel.Substring(0, component.gotoAndStopLabel.Length - 1);
-                component.movieClip.gotoAndStop(text + level);
+                string baseLabel = clip.gotoAndStopLabel.Substring(0, clip.gotoAndStopLabel.Length - 1);
+                clip.movieClip.gotoAndStop(baseLabel + level);
             }
         }
     }
@@ -2081,9 +2073,9 @@ public class FarmGameScene : GameScene
             StartCoroutine(animateToObjective(farmObjectiveTile.CollectPrefab, "Grass", farmObjectiveTile.transform.position, 0, delay));
         }
 
-        bool flag = fromBomb && farmObjectiveTile.CollectOnBlast;
-        bool flag2 = fromCombine && farmObjectiveTile.CollectOnCombine;
-        if (!flag && !flag2)
+        bool collectByBlast = fromBomb && farmObjectiveTile.CollectOnBlast;
+        bool collectByCombine = fromCombine && farmObjectiveTile.CollectOnCombine;
+        if (!collectByBlast && !collectByCombine)
         {
             return;
         }
@@ -2104,35 +2096,35 @@ public class FarmGameScene : GameScene
         // When nothing was swapped, as in cascades, the bomb tile chosen for each combination
         // takes the swapped-cube slot. The cube there becomes the upgrade target.
         bool swappedCubesEmpty = lastSwappedCubes[0] == null;
-        GameTile<Transform> gameTile = null;
-        foreach (Combination<Transform> current in combinationManager.Combinations)
+        GameTile<Transform> bombTile = null;
+        foreach (Combination<Transform> combination in combinationManager.Combinations)
         {
-            int num = calculateUpgradeLevel(current);
+            int upgradeLevel = calculateUpgradeLevel(combination);
             if (swappedCubesEmpty)
             {
-                lastSwappedCubes[0] = getBombTile(current);
+                lastSwappedCubes[0] = getBombTile(combination);
             }
 
-            foreach (LineMatch<Transform> current2 in current.Matches)
+            foreach (LineMatch<Transform> match in combination.Matches)
             {
-                foreach (Transform current3 in wallGrid.WallsInBetween(current2.Tiles))
+                foreach (Transform wallObject in wallGrid.WallsInBetween(match.Tiles))
                 {
-                    Wall wallFromObject = GameScene.GetWallFromObject(current3);
+                    Wall wallFromObject = GameScene.GetWallFromObject(wallObject);
                     if (!wallFromObject.IsBreaking)
                     {
                         wallFromObject.Break();
                     }
                 }
 
-                foreach (GameTile<Transform> current4 in current2.Tiles)
+                foreach (GameTile<Transform> matchedTile in match.Tiles)
                 {
                     Tile tileFromGameTile;
-                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(current4, 1, out tileFromGameTile) as AnimalCube;
-                    if (tryBreakCombinableCage(current4))
+                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(matchedTile, 1, out tileFromGameTile) as AnimalCube;
+                    if (tryBreakCombinableCage(matchedTile))
                     {
-                        if (lastSwappedCubes[0] == current4)
+                        if (lastSwappedCubes[0] == matchedTile)
                         {
-                            upgradeCube(tileFromGameTile, animalCube, num, false, null, 0f);
+                            upgradeCube(tileFromGameTile, animalCube, upgradeLevel, false, null, 0f);
                         }
                     }
                     else
@@ -2142,33 +2134,33 @@ public class FarmGameScene : GameScene
                             continue;
                         }
 
-                        if (lastSwappedCubes[0] == current4 || lastSwappedCubes[1] == current4)
+                        if (lastSwappedCubes[0] == matchedTile || lastSwappedCubes[1] == matchedTile)
                         {
-                            upgradeCube(tileFromGameTile, animalCube, num, false, null, 0f);
+                            upgradeCube(tileFromGameTile, animalCube, upgradeLevel, false, null, 0f);
                             // Only combinations of 4 or more cubes leave a bomb. A plain 3‑match
                             // just upgrades the swapped cube.
-                            if (current.Count < 4)
+                            if (combination.Count < 4)
                             {
                                 continue;
                             }
 
-                            gameTile = current4;
+                            bombTile = matchedTile;
                             // L and T shapes make a cross bomb and 5+ in a line make a super bomb.
                             // A 4‑in‑a‑row makes a line bomb perpendicular to the match: a
                             // vertical match clears a row.
-                            if (current.IsLorT)
+                            if (combination.IsLorT)
                             {
                                 animalCube.afterCombineExplosionType = CrossBombPrefab;
                             }
-                            else if (current.Count > 4)
+                            else if (combination.Count > 4)
                             {
                                 animalCube.afterCombineExplosionType = SuperBombPrefab;
                             }
-                            else if (current2.IsVertical())
+                            else if (match.IsVertical())
                             {
                                 animalCube.afterCombineExplosionType = HorizontalBombPrefab;
                             }
-                            else if (current2.IsHorizontal())
+                            else if (match.IsHorizontal())
                             {
                                 animalCube.afterCombineExplosionType = VerticalBombPrefab;
                             }
@@ -2177,24 +2169,24 @@ public class FarmGameScene : GameScene
                             // cube never queues two bombs.
                             if (cubeExplosionLookup.ContainsKey(animalCube))
                             {
-                                cubeExplosionLookup[animalCube] = gameTile;
+                                cubeExplosionLookup[animalCube] = bombTile;
                                 continue;
                             }
 
-                            cubeExplosionLookup.Add(animalCube, gameTile);
+                            cubeExplosionLookup.Add(animalCube, bombTile);
                         }
                         else
                         {
                             // Other matched cubes merge into whichever swapped cube shares their
                             // type. If the first swapped cube is a different animal, the second
                             // one is used.
-                            AnimalCube animalCube2 = GameScene.GetCubeFromGameTile(lastSwappedCubes[0], 1) as AnimalCube;
-                            if (animalCube2.Type != animalCube.Type)
+                            AnimalCube swappedCube = GameScene.GetCubeFromGameTile(lastSwappedCubes[0], 1) as AnimalCube;
+                            if (swappedCube.Type != animalCube.Type)
                             {
-                                animalCube2 = (GameScene.GetCubeFromGameTile(lastSwappedCubes[1], 1) as AnimalCube);
+                                swappedCube = (GameScene.GetCubeFromGameTile(lastSwappedCubes[1], 1) as AnimalCube);
                             }
 
-                            animalCube.CombineWithOtherAnimal(animalCube2, EscalationLevel);
+                            animalCube.CombineWithOtherAnimal(swappedCube, EscalationLevel);
                             CombineCube(tileFromGameTile, animalCube, false, false, 0.5f, false);
                         }
                     }
@@ -2220,8 +2212,7 @@ public class FarmGameScene : GameScene
 
     private void spawnBombAfterCombination(AnimalCube cube)
     {
-        GameTile<Transform> gameTile = cubeExplosionLookup[cube];
-        createBomb(cube.afterCombineExplosionType, gameTile, 0f);
+        createBomb(cube.afterCombineExplosionType, cubeExplosionLookup[cube], 0f);
     }
 
     private void breakBlockerByBlastUpgradeRadius(GameTile<Transform> upgradingTile, float delay = 0f)
@@ -2231,9 +2222,9 @@ public class FarmGameScene : GameScene
             FarmBlocker farmBlocker = GameScene.GetCubeFromGameTile(current, 1) as FarmBlocker;
             if (!(farmBlocker == null) && farmBlocker.IsBreakableByBlastUpgradeRadius)
             {
-                foreach (GameTile<Transform> current2 in gameBoard.AdjacentTiles((int)current.X, (int)current.Y))
+                foreach (GameTile<Transform> neighbour in gameBoard.AdjacentTiles((int)current.X, (int)current.Y))
                 {
-                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(current2, 1) as AnimalCube;
+                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(neighbour, 1) as AnimalCube;
                     if (!(animalCube == null) && animalCube.IsUpgrading && !farmBlocker.IsBreaking)
                     {
                         breakBlocker(farmBlocker, delay);
@@ -2248,23 +2239,22 @@ public class FarmGameScene : GameScene
         if (combination.IsLorT)
         {
             // For L and T shapes, the bomb sits at the corner where the two lines cross.
-            GameTile<Transform> gameTile = combination.findIntersectionTile();
-            return gameTile;
+            return combination.findIntersectionTile();
         }
 
         // Otherwise the bomb goes on the highest-level cube above level 1. When all cubes are
         // level 1, it goes on a random tile of the first line.
-        int i = 1;
+        int highestLevel = 1;
         GameTile<Transform> result = null;
         foreach (GameTile<Transform> current in combination.AllTiles())
         {
             AnimalCube animalCube = GameScene.GetCubeFromGameTile(current, 1) as AnimalCube;
-            if (animalCube.Level <= i)
+            if (animalCube.Level <= highestLevel)
             {
                 continue;
             }
 
-            i = animalCube.Level;
+            highestLevel = animalCube.Level;
             result = current;
         }
 
@@ -2279,13 +2269,13 @@ public class FarmGameScene : GameScene
 
     private void playChainReactionSound()
     {
-        string text = "ChainStep";
+        string soundName = "ChainStep";
         // Only chain steps 0 to 9 have sound clips, named with a two-digit suffix. Step 10 and
         // above play nothing.
         if (chainCount < 10)
         {
-            text += "0";
-            FarmSoundManager.Instance.Play((text + chainCount.ToString()).GetHashCode());
+            soundName += "0";
+            FarmSoundManager.Instance.Play((soundName + chainCount.ToString()).GetHashCode());
         }
     }
 
@@ -2306,7 +2296,7 @@ public class FarmGameScene : GameScene
             return;
         }
 
-        Vector3 blastPosition = new Vector3((float)gameTile.X, (float)gameTile.Y, -1f);
+        Vector3 blastPosition = new Vector3((float)gameTile.X, (float)gameTile.Y, Z_FOR_EXPLOSION_FX);
         spawnFx(prefabIndex, blastPosition, compDelay);
         spawnBlastAll(blastPosition);
         if (prefabIndex == VerticalBombPrefab)
@@ -2319,16 +2309,16 @@ public class FarmGameScene : GameScene
 
             // Line bombs hit every tile in the column. Unless FastPlay is set, cubes on both sides
             // of each hit tile also bounce away from the line.
-            foreach (GameTile<Transform> current in gameBoard.TilesInColumn((int)gameTile.X))
+            foreach (GameTile<Transform> columnTile in gameBoard.TilesInColumn((int)gameTile.X))
             {
-                blastCubeWithBomb(current, gameTile, prefabIndex, false);
+                blastCubeWithBomb(columnTile, gameTile, prefabIndex, false);
                 if (FastPlay)
                 {
                     continue;
                 }
 
-                int x = (int)current.X;
-                int y = (int)current.Y;
+                int x = (int)columnTile.X;
+                int y = (int)columnTile.Y;
                 applyLineBombBouncingForce(gameBoard.TilesToLeft(x, y), Vector3.left);
                 applyLineBombBouncingForce(gameBoard.TilesToRight(x, y), Vector3.right);
             }
@@ -2341,18 +2331,18 @@ public class FarmGameScene : GameScene
                 FarmCubeAnalytics.getInstance().FarmGameBoardAction(FarmCubeAnalytics.GameBoardActionType.HorLineBlastCreated);
             }
 
-            foreach (GameTile<Transform> current2 in gameBoard.TilesInRow((int)gameTile.Y))
+            foreach (GameTile<Transform> rowTile in gameBoard.TilesInRow((int)gameTile.Y))
             {
-                blastCubeWithBomb(current2, gameTile, prefabIndex, false);
+                blastCubeWithBomb(rowTile, gameTile, prefabIndex, false);
                 if (FastPlay)
                 {
                     continue;
                 }
 
-                int x2 = (int)current2.X;
-                int y2 = (int)current2.Y;
-                applyLineBombBouncingForce(gameBoard.TilesAbove(x2, y2), Vector3.up);
-                applyLineBombBouncingForce(gameBoard.TilesBelow(x2, y2), Vector3.down);
+                int x = (int)rowTile.X;
+                int y = (int)rowTile.Y;
+                applyLineBombBouncingForce(gameBoard.TilesAbove(x, y), Vector3.up);
+                applyLineBombBouncingForce(gameBoard.TilesBelow(x, y), Vector3.down);
             }
         }
         else if (prefabIndex == CrossBombPrefab)
@@ -2365,20 +2355,20 @@ public class FarmGameScene : GameScene
 
             if (!FastPlay)
             {
-                foreach (GameTile<Transform> current3 in gameBoard.AllTilesByRow())
+                foreach (GameTile<Transform> boardTile in gameBoard.AllTilesByRow())
                 {
-                    applySuperBombBouncingForce(current3, gameTile);
+                    applySuperBombBouncingForce(boardTile, gameTile);
                 }
             }
 
-            foreach (GameTile<Transform> current4 in gameBoard.TilesInColumn((int)gameTile.X))
+            foreach (GameTile<Transform> columnTile in gameBoard.TilesInColumn((int)gameTile.X))
             {
-                blastCubeWithBomb(current4, gameTile, prefabIndex, false);
+                blastCubeWithBomb(columnTile, gameTile, prefabIndex, false);
             }
 
-            foreach (GameTile<Transform> current5 in gameBoard.TilesInRow((int)gameTile.Y))
+            foreach (GameTile<Transform> rowTile in gameBoard.TilesInRow((int)gameTile.Y))
             {
-                blastCubeWithBomb(current5, gameTile, prefabIndex, false);
+                blastCubeWithBomb(rowTile, gameTile, prefabIndex, false);
             }
         }
         else if (prefabIndex == SuperBombPrefab)
@@ -2389,47 +2379,47 @@ public class FarmGameScene : GameScene
                 FarmCubeAnalytics.getInstance().FarmGameBoardAction(FarmCubeAnalytics.GameBoardActionType.SuperBlasCreated);
             }
 
-            foreach (GameTile<Transform> current6 in gameBoard.AllTilesByRow())
+            foreach (GameTile<Transform> boardTile in gameBoard.AllTilesByRow())
             {
                 if (!FastPlay)
                 {
-                    applySuperBombBouncingForce(current6, gameTile);
+                    applySuperBombBouncingForce(boardTile, gameTile);
                 }
 
                 // Only normal tiles take part in the super bomb's type-wide upgrade. Every cube of
                 // the bomb cube's type gets a projectile from the bomb tile, except the bomb's own
                 // tile.
-                if (!GameScene.GetTileFromObject(current6.UserData).IsNormal)
+                if (!GameScene.GetTileFromObject(boardTile.UserData).IsNormal)
                 {
                     continue;
                 }
 
-                Tile tile;
-                Cube sourceCube = GameScene.GetCubeFromGameTile(gameTile, 1, out tile);
-                Tile tile2;
-                Cube cube = GameScene.GetCubeFromGameTile(current6, 1, out tile2);
+                Tile sourceTile;
+                Cube sourceCube = GameScene.GetCubeFromGameTile(gameTile, 1, out sourceTile);
+                Tile targetTile;
+                Cube cube = GameScene.GetCubeFromGameTile(boardTile, 1, out targetTile);
                 // The bomb cube may have been blasted away before its bomb came; the bomb then
                 // upgrades no type.
                 if (cube != null && sourceCube != null && cube.Type == sourceCube.Type)
                 {
                     Transform projectile = null;
-                    if (tile != tile2)
+                    if (sourceTile != targetTile)
                     {
-                        projectile = shootProjectile(upgradeProjectilePrefab, tile, tile2, 3f);
+                        projectile = shootProjectile(upgradeProjectilePrefab, sourceTile, targetTile, 3f);
                     }
 
-                    upgradeCubeFromBomb(current6, gameTile, true, projectile);
+                    upgradeCubeFromBomb(boardTile, gameTile, true, projectile);
                 }
             }
 
-            foreach (GameTile<Transform> current7 in gameBoard.TilesInColumn((int)gameTile.X))
+            foreach (GameTile<Transform> columnTile in gameBoard.TilesInColumn((int)gameTile.X))
             {
-                blastCubeWithBomb(current7, gameTile, prefabIndex, false);
+                blastCubeWithBomb(columnTile, gameTile, prefabIndex, false);
             }
 
-            foreach (GameTile<Transform> current8 in gameBoard.TilesInRow((int)gameTile.Y))
+            foreach (GameTile<Transform> rowTile in gameBoard.TilesInRow((int)gameTile.Y))
             {
-                blastCubeWithBomb(current8, gameTile, prefabIndex, false);
+                blastCubeWithBomb(rowTile, gameTile, prefabIndex, false);
             }
         }
     }
@@ -2607,46 +2597,46 @@ public class FarmGameScene : GameScene
         // Delay grows by 0.08 s per tile of distance, and an adjacent tile gets none. At distance
         // 1 the delay is 0 s; at distance 4 it is (4 − 1) × 0.08 = 0.24 s. The blast therefore
         // appears to ripple outward from the bomb tile.
-        return (float)(GameTile<Transform>.Distance(cubeTile, bombTile) - 1) * 0.08f;
+        return (float)(GameTile<Transform>.Distance(cubeTile, bombTile) - 1) * BOMB_DELAY_INCREMENT;
     }
 
     private AnimalCube getExplodableAnimalCubeWithPreferredType(int lastExplodedType, out GameTile<Transform> pGameTile, out Tile pTile)
     {
-        AnimalCube animalCube = null;
+        AnimalCube firstFound = null;
         pTile = null;
         pGameTile = null;
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
             Tile tile;
-            AnimalCube animalCube2 = GameScene.GetCubeFromGameTile(current, 1, out tile) as AnimalCube;
-            if (!(animalCube2 == null) && animalCube2.Level >= MaxCubeLevel && !animalCube2.IsCombining && !animalCube2.IsDestroyed)
+            AnimalCube animalCube = GameScene.GetCubeFromGameTile(current, 1, out tile) as AnimalCube;
+            if (!(animalCube == null) && animalCube.Level >= MaxCubeLevel && !animalCube.IsCombining && !animalCube.IsDestroyed)
             {
-                if (animalCube == null)
+                if (firstFound == null)
                 {
-                    animalCube = animalCube2;
+                    firstFound = animalCube;
                     pGameTile = current;
                     pTile = tile;
                 }
 
                 // A max-level cube of the type that exploded last is preferred, so a same-type
                 // chain keeps growing. Otherwise the first one in row order is used.
-                if (animalCube2.Type == lastExplodedType)
+                if (animalCube.Type == lastExplodedType)
                 {
                     pGameTile = current;
                     pTile = tile;
-                    return animalCube2;
+                    return animalCube;
                 }
             }
         }
 
-        return animalCube;
+        return firstFound;
     }
 
     private bool explodeAnimalCubesAtMaxLevel()
     {
         GameTile<Transform> pGameTile = null;
         Tile pTile = null;
-        bool flag = false;
+        bool chainStarted = false;
         AnimalCube explodableAnimalCubeWithPreferredType = getExplodableAnimalCubeWithPreferredType(lastExplodedCubeType, out pGameTile, out pTile);
         if (explodableAnimalCubeWithPreferredType == null)
         {
@@ -2683,7 +2673,7 @@ public class FarmGameScene : GameScene
         if (chainCount == 2)
         {
             chainType = explodableAnimalCubeWithPreferredType.Type;
-            flag = true;
+            chainStarted = true;
             if (FarmFrenzyBegan != null && !farmLevelData.disableChains)
             {
                 FarmFrenzyBegan(chainType);
@@ -2700,10 +2690,10 @@ public class FarmGameScene : GameScene
                 FarmFrenzyChain(chainCount, (float)pGameTile.X, (float)pGameTile.Y);
             }
 
-            if (flag && !LevelCleared())
+            if (chainStarted && !LevelCleared())
             {
                 FarmCubeAnalytics.getInstance().FarmGameBoardAction(FarmCubeAnalytics.GameBoardActionType.ChainCreated);
-                flag = false;
+                chainStarted = false;
             }
         }
 
@@ -2770,14 +2760,14 @@ public class FarmGameScene : GameScene
         }
 
         chainCount = 0;
-        // eggcellentDelay is set to the same 1.5 s as EGGCELLENT_TIME, and Update counts it down.
-        eggcellentDelay = 1.5f;
+        // eggcellentDelay is set to EGGCELLENT_TIME (1.5 s), and Update counts it down.
+        eggcellentDelay = EGGCELLENT_TIME;
     }
 
     private void spawnAnimalExplosionFx(AnimalCube cube, float delay = 0f)
     {
         Vector3 position = cube.transform.position;
-        position.z = -1f;
+        position.z = Z_FOR_EXPLOSION_FX;
         this.spawnFx(AnimalExplosionPrefabs[cube.Type], position, delay);
     }
 
@@ -2803,35 +2793,35 @@ public class FarmGameScene : GameScene
 
     private void applyLineBombBouncingForce(IEnumerable tileList, Vector3 direction)
     {
-        float num = 0f;
-        float num2 = this.factorInitLine;
-        float num3 = this.durationInit;
+        float delay = 0f;
+        float factor = this.factorInitLine;
+        float duration = this.durationInit;
         foreach (GameTile<Transform> gameTile in tileList)
         {
             AnimalCube animalCube = GameScene.GetCubeFromGameTile(gameTile, 1) as AnimalCube;
             if (animalCube != null)
             {
                 Sequence s = DOTween.Sequence();
-                s.Append(animalCube.transform.DOBlendableMoveBy(direction * num2, num3 / 2f).SetEase(Ease.OutBack));
-                s.Append(animalCube.transform.DOBlendableMoveBy(direction * num2 * -1f, num3 / 2f).SetEase(Ease.OutCirc));
-                s.PrependInterval(num);
+                s.Append(animalCube.transform.DOBlendableMoveBy(direction * factor, duration / 2f).SetEase(Ease.OutBack));
+                s.Append(animalCube.transform.DOBlendableMoveBy(direction * factor * -1f, duration / 2f).SetEase(Ease.OutCirc));
+                s.PrependInterval(delay);
             }
 
             // Each step away from the bomb weakens the bounce. With the defaults, the push factor
             // goes 0.4, 0.14, 0.049; the duration goes 0.3, 0.18, 0.108 s. The start delay grows
             // by 0.1 × 0.95 = 0.095 s per tile.
-            num2 *= this.factorDecayRate;
-            num += this.delayPerStep * this.delayDecay;
-            num3 *= this.durationDecay;
+            factor *= this.factorDecayRate;
+            delay += this.delayPerStep * this.delayDecay;
+            duration *= this.durationDecay;
         }
     }
 
     private void applySuperBombBouncingForce(GameTile<Transform> cube, GameTile<Transform> origin)
     {
         float delay = 0f;
-        float num = this.factorInitSuper;
+        float factor = this.factorInitSuper;
         float duration = this.durationInit;
-        Vector3 vector = Vector3.zero;
+        Vector3 direction = Vector3.zero;
         AnimalCube animalCube = GameScene.GetCubeFromGameTile(cube, 1) as AnimalCube;
         if (animalCube != null)
         {
@@ -2839,29 +2829,28 @@ public class FarmGameScene : GameScene
             // keep a zero vector and are not bounced here, since the blast itself hits them.
             if (cube.X < origin.X && cube.Y < origin.Y)
             {
-                vector = new Vector3(-1f, 1f, 0f);
+                direction = new Vector3(-1f, 1f, 0f);
             }
             else if (cube.X > origin.X && cube.Y < origin.Y)
             {
-                vector = new Vector3(1f, 1f, 0f);
+                direction = new Vector3(1f, 1f, 0f);
             }
             else if (cube.X < origin.X && cube.Y > origin.Y)
             {
-                vector = new Vector3(-1f, -1f, 0f);
+                direction = new Vector3(-1f, -1f, 0f);
             }
             else if (cube.X > origin.X && cube.Y > origin.Y)
             {
-                vector = new Vector3(1f, -1f, 0f);
+                direction = new Vector3(1f, -1f, 0f);
             }
 
-            if (vector != Vector3.zero)
+            if (direction != Vector3.zero)
             {
-                int num2 = Math.Abs(Convert.ToInt32(cube.X) - Convert.ToInt32(origin.X));
-                int num3 = Math.Abs(Convert.ToInt32(cube.Y) - Convert.ToInt32(origin.Y));
-                float f = (float)(num2 * num2 + num3 * num3);
-                float distance = (float)Math.Sqrt((double)f);
-                vector = this.scaleBouncingForceVector(vector, (float)num2, (float)num3);
-                this.applyBouncingAnimation(animalCube, vector, num, duration, delay, distance);
+                int diffX = Math.Abs(Convert.ToInt32(cube.X) - Convert.ToInt32(origin.X));
+                int diffY = Math.Abs(Convert.ToInt32(cube.Y) - Convert.ToInt32(origin.Y));
+                float distance = (float)Math.Sqrt(diffX * diffX + diffY * diffY);
+                direction = this.scaleBouncingForceVector(direction, (float)diffX, (float)diffY);
+                this.applyBouncingAnimation(animalCube, direction, factor, duration, delay, distance);
             }
         }
     }
@@ -2871,18 +2860,18 @@ public class FarmGameScene : GameScene
         if (!DOTween.IsTweening(cube.transform))
         {
             Vector3 position = cube.transform.position;
-            int num = (int)position.x;
-            int num2 = (int)position.y;
-            for (int num3 = Math.Max(num - 1, 0); num3 <= Math.Min(num + 1, base.BoardWidth - 1); num3++)
+            int x = (int)position.x;
+            int y = (int)position.y;
+            for (int neighbourX = Math.Max(x - 1, 0); neighbourX <= Math.Min(x + 1, base.BoardWidth - 1); neighbourX++)
             {
-                for (int num4 = Math.Max(num2 - 1, 0); num4 <= Math.Min(num2 + 1, base.BoardHeight - 1); num4++)
+                for (int neighbourY = Math.Max(y - 1, 0); neighbourY <= Math.Min(y + 1, base.BoardHeight - 1); neighbourY++)
                 {
-                    if (num3 == num && num4 == num2)
+                    if (neighbourX == x && neighbourY == y)
                     {
                         continue;
                     }
 
-                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(gameBoard[num3, num4], 1) as AnimalCube;
+                    AnimalCube animalCube = GameScene.GetCubeFromGameTile(gameBoard[neighbourX, neighbourY], 1) as AnimalCube;
                     if (animalCube == null)
                     {
                         continue;
@@ -2892,7 +2881,7 @@ public class FarmGameScene : GameScene
                     {
                         // The punch pushes the neighbour away from the exploding cube by 1/40 of a
                         // tile per axis. The y term is reversed to match the board's flipped y.
-                        animalCube.transform.DOPunchPosition(new Vector3((float)(num3 - num), (float)(num2 - num4), 0f) / 40f, 0.2f, 10, 0.1f, false);
+                        animalCube.transform.DOPunchPosition(new Vector3((float)(neighbourX - x), (float)(y - neighbourY), 0f) / 40f, 0.2f, 10, 0.1f, false);
                     }
                 }
             }
@@ -2919,7 +2908,7 @@ public class FarmGameScene : GameScene
     private void upgradeCubesFromAnimalExplosion(int typeToUpgrade, Tile sourceTile)
     {
         Vector3 position = sourceTile.transform.position;
-        position.z = -1f;
+        position.z = Z_FOR_EXPLOSION_FX;
         spawnBlastAll(position);
         // The explosion effect plays even when chains are disabled, but same-type cubes are not
         // upgraded then.
@@ -2955,23 +2944,23 @@ public class FarmGameScene : GameScene
 
     private Transform shootProjectile(int projectilePrefab, Vector3 startPos, Tile sourceTile, Tile targetTile, float speed = 3f)
     {
-        startPos.z = -2f;
-        Transform transform = spawnFx(projectilePrefab, startPos, Quaternion.identity, false, 0f);
+        startPos.z = Projectile.Z_POS;
+        Transform instance = spawnFx(projectilePrefab, startPos, Quaternion.identity, false, 0f);
         Vector3 position = targetTile.transform.position;
-        position.z = -2f;
+        position.z = Projectile.Z_POS;
         Vector3 normalized = (position - startPos).normalized;
         // Atan2 takes (x, y) here, so the angle is measured from the +y axis. The added 180° turns
         // the sprite to face along its flight direction.
-        float z = Mathf.Atan2(normalized.x, normalized.y) * 57.29578f + 180f;
-        if (z > 360f)
+        float angle = Mathf.Atan2(normalized.x, normalized.y) * 57.29578f + 180f;
+        if (angle > 360f)
         {
-            z = -(360f - z);
+            angle = -(360f - angle);
         }
 
-        transform.rotation = Quaternion.AngleAxis(z, Vector3.forward);
+        instance.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
         FarmGameScene.Projectile projectile = new FarmGameScene.Projectile
         {
-            xform = transform,
+            xform = instance,
             startPos = startPos,
             source = sourceTile,
             target = targetTile,
@@ -2984,11 +2973,11 @@ public class FarmGameScene : GameScene
 
     private void DespawnProjectile(Transform projectile)
     {
-        SWFEffect component = projectile.gameObject.GetComponent<SWFEffect>();
+        SWFEffect effect = projectile.gameObject.GetComponent<SWFEffect>();
         // Pooled effects go back to the pool, and anything else is destroyed.
-        if (null != component)
+        if (null != effect)
         {
-            objectPool.Despawn(component.transform);
+            objectPool.Despawn(effect.transform);
         }
         else
         {
@@ -3020,17 +3009,17 @@ public class FarmGameScene : GameScene
             {
                 current.timeSinceSpawned += M3Time.deltaTime;
                 Vector3 startPos = current.startPos;
-                startPos.z = -2f;
+                startPos.z = Projectile.Z_POS;
                 Vector3 position = current.target.transform.position;
-                position.z = -2f;
+                position.z = Projectile.Z_POS;
                 // The step length is proportional to the full start‑to‑target distance. Every
                 // projectile therefore takes roughly 1 / speed seconds regardless of distance. At
                 // speed 3 that is about a third of a second.
-                float num = Vector3.Distance(startPos, position) * M3Time.deltaTime * current.speed;
-                float num2 = Vector3.Distance(current.xform.position, position);
+                float step = Vector3.Distance(startPos, position) * M3Time.deltaTime * current.speed;
+                float remainingDistance = Vector3.Distance(current.xform.position, position);
                 // A projectile snaps onto the target once less than one step remains. It then
                 // fires onHit and is marked for removal with a negative timeSinceSpawned.
-                if (num2 < num)
+                if (remainingDistance < step)
                 {
                     current.xform.position = position;
                     if (current.onHit != null)
@@ -3044,7 +3033,7 @@ public class FarmGameScene : GameScene
                 {
                     Vector3 normalized = (position - current.xform.position).normalized;
                     Vector3 newPosition = current.xform.position;
-                    newPosition += normalized * num;
+                    newPosition += normalized * step;
                     current.xform.position = newPosition;
                 }
             }
@@ -3068,19 +3057,19 @@ public class FarmGameScene : GameScene
 
     private int calculateUpgradeLevel(Combination<Transform> combination)
     {
-        int num = 0;
-        int num2 = 0;
-        foreach (LineMatch<Transform> current in combination.Matches)
+        int levelSum = 0;
+        int highestLevel = 0;
+        foreach (LineMatch<Transform> match in combination.Matches)
         {
-            foreach (GameTile<Transform> current2 in current.Tiles)
+            foreach (GameTile<Transform> matchedTile in match.Tiles)
             {
-                AnimalCube animalCube = GameScene.GetCubeFromGameTile(current2, 1) as AnimalCube;
+                AnimalCube animalCube = GameScene.GetCubeFromGameTile(matchedTile, 1) as AnimalCube;
                 if (animalCube)
                 {
-                    num += animalCube.Level;
-                    if (animalCube.Level > num2)
+                    levelSum += animalCube.Level;
+                    if (animalCube.Level > highestLevel)
                     {
-                        num2 = animalCube.Level;
+                        highestLevel = animalCube.Level;
                     }
                 }
             }
@@ -3090,45 +3079,43 @@ public class FarmGameScene : GameScene
         // Three level‑1 cubes give 3 − 1 = 2. Three level‑2 cubes give 6 − 1 = 5, which is capped
         // to 4 with the default MaxCubeLevel. The highest single level is tracked in the loop but
         // is not part of the result.
-        return Math.Min(MaxCubeLevel, num - 1);
+        return Math.Min(MaxCubeLevel, levelSum - 1);
     }
 
     private int getWolfCount()
     {
-        int num = 0;
+        int wolfCount = 0;
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
-            Cube cubeFromGameTile = GameScene.GetCubeFromGameTile(current, 1);
-            if (cubeFromGameTile is WolfCube)
+            if (GameScene.GetCubeFromGameTile(current, 1) is WolfCube)
             {
-                num++;
+                wolfCount++;
             }
         }
 
-        return num;
+        return wolfCount;
     }
 
     public int CountCollectedCorn()
     {
-        int num = 0;
-        Transform[] array = obstaclePrefabs;
-        for (int i = 0; i < array.Length; i++)
+        int collected = 0;
+        for (int i = 0; i < obstaclePrefabs.Length; i++)
         {
-            Transform transform = array[i];
-            if (transform.name.StartsWith(cornPrefabsNamePrefix))
+            Transform obstaclePrefab = obstaclePrefabs[i];
+            if (obstaclePrefab.name.StartsWith(cornPrefabsNamePrefix))
             {
-                Blocker blocker = GameScene.GetCubeFromObject(transform) as Blocker;
+                Blocker blocker = GameScene.GetCubeFromObject(obstaclePrefab) as Blocker;
                 int stat = gameStats.GetStat(getStatIndex(blocker));
                 // Each corn blocker level is worth 2 collected corn. A fully broken corn obstacle
                 // with MaxBlockerLevel 3 adds 6. Wheat below counts 1 per level.
-                num += stat * blocker.MaxBlockerLevel * 2;
+                collected += stat * blocker.MaxBlockerLevel * 2;
             }
         }
 
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
-            Blocker blocker2 = GameScene.GetCubeFromGameTile(current, 1) as Blocker;
-            if (!(blocker2) || !blocker2.name.StartsWith(cornPrefabsNamePrefix) || blocker2.Level == 0)
+            Blocker blocker = GameScene.GetCubeFromGameTile(current, 1) as Blocker;
+            if (!(blocker) || !blocker.name.StartsWith(cornPrefabsNamePrefix) || blocker.Level == 0)
             {
                 continue;
             }
@@ -3136,41 +3123,40 @@ public class FarmGameScene : GameScene
             // Corn blockers still on the board add the levels already knocked off. One at Level 1
             // of max 3 adds (3 − 1) × 2 = 4. Level 0 blockers are skipped because the finished
             // ones are already counted through the stat above.
-            num += (blocker2.MaxBlockerLevel - blocker2.Level) * 2;
+            collected += (blocker.MaxBlockerLevel - blocker.Level) * 2;
         }
 
-        return num;
+        return collected;
     }
 
     public int CountCollectedWheat()
     {
-        int num = 0;
-        Transform[] array = obstaclePrefabs;
-        for (int i = 0; i < array.Length; i++)
+        int collected = 0;
+        for (int i = 0; i < obstaclePrefabs.Length; i++)
         {
-            Transform transform = array[i];
-            if (transform.name.StartsWith(wheatPrefabsNamePrefix))
+            Transform obstaclePrefab = obstaclePrefabs[i];
+            if (obstaclePrefab.name.StartsWith(wheatPrefabsNamePrefix))
             {
-                Blocker blocker = GameScene.GetCubeFromObject(transform) as Blocker;
+                Blocker blocker = GameScene.GetCubeFromObject(obstaclePrefab) as Blocker;
                 int stat = gameStats.GetStat(getStatIndex(blocker));
-                num += stat * blocker.MaxBlockerLevel;
+                collected += stat * blocker.MaxBlockerLevel;
             }
         }
 
         foreach (GameTile<Transform> current in gameBoard.AllTilesByRow())
         {
-            Blocker blocker2 = GameScene.GetCubeFromGameTile(current, 1) as Blocker;
-            if (!(blocker2) || !blocker2.name.StartsWith(wheatPrefabsNamePrefix) || blocker2.Level == 0)
+            Blocker blocker = GameScene.GetCubeFromGameTile(current, 1) as Blocker;
+            if (!(blocker) || !blocker.name.StartsWith(wheatPrefabsNamePrefix) || blocker.Level == 0)
             {
                 continue;
             }
 
             // Same as corn but one unit per level: a wheat blocker at level 1 of max 3 contributes
             // 2.
-            num += blocker2.MaxBlockerLevel - blocker2.Level;
+            collected += blocker.MaxBlockerLevel - blocker.Level;
         }
 
-        return num;
+        return collected;
     }
 
     public override bool LevelCleared()
@@ -3221,11 +3207,11 @@ public class FarmGameScene : GameScene
 
     public Color GetColorPattern(float posX, float posY)
     {
-        int num = (int)posX;
-        int number = (int)posY;
+        int column = (int)posX;
+        int row = (int)posY;
         // Colours are picked per column, alternating palettes on even and odd rows. Each list must
         // have at least BoardWidth entries.
-        return IsEven(number) ? EvenRowColorList[num] : OddRowColorList[num];
+        return IsEven(row) ? EvenRowColorList[column] : OddRowColorList[column];
     }
 
     private bool IsEven(int number)
@@ -3266,7 +3252,7 @@ public class FarmGameScene : GameScene
 
     protected override void CubeSpawnComplete(Cube pcube, bool isHorizontal)
     {
-        pcube.PlayAnimation(0);
+        pcube.PlayAnimation(Cube.STATE.DROP);
     }
 
     protected override void swapCubes(GameTile<Transform> gameTileA, GameTile<Transform> gameTileB)
@@ -3282,12 +3268,12 @@ public class FarmGameScene : GameScene
 
     protected override void CubeFallComplete(Cube pcube, bool isHorizontal)
     {
-        pcube.PlayAnimation(0);
+        pcube.PlayAnimation(Cube.STATE.DROP);
     }
 
     protected override void CubeSwapComplete(Cube pcube, bool isHorizontal)
     {
-        pcube.PlayAnimation((!isHorizontal) ? 2 : 1);
+        pcube.PlayAnimation((!isHorizontal) ? Cube.STATE.SNAPBACK_V : Cube.STATE.SNAPBACK_H);
     }
 
     protected override void moveCubeForShuffle(Cube cube, int targetX, int targetY)
@@ -3339,7 +3325,7 @@ public class FarmGameScene : GameScene
 
     protected void CalculateHint()
     {
-        int[] array = new int[]
+        int[] preferredRows = new int[]
         {
             3,
             4,
@@ -3361,15 +3347,15 @@ public class FarmGameScene : GameScene
         NormalizePossibleMoves();
         // Hints prefer moves landing in the middle rows, in the order 3, 4, 2, 5, 1, 6, 0, 7.
         // Moves on rows outside this list are never hinted.
-        List<kk<List<IGameBoard.Move>>> list = array
-            .Select((int m, int index) => new kk<List<IGameBoard.Move>>((from val in possibleMoves
-                where m == (long)val.To.Y
-                select val).ToList<IGameBoard.Move>()))
-            .ToList<kk<List<IGameBoard.Move>>>();
-        if (list.Count > 0)
+        List<HintRowMoves<List<IGameBoard.Move>>> movesByRow = preferredRows
+            .Select((int row, int index) => new HintRowMoves<List<IGameBoard.Move>>((from candidate in possibleMoves
+                where row == (long)candidate.To.Y
+                select candidate).ToList<IGameBoard.Move>()))
+            .ToList<HintRowMoves<List<IGameBoard.Move>>>();
+        if (movesByRow.Count > 0)
         {
             // At least one preferred row must hold a move, or First throws.
-            kk<List<IGameBoard.Move>> rowMoves = list.First((kk<List<IGameBoard.Move>> m) => m.Moves.Count != 0);
+            HintRowMoves<List<IGameBoard.Move>> rowMoves = movesByRow.First((HintRowMoves<List<IGameBoard.Move>> row) => row.Moves.Count != 0);
             IGameBoard.Move move = rowMoves.Moves[UnityEngine.Random.Range(0, rowMoves.Moves.Count)];
             hintTiles.Clear();
             move.Tiles.ForEach(delegate (IGameTile t)
@@ -3384,13 +3370,13 @@ public class FarmGameScene : GameScene
 
     protected override bool hasValidMoves()
     {
-        bool flag = base.hasValidMoves();
-        if (flag && ImprovedHints)
+        bool hasMoves = base.hasValidMoves();
+        if (hasMoves && ImprovedHints)
         {
             CalculateHint();
         }
 
-        return flag;
+        return hasMoves;
     }
 
     protected override bool isCubesShuffling()
@@ -3414,25 +3400,25 @@ public class FarmGameScene : GameScene
     private float calculateTotalPercentageOfCompletion(int numberOfFailureObjectives)
     {
         List<string> levelObjectives = GetLevelObjectives();
-        int num = GetLevelObjectives().Count;
-        int num2 = 0;
-        for (int i = 0; i < num; i++)
+        int objectiveCount = GetLevelObjectives().Count;
+        int animalObjectiveCount = 0;
+        for (int i = 0; i < objectiveCount; i++)
         {
             if (levelObjectives[i] == "AnimalObjective")
             {
-                num2 = farmLevelData.collectAnimalObjectives.Count;
+                animalObjectiveCount = farmLevelData.collectAnimalObjectives.Count;
             }
         }
 
-        if (num2 != 0)
+        if (animalObjectiveCount != 0)
         {
-            num--;
+            objectiveCount--;
         }
 
         // Example with Corn, Wheat and Animal objectives, three animal entries and one failure:
-        // num = 3 − 1 = 2, num2 = 3. The result is (2 + 3 − 1) × 100 / 5 = 80. Animal entries
-        // count individually instead of as one objective.
-        return (float)((num + num2 - numberOfFailureObjectives) * 100) / (float)(num + num2);
+        // objectiveCount = 3 − 1 = 2, animalObjectiveCount = 3. The result is (2 + 3 − 1) × 100 / 5
+        // = 80. Animal entries count individually instead of as one objective.
+        return (float)((objectiveCount + animalObjectiveCount - numberOfFailureObjectives) * 100) / (float)(objectiveCount + animalObjectiveCount);
     }
 
     private List<string> checkFailObjectives()
@@ -3446,7 +3432,7 @@ public class FarmGameScene : GameScene
         bool scoreCleared = scoreObjectiveCleared();
         failObjectives.Clear();
         failureObjectiveNames.Clear();
-        Dictionary<string, bool> dictionary = new Dictionary<string, bool>
+        Dictionary<string, bool> objectiveCleared = new Dictionary<string, bool>
         {
             {
                 "AnimalObjective",
@@ -3477,7 +3463,7 @@ public class FarmGameScene : GameScene
                 scoreCleared
             }
         };
-        foreach (KeyValuePair<string, bool> item in dictionary)
+        foreach (KeyValuePair<string, bool> item in objectiveCleared)
         {
             if (!item.Value)
             {
@@ -3527,52 +3513,52 @@ public class FarmGameScene : GameScene
 
     public List<string> GetLevelObjectives()
     {
-        bool flag = false;
-        bool flag2 = false;
-        bool flag3 = false;
-        bool flag4 = false;
-        bool flag5 = false;
-        bool flag6 = false;
-        bool flag7 = false;
+        bool hasAnimalObjective = false;
+        bool hasCollectObjective = false;
+        bool hasEggcellentObjective = false;
+        bool hasCornObjective = false;
+        bool hasWheatObjective = false;
+        bool hasScoreObjective = false;
+        bool hasBreakObjective = false;
         levelObjectives.Clear();
-        flag = ((farmLevelData.collectAnimalObjectives.Count == 0) ? false : true);
-        flag2 = ((levelData.collectObjectiveTile <= 0) ? false : true);
-        flag3 = ((farmLevelData.collectEggcellentObjectives.Count == 0) ? false : true);
-        flag4 = ((farmLevelData.collectCornObjective <= 0) ? false : true);
-        flag5 = ((farmLevelData.collectWheatObjective <= 0) ? false : true);
-        flag6 = ((levelData.scoreObjective <= 0) ? false : true);
-        Dictionary<string, bool> dictionary = new Dictionary<string, bool>
+        hasAnimalObjective = ((farmLevelData.collectAnimalObjectives.Count == 0) ? false : true);
+        hasCollectObjective = ((levelData.collectObjectiveTile <= 0) ? false : true);
+        hasEggcellentObjective = ((farmLevelData.collectEggcellentObjectives.Count == 0) ? false : true);
+        hasCornObjective = ((farmLevelData.collectCornObjective <= 0) ? false : true);
+        hasWheatObjective = ((farmLevelData.collectWheatObjective <= 0) ? false : true);
+        hasScoreObjective = ((levelData.scoreObjective <= 0) ? false : true);
+        Dictionary<string, bool> levelHasObjective = new Dictionary<string, bool>
         {
             {
                 "AnimalObjective",
-                flag
+                hasAnimalObjective
             },
             {
                 "CollectObjective",
-                flag2
+                hasCollectObjective
             },
             {
                 "EggcellentObjective",
-                flag3
+                hasEggcellentObjective
             },
             {
                 "CornObjective",
-                flag4
+                hasCornObjective
             },
             {
                 "WheatObjective",
-                flag5
+                hasWheatObjective
             },
             {
                 "BreakObjective",
-                flag7
+                hasBreakObjective
             },
             {
                 "ScoreObjective",
-                flag6
+                hasScoreObjective
             }
         };
-        foreach (KeyValuePair<string, bool> current in dictionary)
+        foreach (KeyValuePair<string, bool> current in levelHasObjective)
         {
             if (current.Value)
             {
@@ -3585,77 +3571,77 @@ public class FarmGameScene : GameScene
 
     public Dictionary<string, float> CalculateAnimalPercentageOfCompletion()
     {
-        Dictionary<string, float> dictionary = new Dictionary<string, float>();
-        Dictionary<string, float> dictionary2 = new Dictionary<string, float>();
+        Dictionary<string, float> animalCompletion = new Dictionary<string, float>();
+        Dictionary<string, float> unfinishedAnimals = new Dictionary<string, float>();
         foreach (FarmGameScene.AnimalCollectionData current in farmLevelData.collectAnimalObjectives)
         {
-            dictionary.Add(current.Name + current.Level.ToString(), (float)current.Collected / (float)current.Required);
+            animalCompletion.Add(current.Name + current.Level.ToString(), (float)current.Collected / (float)current.Required);
         }
 
-        foreach (KeyValuePair<string, float> current2 in dictionary)
+        foreach (KeyValuePair<string, float> entry in animalCompletion)
         {
-            if (current2.Value < 1f)
+            if (entry.Value < 1f)
             {
-                dictionary2.Add(current2.Key, current2.Value);
+                unfinishedAnimals.Add(entry.Key, entry.Value);
             }
         }
 
-        return dictionary2;
+        return unfinishedAnimals;
     }
 
     public Dictionary<string, float> CalculateEggcellentPercentageOfCompletion()
     {
-        int num = 0;
-        Dictionary<string, float> dictionary = new Dictionary<string, float>();
+        int completedCount = 0;
+        Dictionary<string, float> completion = new Dictionary<string, float>();
         foreach (FarmGameScene.EggcellentCollectionData current in farmLevelData.collectEggcellentObjectives)
         {
             if (current.Completed)
             {
-                num++;
+                completedCount++;
             }
         }
 
-        float value = (float)num / (float)farmLevelData.collectEggcellentObjectives.Count;
+        float completedShare = (float)completedCount / (float)farmLevelData.collectEggcellentObjectives.Count;
         for (int i = 0; i < levelObjectives.Count; i++)
         {
             if (levelObjectives[i] == "EggcellentObjective")
             {
-                dictionary.Add(levelObjectives[i], value);
+                completion.Add(levelObjectives[i], completedShare);
             }
         }
 
-        return dictionary;
+        return completion;
     }
 
     public Dictionary<string, float> CalculateOtherObjectivePercentageOfCompletion()
     {
-        Dictionary<string, float> dictionary = new Dictionary<string, float>();
-        float value = 0f;
-        float value2 = 0f;
-        float value3 = 0f;
-        float value4 = 0f;
+        Dictionary<string, float> completion = new Dictionary<string, float>();
+        float collectShare = 0f;
+        float cornShare = 0f;
+        float wheatShare = 0f;
+        float scoreShare = 0f;
         for (int i = 0; i < levelObjectives.Count; i++)
         {
-            string text = levelObjectives[i];
-            switch (text)
+            string objective = levelObjectives[i];
+            switch (objective)
             {
                 case "ScoreObjective":
-                    value4 = (float)gameStats.Score / (float)levelData.scoreObjective;
-                    dictionary.Add("ScoreObjective", value4);
+                    scoreShare = (float)gameStats.Score / (float)levelData.scoreObjective;
+                    completion.Add("ScoreObjective", scoreShare);
                     break;
                 case "BreakObjective":
                     break;
                 case "CollectObjective":
-                    value = (float)(totalObjectiveTiles() - remainingObjectiveTiles()) / (float)totalObjectiveTiles();
-                    dictionary.Add("CollectObjective", value);
+                    collectShare = (float)(totalObjectiveTiles() - remainingObjectiveTiles()) / (float)totalObjectiveTiles();
+                    completion.Add("CollectObjective", collectShare);
                     break;
                 case "CornObjective":
-                    value2 = (float)CountCollectedCorn() / (float)farmLevelData.collectCornObjective;
-                    dictionary.Add("CornObjective", value2);
+                    cornShare = (float)CountCollectedCorn() / (float)farmLevelData.collectCornObjective;
+                    completion.Add("CornObjective", cornShare);
                     break;
                 case "WheatObjective":
-                    value3 = (float)CountCollectedWheat() / (float)farmLevelData.collectWheatObjective;
-                    dictionary.Add("WheatObjective", value3);
+                    wheatShare = (float)CountCollectedWheat() / (float)farmLevelData.collectWheatObjective;
+                    completion.Add("WheatObjective", wheatShare);
                     break;
                 case "AnimalObjective":
                     break;
@@ -3664,7 +3650,7 @@ public class FarmGameScene : GameScene
             }
         }
 
-        return dictionary;
+        return completion;
     }
 
     public override void DisableGUI()
@@ -3715,9 +3701,9 @@ public class FarmGameScene : GameScene
         {
             PopupManager.SpawnPopup(PopupType.LosePopUp, this.generateLoseParams(), new Action<SwfPopup, Dictionary<string, string>>(this.OnWinOrLoseDismissed));
             FarmCubeAnalytics.getInstance().LevelFailed(gameStats.Score, calculateTotalPercentageOfCompletion(checkFailObjectives().Count), CalculateAnimalPercentageOfCompletion(), CalculateEggcellentPercentageOfCompletion(), CalculateOtherObjectivePercentageOfCompletion());
-            string text = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
-            int level = (text != null) ? gamePUB.ActivePUB.Level : 0;
-            FarmCubeAnalytics.getInstance().PUBActionUsage(levelNumber, text, level, pubActivationCounter, "Lose");
+            string pubId = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
+            int level = (pubId != null) ? gamePUB.ActivePUB.Level : 0;
+            FarmCubeAnalytics.getInstance().PUBActionUsage(levelNumber, pubId, level, pubActivationCounter, "Lose");
         }
     }
 
@@ -3742,12 +3728,12 @@ public class FarmGameScene : GameScene
 
     private void displayWinPopup()
     {
-        string text = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
-        int level = (text != null) ? gamePUB.ActivePUB.Level : 0;
+        string pubId = gamePUB != null && gamePUB.ActivePUB != null ? gamePUB.ActivePUB.GetFrameLabel(0) : null;
+        int level = (pubId != null) ? gamePUB.ActivePUB.Level : 0;
         // Levels 1 to 3 use the first-time win popup.
-        PopupManager.SpawnPopup((int.Parse(levelNumber) <= 3) ? PopupType.WinPopUpFirst : PopupType.WinPopUp, levelNumber + ";" + CalculateScore(), new Action<SwfPopup, Dictionary<string, string>>(OnWinOrLoseDismissed));
-        FarmCubeAnalytics.getInstance().LevelSuccess(gameStats.Score, getMoveused(), levelData.movesAvailable.ToString(), text, UserProgressHandler.GetInstance().Controller.GetLevelPlayCount(LevelDataManager.GetSelectedLevelData().id));
-        FarmCubeAnalytics.getInstance().PUBActionUsage(levelNumber, text, level, pubActivationCounter, "Win");
+        PopupManager.SpawnPopup((int.Parse(levelNumber) <= LEVELS_WITHOUT_REPLAYBTN) ? PopupType.WinPopUpFirst : PopupType.WinPopUp, levelNumber + ";" + CalculateScore(), new Action<SwfPopup, Dictionary<string, string>>(OnWinOrLoseDismissed));
+        FarmCubeAnalytics.getInstance().LevelSuccess(gameStats.Score, getMoveused(), levelData.movesAvailable.ToString(), pubId, UserProgressHandler.GetInstance().Controller.GetLevelPlayCount(LevelDataManager.GetSelectedLevelData().id));
+        FarmCubeAnalytics.getInstance().PUBActionUsage(levelNumber, pubId, level, pubActivationCounter, "Win");
         sendAllUpgradedCubeAnalyticInfo();
     }
 
@@ -3860,10 +3846,9 @@ public class FarmGameScene : GameScene
     private void calculateScoreForNumberOfStars(int stars)
     {
         FCLevelData fCLevelData = LevelDataManager.GetSelectedLevelData() as FCLevelData;
-        int num = gameStats.Score;
         // The score is topped up to exactly the target for the requested star count. Stars must be
         // 1 or more.
-        gameStats.TrackScore(fCLevelData.scoreTarget[stars - 1] - num);
+        gameStats.TrackScore(fCLevelData.scoreTarget[stars - 1] - gameStats.Score);
     }
 
     public override void AboutToDestroy()
