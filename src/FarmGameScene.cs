@@ -2951,7 +2951,7 @@ public class FarmGameScene : GameScene
         Vector3 normalized = (position - startPos).normalized;
         // Atan2 takes (x, y) here, so the angle is measured from the +y axis. The added 180° turns
         // the sprite to face along its flight direction.
-        float angle = Mathf.Atan2(normalized.x, normalized.y) * 57.29578f + 180f;
+        float angle = Mathf.Atan2(normalized.x, normalized.y) * Mathf.Rad2Deg + 180f;
         if (angle > 360f)
         {
             angle = -(360f - angle);
